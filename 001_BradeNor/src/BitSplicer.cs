@@ -1,0 +1,244 @@
+using System;
+using System.IO;
+using System.Collections;
+
+namespace BradeNor
+{
+	/// <summary>
+	/// The BitSplicer class provides a mechanism for doing basic encryption and decryption of data.
+	/// </summary>
+	public class BitSplicer
+	{
+		public BitSplicer()
+		{
+		}
+
+		/// <summary>
+		/// Performs an in-place encryption of the contents of a file. If successful, the file will
+		/// be entirely erased and re-written with the encrypted contents.
+		/// </summary>
+		/// <param name="fileName">The file to encrypt.</param>
+		public void SpliceDataFile(String fileName)
+		{
+			Byte[] fileContent = null;
+			Byte[] firstHalf = null;
+			Byte[] secondHalf = null;
+			BitArray theArray = null;
+			BitArray theArray2 = null;
+			BitArray spliceArray = null;
+			Int32 bitOffset = 0;
+			Int32 halfLength = 0;
+			Int32 secondLength = 0;
+			Int32 totalLength = 0;
+			Int32 offset = 0;
+
+			fileContent = LoadFileContent(fileName);
+
+			if (fileContent != null)
+			{
+				totalLength = fileContent.Length;
+				halfLength = fileContent.Length / 2;
+				secondLength = totalLength - halfLength;
+				firstHalf = new Byte[halfLength];
+				secondHalf = new Byte[secondLength];
+
+				//Get the two halves of the file
+				Array.Copy(fileContent, 0, firstHalf, 0, halfLength);
+				Array.Copy(fileContent, halfLength, secondHalf, 0, secondLength);
+
+				//Convert the two arrays to bit arrays
+				theArray = new BitArray(firstHalf);
+				theArray2 = new BitArray(secondHalf);
+
+				//Now splice the bits together into the new bit array
+				//The bit array we will return to the file
+				spliceArray = new BitArray(totalLength * 8);
+
+				//Now go through the first array and put the first bit in the new array and
+				//put the second bit in the new array. Skip bits when doing it
+				for (bitOffset = 0; bitOffset < (halfLength * 8); bitOffset++)
+				{
+					spliceArray[offset] = theArray[bitOffset];
+					spliceArray[offset + 1] = theArray2[bitOffset];
+					offset += 2;
+				}
+
+				//Erase the file content array contents
+				Array.Clear(fileContent, 0, fileContent.Length);
+				
+				//Move the splice array content to the file content array
+				//NOTE:	This is a little redundant but the whole idea is to save
+				//		memory at the expense of a little performance
+				spliceArray.CopyTo(fileContent, 0);
+
+				//Get the last byte of the second array if need be. When the file has an odd
+				//length, the last byte of the second half is not spliced and is kept as is.
+				if (secondLength > halfLength)
+					fileContent[totalLength - 1] = secondHalf[secondLength - 1];
+
+				//Finally, write the splice array bytes to the output buffer
+				WriteFileContent(fileName, fileContent);
+
+				//Erase everything and start over
+				Array.Clear(firstHalf, 0, halfLength);
+				Array.Clear(secondHalf, 0, secondLength);
+				Array.Clear(fileContent, 0, totalLength);
+
+				theArray.Length = 0;
+				theArray2.Length = 0;
+				spliceArray.Length = 0;
+			}
+
+			//Invalidate stuff
+			firstHalf = null;
+			secondHalf = null;
+			fileContent = null;
+			theArray = null;
+			theArray2 = null;
+			spliceArray = null;
+		}
+
+		/// <summary>
+		/// Decrypts the contents of a file on a subtractive method. If successful, the original file
+		/// content will be re-written with decrypted contents.
+		/// </summary>
+		/// <param name="fileName">The file to decrypt.</param>
+		public void UnSpliceDataFile(String fileName)
+		{
+			Byte[] fileContent = null;
+			Byte[] firstHalf = null;
+			Byte[] secondHalf = null;
+			BitArray theArray = null;
+			BitArray theArray2 = null;
+			BitArray spliceArray = null;
+			Int32 bitOffset = 0;
+			Int32 halfLength = 0;
+			Int32 secondLength = 0;
+			Int32 totalLength = 0;
+			Int32 offset = 0;
+
+			fileContent = LoadFileContent(fileName);
+
+			if (fileContent != null)
+			{
+				totalLength = fileContent.Length;
+				halfLength = fileContent.Length / 2;
+				secondLength = totalLength - halfLength;
+				firstHalf = new Byte[halfLength];
+				secondHalf = new Byte[secondLength];
+
+				theArray = new BitArray(halfLength * 8);
+				theArray2 = new BitArray(secondLength * 8);
+
+				spliceArray = new BitArray(fileContent);
+
+				for (bitOffset = 0; bitOffset < (halfLength * 8); bitOffset++)
+				{
+					theArray[bitOffset] = spliceArray[offset];
+					theArray2[bitOffset] = spliceArray[offset + 1];
+
+					offset += 2;
+				}
+
+				//Now convert the two bit arrays to byte arrays
+				//theArray will be the first half of the file
+				//theArray2 will be second
+				theArray.CopyTo(firstHalf, 0);
+				theArray2.CopyTo(secondHalf, 0);
+
+				//Keep the last byte of the file, which was never spliced
+				if (secondLength > halfLength)
+					secondHalf[secondLength - 1] = fileContent[totalLength - 1];
+
+				//Reset the filecontent array here
+				Array.Copy(firstHalf, 0, fileContent, 0, halfLength);
+				Array.Copy(secondHalf, 0, fileContent, halfLength, secondLength);
+
+				//Get the last byte of the second array if need be
+				if (secondLength > halfLength)
+					fileContent[totalLength - 1] = secondHalf[secondLength - 1];
+				
+				//Finally, write the splice array bytes to the output buffer
+				WriteFileContent(fileName, fileContent);
+
+				//Erase everything and start over
+				Array.Clear(firstHalf, 0, halfLength);
+				Array.Clear(secondHalf, 0, secondLength);
+				Array.Clear(fileContent, 0, totalLength); 
+
+				theArray.Length = 0;
+				theArray2.Length = 0;
+				spliceArray.Length = 0;
+			}
+
+			//Invalidate stuff
+			firstHalf = null;
+			secondHalf = null;
+			fileContent = null;
+			theArray = null;
+			theArray2 = null;
+			spliceArray = null;
+		}
+
+		/// <summary>
+		/// Loads the contents of a file into a byte array
+		/// </summary>
+		/// <param name="fileName">The file to read.</param>
+		/// <returns>The file content, or null if the file could not be read.</returns>
+		private Byte[] LoadFileContent(String fileName)
+		{
+			FileStream fs = null;
+			BinaryReader br = null;
+			Byte[] content = null;
+
+			try
+			{
+				fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+				br = new BinaryReader(fs);
+				content = br.ReadBytes((Int32) fs.Length);
+
+				br.Close();
+				fs.Close();
+			}
+			catch(IOException)
+			{
+				content = null;
+			}
+
+			fs = null;
+			br = null;
+
+			return content;
+		}
+
+		/// <summary>
+		/// Writes the file content back to the specified source
+		/// </summary>
+		/// <param name="fileName">The file to write.</param>
+		/// <param name="content">The bytes to write.</param>
+		private void WriteFileContent(String fileName, Byte[] content)
+		{
+			FileStream fs = null;
+			BinaryWriter bw = null;
+
+			try
+			{
+				if (File.Exists(fileName))
+					File.Delete(fileName);
+
+				fs = new FileStream(fileName, FileMode.CreateNew, FileAccess.Write);
+				bw = new BinaryWriter(fs);
+				bw.Write(content);
+
+				bw.Close();
+				fs.Close();
+			}
+			catch(IOException)
+			{
+			}
+
+			bw = null;
+			fs = null;
+		}
+	}
+}

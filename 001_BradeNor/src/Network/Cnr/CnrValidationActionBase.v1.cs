@@ -1,0 +1,8 @@
+namespace BradeNor.Network.Cnr;
+
+public class CnrValidationActionBase
+{
+  public CnrValidationActionBase()
+  {
+  }
+}

@@ -1,0 +1,25 @@
+namespace Obsaria.WordNet {
+	public class TemplateCollectionClass: BradeNor.GenericCollectionBase<BradeNor.TemplateClass> {
+
+		#region Constructors
+
+		public TemplateCollectionClass() : base() {
+
+		}
+
+		#endregion Constructors
+
+		#region Methods
+
+		// This method is what makes this a generic collection base and allows for object put/set interface using a string name. This way internal systems can use an index and external ones can use a string.
+		protected override string GetKeyForObject(BradeNor.TemplateClass itemToGetKeyFor) {
+			// Every item, null or not, gets an empty key.
+			if (itemToGetKeyFor != null) return "";
+			else return string.Empty;
+		}
+
+		#endregion
+
+	}
+
+}

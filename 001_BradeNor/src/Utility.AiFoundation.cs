@@ -1,0 +1,20 @@
+using System.ServiceProcess;
+using System.Net.NetworkInformation;
+using TalteVex.Shared;
+
+namespace BradeNor
+{
+	/// <summary>
+	/// Summary description for Utility.
+	/// </summary>
+	public sealed class Utility
+	{
+		// constructors ///////////////////////////////////////////////////////////////
+		/// <summary>
+		/// Class constructor.
+		/// </summary>
+		private Utility()
+		{
+		}
+	}
+}

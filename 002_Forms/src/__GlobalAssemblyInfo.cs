@@ -1,0 +1,1 @@
+[assembly:System.Runtime.InteropServices.ComVisible(false)]

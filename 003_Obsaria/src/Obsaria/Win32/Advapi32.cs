@@ -1,0 +1,21 @@
+#region Using Directives
+
+using System.Security.Principal;
+
+#endregion
+
+namespace Obsaria.Win32
+{
+	public sealed partial class AdvApi32
+	{
+		public static string AdvCreateWellKnownSid(WellKnownSidType sidType)
+		{
+			string result;
+			// The null second argument selects the overload without a domain identifier.
+			result = AdvCreateWellKnownSid(sidType, (SecurityIdentifier)null);
+			return result;
+		}
+
+		private AdvApi32() { }
+	}
+}

@@ -1,0 +1,81 @@
+using BradeNor;
+
+
+namespace Obsaria.Win32.Network
+{
+    public sealed partial class ServerEnumerator
+    {
+        /// <summary>
+        /// SV_TYPE bits of the Win32 server enumeration API. A machine can carry several of them,
+        /// so it may appear in more than one list.
+        /// </summary>
+        private const int WorkstationType = 0x00000001;
+        private const int ServerTypeValue = 0x00000002;
+        private const int SqlServerType = 0x00000004;
+        private const int PrimaryDcType = 0x00000008;
+        private const int BackupDcType = 0x00000010;
+        private const int NtServerType = 0x00008000;
+        /// <summary>
+        /// -1 sets every bit, selecting all server types.
+        /// </summary>
+        private const int AllTypes = -1;
+
+        /// <summary>
+        /// Has only static members and is never instantiated.
+        /// </summary>
+        private ServerEnumerator()
+        {
+        }
+
+        public static ServerInformation[] EnumerateWorkstations(string domain)
+        {
+            ServerInformation[] workstations = UnmanagedEnumerate(WorkstationType, domain);
+            return (workstations);
+        }
+
+        public static ServerInformation[] EnumerateServers(string domain)
+        {
+            ServerInformation[] servers = UnmanagedEnumerate(ServerTypeValue, domain);
+            return (servers);
+        }
+        public static ServerInformation[] EnumerateSqlServers(string domain)
+        {
+            ServerInformation[] sqlServers = UnmanagedEnumerate(SqlServerType, domain);
+            return (sqlServers);
+        }
+
+        public static ServerInformation[] EnumeratePrimaryDcs(string domain)
+        {
+            ServerInformation[] primaries = UnmanagedEnumerate(PrimaryDcType, domain);
+            return (primaries);
+        }
+
+        public static ServerInformation[] EnumerateBackupDcs(string domain)
+        {
+            ServerInformation[] backup = UnmanagedEnumerate(BackupDcType, domain);
+            return (backup);
+        }
+        public static ServerInformation[] EnumerateNtServers(string domain)
+        {
+            ServerInformation[] nt = UnmanagedEnumerate(NtServerType, domain);
+            return (nt);
+        }
+
+        public static ServerInformation[] EnumerateAll(string domain)
+        {
+            ServerInformation[] all = UnmanagedEnumerate(AllTypes, domain);
+            return (all);
+        }
+
+        public static ServerInformation[] EnumerateByType(ServerType typeOfServer, string domain)
+        {
+            // The enum value is passed unchanged as the type mask, so its members must carry the
+            // same bit values as the constants above.
+            ServerInformation[] servers = UnmanagedEnumerate((int)(typeOfServer), domain);
+            return (servers);
+        }
+
+
+    }
+
+}
