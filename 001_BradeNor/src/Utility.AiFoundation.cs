@@ -1,6 +1,5 @@
 using System.ServiceProcess;
 using System.Net.NetworkInformation;
-using TalteVex.Shared;
 
 namespace BradeNor
 {

@@ -268,7 +268,7 @@ namespace BradeNor.Collections {
 				} else {
 					do {
 						nextDelimiter = original.IndexOf(delimiter,index);
-						nextDoubleQuote = original.IndexOf(Foundation.Properties.Resources.DoubleQuote,index);
+						nextDoubleQuote = original.IndexOf(BradeNor.Properties.Resources.DoubleQuote,index);
 
 						// With no delimiter or quote left, the rest of the text becomes the last
 						// item.
@@ -286,7 +286,7 @@ namespace BradeNor.Collections {
 									this.Add(item);
 									index = nextDoubleQuote;
 								}
-								endingQuote = original.IndexOf(Foundation.Properties.Resources.DoubleQuote,nextDoubleQuote+1);
+								endingQuote = original.IndexOf(BradeNor.Properties.Resources.DoubleQuote,nextDoubleQuote+1);
 								item = original.Substring(nextDoubleQuote+1,endingQuote-(nextDoubleQuote+1));
 								index = endingQuote+1;
 								// This steps over the delimiter that follows the closing quote.

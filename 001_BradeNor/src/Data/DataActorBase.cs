@@ -29,7 +29,7 @@ namespace BradeNor.Data
         {
             if (provider == null) throw new ArgumentNullException(Properties.Resources.ProviderArgumentName);
             _provider = provider;
-            _session = new Win32.ImpersonationSession();
+            _session = new Obsaria.Win32.ImpersonationSession();
         }
 
         protected DataActorBase(IDataProvider provider, String connectionString)
@@ -38,7 +38,7 @@ namespace BradeNor.Data
             if (provider == null) throw new ArgumentNullException(Properties.Resources.ProviderArgumentName);
             _provider = provider;
             _connectString = connectionString;
-            _session = new Win32.ImpersonationSession();
+            _session = new Obsaria.Win32.ImpersonationSession();
         }
 
         #endregion

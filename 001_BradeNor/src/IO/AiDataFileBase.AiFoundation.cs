@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 
-using TalteVex.Shared;
-using BradeNor.Utilities;
-using BradeNor.Compression;
 
 namespace BradeNor.IO
 {

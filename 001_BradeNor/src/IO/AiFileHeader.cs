@@ -333,7 +333,7 @@ namespace BradeNor.IO {
 			data = ReaderUtils.ReadByte(reader);
 			// The byte is consumed even when it is wrong, so the stream is one byte further on
 			// when the exception is thrown.
-			if (data != AIFORMAT_MARKER) throw new Foundation.AiDataFormatException();
+			if (data != AIFORMAT_MARKER) throw new BradeNor.IO.AiDataFormatException();
 		}
 
 

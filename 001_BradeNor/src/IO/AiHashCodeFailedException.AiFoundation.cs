@@ -1,6 +1,5 @@
 using System.IO;
 
-using TalteVex.Shared;
 
 namespace BradeNor.IO
 {

@@ -2,11 +2,8 @@ using System;
 using System.IO;
 using System.Management;
 
-using TalteVex.Shared;
 using BradeNor.IO;
 using BradeNor.Security;
-using BradeNor.Utilities;
-using BradeNor.Compression;
 
 namespace BradeNor.IO
 { 

@@ -1,4 +1,3 @@
-using TalteVex.Shared;
 
 namespace BradeNor.IO
 {

@@ -82,9 +82,10 @@ namespace BradeNor
             get
             {
 
-                // Count comes from the list, which is the source of truth; the key map is rebuilt
-                // from it on removal.
-                return _storage.Count;
+                // Count comes from the key map, which matches the list; while ReorderKeys rebuilds
+                // the map it counts the keys made so far, so collections keyed by Count are keyed
+                // by position and stay unique.
+                return _keyList.Count;
 
             }
 

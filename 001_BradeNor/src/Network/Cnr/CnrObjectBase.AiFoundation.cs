@@ -1,5 +1,3 @@
-using TalteVex.Shared;
-using BradeNor.Utilities;
 using BradeNor.Tokenizers;
 
 namespace BradeNor.Network.Cnr

@@ -1,6 +1,4 @@
-using TalteVex.Shared;
 
-using BradeNor.Utilities;
 
 namespace BradeNor.Network.Cnr
 {

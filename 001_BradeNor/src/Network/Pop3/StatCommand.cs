@@ -1,6 +1,5 @@
 using Obsaria.Network;
 using Obsaria.Network.Sockets;
-using Obsaria.Network.Utility;
 using BradeNor.Network.Cnr;
 
 namespace BradeNor.Network.Pop3
@@ -23,7 +22,7 @@ namespace BradeNor.Network.Pop3
 		/// Execute the command
 		/// </summary>
 		/// <returns></returns>
-		public override Foundation.Network.Cnr.CnrResponseBase Execute()
+		public override BradeNor.Network.Cnr.CnrResponseBase Execute()
 		{
 			Pop3Response response = null;
 			// The request is terminated with CRLF. The reply is read up to the first CRLF, with 30

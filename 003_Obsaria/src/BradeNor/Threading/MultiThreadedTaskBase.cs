@@ -213,6 +213,22 @@ namespace BradeNor.Threading
 		}
 
 		/// <summary>
+		/// Sets the cancel indicator that the task loop reads; true asks a running task to stop
+		/// and raises TaskCancelled when a task is running.
+		/// </summary>
+		public virtual void Cancel(bool cancel)
+		{
+			bool wasRunning = this.IsRunning;
+			Thread.BeginCriticalRegion();
+			_cancelIndicator = cancel;
+			Thread.EndCriticalRegion();
+			if (cancel && wasRunning)
+			{
+				OnTaskCancelled(EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
 		/// Begins execution of the task
 		/// </summary>
 		public virtual void BeginExecute()
