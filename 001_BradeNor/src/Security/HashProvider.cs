@@ -138,7 +138,7 @@ namespace BradeNor.Security
 		/// </returns>
 		public virtual bool ValidateContent(byte[] data)
 		{
-			ByteArrayComparer comparer = null;
+			ByteComparer<byte> comparer = null;
 			SHA256Managed sha256 = null;
 			SHA512Managed sha512 = null;
 			MD5CryptoServiceProvider md5 = null;
@@ -163,7 +163,7 @@ namespace BradeNor.Security
 			Array.Copy(_secondHash, 0, sha512_md, 32, 64);
 			hashResultMD5 = md5.ComputeHash(sha512_md);
 			
-			comparer = new ByteArrayComparer();
+			comparer = new ByteComparer<byte>();
 			// All three comparisons must match for the result to be true.
 			if(comparer.Compare(_finalHash, hashResultMD5) == 0)
 			{
