@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 
-PACKAGES="mono-complete xvfb xauth libgdiplus"
+PACKAGES="mono-complete xvfb xauth libgdiplus dovecot-pop3d"
 missing=""
 for p in $PACKAGES; do
     dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"
@@ -13,6 +13,17 @@ if [ -n "$missing" ]; then
     if [ "$(id -u)" != 0 ]; then echo "missing packages:$missing (run as root)"; exit 1; fi
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
+fi
+
+# POP3 server for Pop3Tests: Dovecot on 127.0.0.1:110 (tests/pop3/dovecot.conf), user "test",
+# password "secret", a Maildir of three messages; left running once started.
+POP3=/tmp/bradenor-pop3
+if ! (exec 3<>/dev/tcp/127.0.0.1/110) 2>/dev/null; then
+    rm -rf "$POP3" && mkdir -p "$POP3"/{run,state,mail/test/{new,cur,tmp}}
+    echo 'test:{PLAIN}secret' > "$POP3/users"
+    for n in 1 2 3; do printf 'Subject: Message %s\r\n\r\nBody %s\r\n' $n $n > "$POP3/mail/test/new/$n.test"; done
+    chown -R dovecot:dovecot "$POP3/mail" && dovecot -c "$PWD/tests/pop3/dovecot.conf" </dev/null &>/dev/null
+    for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/110) 2>/dev/null && break; sleep 0.1; done
 fi
 
 xvfb-run -a dotnet test tests/BradeNor.Tests "$@"

@@ -15,7 +15,8 @@ namespace BradeNor.Network.Pop3
 		/// <returns>The rendered text.</returns>
 		public override string RenderErrorCode(IErrorCode errorCode)
 		{
-			return errorCode.Render();
+			// The status line: the code, then its description if there is one ("+OK ready").
+			return errorCode.ToString();
 		}
 		
 
@@ -76,6 +77,9 @@ namespace BradeNor.Network.Pop3
 					break;
 				case Pop3Commands.User:
 					stringOption = "USER";
+					break;
+				case Pop3Commands.Stat:
+					stringOption = "STAT";
 					break;
 				default:
 					stringOption = "";

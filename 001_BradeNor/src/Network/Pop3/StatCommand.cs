@@ -61,7 +61,7 @@ namespace BradeNor.Network.Pop3
 
 		protected override string RenderCommand(CnrDataRendererBase renderer)
 		{
-			return ((Pop3Renderer)renderer).RenderPop3Command(Pop3Commands.Noop);
+			return ((Pop3Renderer)renderer).RenderPop3Command(Pop3Commands.Stat);
 		}
 
 		protected override void ParseCommand(CnrDataParserBase parser, string originalData)

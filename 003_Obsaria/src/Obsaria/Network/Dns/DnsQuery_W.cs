@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Text;
 using System.ServiceProcess;
 using System.Net;
@@ -13,6 +15,33 @@ namespace Obsaria.Network.Dns
 	{
 		private DnsQuery_W()
 		{
+		}
+
+		/// <summary>
+		/// Asks dnsapi for the records of one type for a name, with the query options given. Gives
+		/// one ManagedDnsRecord for each record of the answer, or null when the query fails.
+		/// </summary>
+		public static unsafe ManagedDnsRecord[] PerformDnsQuery(string name, DnsQueryType queryType, DnsQueryOption queryOption)
+		{
+			IntPtr recordList;
+			_DnsRecordW* record;
+			List<ManagedDnsRecord> records;
+
+			recordList = IntPtr.Zero;
+			if ((Module1.DnsQuery_W(name, (ushort)queryType, (uint)queryOption, IntPtr.Zero, out recordList, IntPtr.Zero) != 0) || (recordList == IntPtr.Zero))
+			{
+				return null;
+			}
+			records = new List<ManagedDnsRecord>();
+			// The records are chained by the 32-bit pointer at offset 0 of each one; the managed
+			// records copy what they need before the list is freed.
+			for (record = (_DnsRecordW*)recordList.ToPointer(); record != null; record = (_DnsRecordW*)(*(int*)record))
+			{
+				records.Add(new ManagedDnsRecord(record));
+			}
+			// 1 is DnsFreeRecordList: the records and the names they point to.
+			Module1.DnsRecordListFree(recordList, 1);
+			return records.ToArray();
 		}
 
 		internal static string TransformForReverseIp(IPAddress original)

@@ -39,10 +39,10 @@ namespace Obsaria.Network.Dns
 		private ValueType _winSRRecord;
 
 		/// <summary>
-		/// Every typed view is built from the same pointer, whatever the record's type. Views whose
-		/// type checks fail stay at their defaults. Views without a type check decode the data area
-		/// as if it were their own type. Read only the view that matches RecordType, or use
-		/// DataRecord.
+		/// Every typed view is built from the same pointer, whatever the record's type. Views of
+		/// another type than the record's stay at their defaults, because the factory hands the
+		/// views without a type check of their own only records of their type. Read the view that
+		/// matches RecordType, or use DataRecord.
 		/// </summary>
 		public unsafe ManagedDnsRecord(_DnsRecordW *recordPointer)
 		{

@@ -53,7 +53,7 @@ namespace Obsaria.Network.Sockets
 		{
 		}
 
-		public SafeSocketHandle(ValueType originalHandle) : base((IntPtr)originalHandle, true)
+		public SafeSocketHandle(ValueType originalHandle) : base(new IntPtr(Convert.ToInt64(originalHandle)), true)
 		{
 		}
 
@@ -91,6 +91,16 @@ namespace Obsaria.Network.Sockets
 
 				return flag;
 			}
+		}
+
+		/// <summary>
+		/// Closes the owned socket through Winsock; a handle taken from a managed Socket is never
+		/// released here, because that wrapper does not own it.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		protected override bool ReleaseHandle()
+		{
+			return (Module1.closesocket((UInt32)handle.ToInt32()) == 0);
 		}
 	}
 }

@@ -4,6 +4,7 @@ namespace Obsaria.Network.Sockets
     using System.Net.Sockets;
     using System.Runtime.InteropServices;
     using BradeNor;
+    using Linger = System.Net.Sockets.LingerOption;
 
     /// <summary>
     /// Represents a socket options that is backed by a bool value.

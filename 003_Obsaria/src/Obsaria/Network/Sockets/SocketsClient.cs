@@ -277,7 +277,7 @@ namespace Obsaria.Network.Sockets
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual Boolean Connect(IPAddress remoteAddress, Int16 remotePort)
         {
-            _remoteEndPoint = new IPEndPoint(remoteAddress, remotePort);
+            _remoteEndPoint = new IPEndPoint(remoteAddress, (ushort)remotePort);
             Boolean connected = Connect();
 
             return (connected);
@@ -293,7 +293,7 @@ namespace Obsaria.Network.Sockets
             remoteHostIP = ResolveHostName(remoteHostName);
             if (remoteHostIP != null)
             {
-                _remoteEndPoint = new IPEndPoint(remoteHostIP, remotePort);
+                _remoteEndPoint = new IPEndPoint(remoteHostIP, (ushort)remotePort);
                 return Connect();
             }
             else

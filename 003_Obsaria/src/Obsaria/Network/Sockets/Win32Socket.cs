@@ -6,6 +6,8 @@ using Obsaria;
 using Obsaria.Network;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
+using Linger = System.Net.Sockets.LingerOption;
+using _RTL_CRITICAL_SECTION = Obsaria.Network.Sockets.SocketsConnection._RTL_CRITICAL_SECTION;
 
 namespace Obsaria.Network.Sockets
 {
@@ -92,7 +94,7 @@ namespace Obsaria.Network.Sockets
             bindResult = 0;
             sockAddrBuffer = Win32Socket.SockAddrToUnManaged(addressToBindTo);
             sockVal = Win32Socket.SocketToUnmanaged(listeningSocket);
-            bindResult = Module1.bind(sockVal, sockAddrBuffer, 4);
+            bindResult = Module1.bind(sockVal, sockAddrBuffer, 0x10);
             if (bindResult != -1)
             {
                 successful = true;
@@ -168,8 +170,8 @@ namespace Obsaria.Network.Sockets
             successful = false;
             sockVal = Win32Socket.SocketToUnmanaged(socket);
             sockAddrBuffer = Win32Socket.SockAddrToUnManaged(remoteAddress);
-            connectResult = Module1.connect(sockVal, sockAddrBuffer, 4);
-            if ((ulong)(long)Module1.ayt > 0UL)
+            connectResult = Module1.connect(sockVal, sockAddrBuffer, 0x10);
+            if (connectResult == -1)
             {
                 throw new SocketException(Module1.WSAGetLastError());
             }
@@ -436,7 +438,7 @@ namespace Obsaria.Network.Sockets
             checkRead[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
             numSocketsAvailable = Win32Socket.Select(checkRead, null, null, 1);
             checkRead = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkRead = null;
             return successful;
         }
@@ -454,7 +456,7 @@ namespace Obsaria.Network.Sockets
             checkRead[0] = socket;
             numSocketsAvailable = Win32Socket.Select(checkRead, null, null, 1);
             checkRead = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkRead = null;
             return successful;
         }
@@ -472,7 +474,7 @@ namespace Obsaria.Network.Sockets
             checkWrite[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
             numSocketsAvailable = Win32Socket.Select(null, checkWrite, null, 1);
             checkWrite = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkWrite = null;
             return successful;
         }
@@ -490,7 +492,7 @@ namespace Obsaria.Network.Sockets
             checkWrite[0] = socket;
             numSocketsAvailable = Win32Socket.Select(null, checkWrite, null, 1);
             checkWrite = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkWrite = null;
             return successful;
         }
@@ -508,7 +510,7 @@ namespace Obsaria.Network.Sockets
             checkErrors[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
             numSocketsAvailable = Win32Socket.Select(null, null, checkErrors, 1);
             checkErrors = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkErrors = null;
             return successful;
         }
@@ -526,7 +528,7 @@ namespace Obsaria.Network.Sockets
             checkErrors[0] = socket;
             numSocketsAvailable = Win32Socket.Select(null, null, checkErrors, 2);
             checkErrors = null;
-            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable == 0) ? true : false);
+            successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
             checkErrors = null;
             return successful;
         }
@@ -628,6 +630,7 @@ namespace Obsaria.Network.Sockets
             SafeSocketHandle returnVal;
             sockVal = 0U;
             returnVal = null;
+            Win32Socket.StartupWinsock();
             sockVal = Module1.socket((Int32)addressFamily, (Int32)socketType, (Int32)protocolType);
             // 0xFFFFFFFF is INVALID_SOCKET. A handle of 0 is also treated as failure, and both
             // give null.

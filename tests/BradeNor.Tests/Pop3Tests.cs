@@ -1,0 +1,101 @@
+using System.Text;
+using BradeNor.Network.Cnr;
+using BradeNor.Network.Pop3;
+using Obsaria.Network.Sockets;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    /// <summary>
+    /// Against the Dovecot that test.sh starts on 127.0.0.1:110: user "test", password "secret",
+    /// three messages.
+    /// </summary>
+    [Collection("Winsock")]
+    public class Pop3Tests
+    {
+        [Fact]
+        public void ClientSignsInAndCountsTheMail()
+        {
+            using (var client = new Pop3Client())
+            {
+                client.Credentials.UserIdentityValue = "test";
+                client.Credentials.SecurityValue = "secret";
+                Assert.True(client.StandardConnect("127.0.0.1"));
+                Assert.Equal(3, client.GetMailCount());
+                client.Disconnect();
+                Assert.Equal(0, client.GetMailCount());
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordFailsTheSignIn()
+        {
+            using (var client = new Pop3Client())
+            {
+                client.Credentials.UserIdentityValue = "test";
+                client.Credentials.SecurityValue = "wrong";
+                Assert.False(client.StandardConnect("127.0.0.1"));
+                Assert.Equal(0, client.GetMailCount());
+            }
+        }
+
+        [Fact]
+        public void MissingCredentialsAreQueried()
+        {
+            using (var client = new Pop3Client())
+            {
+                string askedFor = null;
+                client.QueryCredentials += (s, e) => { askedFor = e.UserIdentityValue; e.UserIdentityValue = "test"; e.UserPasswordValue = "secret"; };
+                Assert.True(client.StandardConnect("127.0.0.1"));
+                Assert.Equal(string.Empty, askedFor);
+                Assert.Equal(3, client.GetMailCount());
+                client.Disconnect();
+            }
+            using (var client = new Pop3Client())
+            {
+                // Nobody to ask: the query is cancelled and the sign-in fails.
+                Assert.False(client.StandardConnect("127.0.0.1"));
+            }
+        }
+
+        [Fact]
+        public void CommandsRunOneByOne()
+        {
+            using (var socket = new SocketsClient())
+            {
+                // The greeting comes either to the wait or, when the polling thread is first to it,
+                // through DataReceived.
+                string pushed = string.Empty;
+                socket.DataReceived += (s, e) => pushed += Encoding.ASCII.GetString(e.DataRecieved);
+                Assert.True(socket.Connect("127.0.0.1", 110));
+                Assert.StartsWith("+OK", socket.WaitForStringData("\r\n", 1) + pushed);
+                Assert.True(((Pop3Response)new UserCommand(socket, "test").Execute()).Success);
+                Assert.True(((Pop3Response)new PassCommand(socket, "secret").Execute()).Success);
+                var stat = (Pop3Response)new StatCommand(socket).Execute();
+                Assert.True(stat.Success);
+                Assert.StartsWith("3 ", stat.ResponseData);
+                Assert.Equal("+OK", stat.Render());
+                Assert.True(((Pop3Response)new NoopCommand(socket).Execute()).Success);
+                Assert.True(((Pop3Response)new QuitCommand(socket).Execute()).Success);
+            }
+        }
+
+        class StatProbe : StatCommand
+        {
+            public StatProbe() : base(null) { }
+            public string RenderWith(CnrDataRendererBase renderer) { return RenderCommand(renderer); }
+        }
+
+        [Fact]
+        public void ResponsesRenderTheirStatusLine()
+        {
+            var refused = new Pop3Response("-ERR [AUTH] Authentication failed.\r\n");
+            Assert.False(refused.Success);
+            Assert.Equal("[AUTH] Authentication failed.", refused.ResponseData);
+            Assert.Equal("-ERR", refused.Render());
+            Assert.Equal("+OK", new PositiveResponseCode().Render());
+            Assert.Equal("-ERR no such message", new NegativeResponseCode { Description = "no such message" }.Render());
+            Assert.Equal("STAT", new StatProbe().RenderWith(new Pop3Renderer()));
+        }
+    }
+}

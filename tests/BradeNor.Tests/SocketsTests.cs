@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Obsaria.Network.Sockets;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    [Collection("Winsock")]
+    public class SocketsTests
+    {
+        static string ReadFrom(NetworkStream stream, int count)
+        {
+            var buffer = new byte[count];
+            int read = 0;
+            stream.ReadTimeout = 5000;
+            while (read < count) read += stream.Read(buffer, read, count - read);
+            return Encoding.ASCII.GetString(buffer);
+        }
+
+        static void Write(NetworkStream stream, string text)
+        {
+            var bytes = Encoding.ASCII.GetBytes(text);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        [Fact]
+        public void ClientExchangesDataWithALoopbackPeer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var sent = new List<string>();
+            string pushed = null;
+            var gotPush = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            bool disconnected = false;
+            using (var client = new SocketsClient())
+            {
+                client.DataSent += (s, e) => sent.Add(Encoding.ASCII.GetString(e.DataSent));
+                // The handler holds the polling thread, so what the peer writes meanwhile is left
+                // to the reads of this test.
+                client.DataReceived += (s, e) => { pushed = Encoding.ASCII.GetString(e.DataRecieved); gotPush.Set(); release.Wait(10000); };
+                client.Disconnected += (s, e) => disconnected = true;
+                Assert.True(client.Connect(IPAddress.Loopback, (short)port));
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    Assert.Equal(5, client.Send("hello"));
+                    Assert.Equal("hello", ReadFrom(stream, 5));
+                    Assert.Equal(new[] { "hello" }, sent);
+
+                    Write(stream, "pushed");
+                    Assert.True(gotPush.Wait(5000));
+                    Assert.Equal("pushed", pushed);
+
+                    Write(stream, "bytes");
+                    SpinWait.SpinUntil(() => client.HasData, 5000);
+                    Assert.Equal("bytes", Encoding.ASCII.GetString(client.ReadBytes(5)));
+
+                    Write(stream, "line\r\n");
+                    Assert.Equal("line\r\n", client.WaitForStringData("\r\n", 5));
+
+                    var reply = Task.Run(() => { Assert.Equal("PING\r\n", ReadFrom(stream, 6)); Write(stream, "PONG\r\n"); });
+                    Assert.Equal("PONG\r\n", client.SendAndReceive("PING\r\n", "\r\n", 5));
+                    reply.Wait();
+
+                    release.Set();
+                    client.Close();
+                    Assert.False(client.Connected);
+                    Assert.Equal(string.Empty, client.Id);
+                    Assert.True(disconnected);
+                    Assert.Equal(0, stream.Read(new byte[1], 0, 1));
+                }
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ClientConnectsByHostName()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var client = new SocketsClient())
+            {
+                Assert.True(client.Connect("localhost", (short)((IPEndPoint)listener.LocalEndpoint).Port));
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    Assert.True(client.Connected);
+                    client.Send("x");
+                    peer.GetStream().ReadTimeout = 5000;
+                    Assert.Equal('x', peer.GetStream().ReadByte());
+                }
+                client.Close();
+                // A name that does not resolve gives false without a SocketException.
+                Assert.False(client.Connect("no-such-host.invalid", 80));
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ConnectingWhereNothingListensRaisesSocketException()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Exception raised = null;
+            using (var client = new SocketsClient())
+            {
+                client.SocketException += (s, e) => raised = e.SocketException;
+                Assert.False(client.Connect(IPAddress.Loopback, (short)port));
+                Assert.False(client.Connected);
+            }
+            Assert.Equal(10061, Assert.IsType<SocketException>(raised).ErrorCode);
+        }
+
+        [Fact]
+        public void RawSocketBindsConnectsAndSelects()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var handle = Win32Socket.InitSocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            Assert.True(Win32Socket.Bind(handle, new IPEndPoint(IPAddress.Loopback, 0).Serialize()));
+            Assert.True(Win32Socket.Connect(handle, listener.LocalEndpoint.Serialize()));
+            using (var peer = listener.AcceptTcpClient())
+            {
+                Assert.True(Win32Socket.SelectSocketWriteable(handle));
+                Assert.False(Win32Socket.SelectSocketReadble(handle));
+                Write(peer.GetStream(), "xy");
+                Assert.True(SpinWait.SpinUntil(() => Win32Socket.SelectSocketReadble(handle), 5000));
+                Assert.Equal(2, Win32Socket.GetPendingReadByteCount(handle));
+            }
+            Win32Socket.CloseSocket(handle);
+            Assert.True(handle.IsClosed);
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ManagerForwardsEventsAndClosesAll()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var received = new List<object>();
+            var sent = new List<object>();
+            var disconnects = new List<ISocketConnection>();
+            var gotData = new ManualResetEventSlim();
+            var first = new SocketsClient();
+            var second = new SocketsClient();
+            using (var manager = new SocketsConnectionManager())
+            {
+                manager.DataReceived += (s, e) => { lock (received) received.Add(s); gotData.Set(); };
+                manager.DataSent += (s, e) => sent.Add(s);
+                manager.ClientDisconnect += (s, e) => disconnects.Add(e.SocketConnection);
+                Assert.True(first.Connect(IPAddress.Loopback, (short)port));
+                Assert.True(second.Connect(IPAddress.Loopback, (short)port));
+                manager.AddRange(new ISocketConnection[] { first, second });
+                Assert.Equal(2, manager.Count);
+                using (var firstPeer = listener.AcceptTcpClient())
+                using (var secondPeer = listener.AcceptTcpClient())
+                {
+                    second.Send("to the peer");
+                    Assert.Equal(new object[] { second }, sent);
+                    Write(firstPeer.GetStream(), "to the client");
+                    Assert.True(gotData.Wait(5000));
+                    lock (received) Assert.Equal(new object[] { first }, received);
+
+                    manager.CloseAll();
+                    Assert.Equal(0, manager.Count);
+                    Assert.Equal(new ISocketConnection[] { first, second }, disconnects);
+                    Assert.False(first.Connected || second.Connected);
+                    Assert.True(first.Disposed && second.Disposed);
+                }
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void OptionFactoryBuildsTheOptionListsAndOptionsByName()
+        {
+            Assert.Equal(12, SocketOptionFactory.GetSocketOptions().Count);
+            Assert.Equal(7, SocketOptionFactory.GetIpOptions().Count);
+            // The two Tcp options of one value share a key, so the list keeps one of them.
+            Assert.Equal(2, SocketOptionFactory.GetTcpOptions().Count);
+            Assert.Equal(2, SocketOptionFactory.GetUdpOptions().Count);
+            Assert.IsType<LingerSocketOption>(SocketOptionFactory.GetSocketOptions()["Linger"]);
+
+            var buffer = Assert.IsType<DwordSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.SendBuffer));
+            Assert.Equal(SocketOptionLevel.Socket, buffer.Level);
+            Assert.Equal(SocketOptionLevel.IP, SocketOptionFactory.CreateOptionByName(SocketOptionName.MulticastTimeToLive).Level);
+            Assert.IsType<LingerSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.Linger));
+            Assert.Null(SocketOptionFactory.CreateOptionByName(SocketOptionName.MaxConnections));
+
+            // A name that its level does not have is refused and not stored.
+            var error = Assert.Throws<SocketOptionException>(() => buffer.Name = SocketOptionName.Linger);
+            Assert.Equal(SocketOptionName.Linger, error.InvalidName);
+            Assert.Equal(SocketOptionName.SendBuffer, buffer.Name);
+        }
+    }
+}
