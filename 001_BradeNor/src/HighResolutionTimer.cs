@@ -155,7 +155,8 @@ namespace BradeNor
 								else
 								{
 									_cookie = new object();
-									_timer = new InternalTimer(_interval);
+									// The internal timer counts in seconds, this one in milliseconds.
+									_timer = new InternalTimer(_interval / 1000F);
 									// AutoReset is copied only when the timer starts. Changing it
 									// later does not affect a running timer.
 									_timer.AutoReset = _autoReset;
@@ -189,7 +190,7 @@ namespace BradeNor
 
 				_interval = value;
 				if (_timer != null)
-					_timer.Interval = value;
+					_timer.Interval = value / 1000F;
 			}
 		}
 

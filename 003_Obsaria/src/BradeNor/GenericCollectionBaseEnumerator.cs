@@ -91,9 +91,8 @@ namespace BradeNor
 
                 object currentValue = null;
 
-                // The cast assumes the parent is a GenericCollectionBase; any other ICollection
-                // passed to the constructor throws InvalidCastException here.
-                currentValue = ( ( GenericCollectionBase<T> ) this._parentCollection ) [this._index];
+                // Read through Current, which indexes either collection base.
+                currentValue = this.Current;
 
                 return currentValue;
 
@@ -130,8 +129,10 @@ namespace BradeNor
                 T currentValue = default(T);
 
                 // An index outside the range gives default(T) from the base indexer rather than an
-                // exception, so Current before MoveNext or after the end reads null.
-                currentValue = ( ( GenericCollectionBase<T> ) this._parentCollection ) [this._index];
+                // exception, so Current before MoveNext or after the end reads null. A parent that
+                // is not a NamedGenericCollectionBase is cast to GenericCollectionBase.
+                NamedGenericCollectionBase<T> named = this._parentCollection as NamedGenericCollectionBase<T>;
+                currentValue = ( named != null ) ? named [this._index] : ( ( GenericCollectionBase<T> ) this._parentCollection ) [this._index];
 
                 return currentValue;
 

@@ -12,7 +12,7 @@ namespace BradeNor.IO
     /// <summary>
     /// A static helper for drive handles, cluster sizes and volume bitmap scans.
     /// </summary>
-    public sealed class DiskIoAssistant
+    public sealed partial class DiskIoAssistant
     {
 
         public static void Close( SafeHandle handle )

@@ -18,7 +18,7 @@ namespace BradeNor.IO
     /// This class provides basic drive-level operations that are used by 
     /// the other types within the BradeNor.IO namespace
     /// </remarks>
-    public sealed class IoDirectory
+    public sealed partial class IoDirectory
     {
 
         #region "Shared/Public Methods"

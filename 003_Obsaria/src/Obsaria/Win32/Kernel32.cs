@@ -331,7 +331,7 @@ namespace Obsaria.Win32
 			if ( threadHandle != IntPtr.Zero )
 			{
 				// get the exit code for the thread
-				Win32Structures.GetExitCodeThread (  threadHandle, (int) exitCode ); 
+				Win32Structures.GetExitCodeThread (  threadHandle, out exitCode ); 
 				// close the handle
 				Win32Structures.CloseHandle ( (int) threadHandle) ; 
 			}

@@ -1,0 +1,39 @@
+/*
+ * Stand-in for msvcrt.dll's fgetws and fputws on a binary stream, where a wide character is
+ * two bytes (UTF-16, little-endian). Mono maps msvcrt.dll to the C library, whose wchar_t is
+ * four bytes; BradeNor.dll.config points these two functions here instead (os="!windows").
+ * Built into libwin32stub.so with the other C files of stubs/win32.
+ */
+#include <stdint.h>
+#include <stdio.h>
+
+/* Reads up to count - 1 characters, stopping after a newline; NULL if nothing was read. */
+uint16_t *msvcrt_fgetws(uint16_t *buffer, int count, FILE *stream)
+{
+	int length = 0;
+	while (length < count - 1)
+	{
+		int low = fgetc(stream);
+		int high = low == EOF ? EOF : fgetc(stream);
+		if (high == EOF)
+			break;
+		buffer[length++] = (uint16_t)(low | (high << 8));
+		if (buffer[length - 1] == '\n')
+			break;
+	}
+	if (length == 0)
+		return NULL;
+	buffer[length] = 0;
+	return buffer;
+}
+
+/* Writes the characters before the terminating zero; 0 on success, -1 on error. */
+int msvcrt_fputws(const uint16_t *text, FILE *stream)
+{
+	for (; *text != 0; text++)
+	{
+		if (fputc(*text & 0xFF, stream) == EOF || fputc(*text >> 8, stream) == EOF)
+			return -1;
+	}
+	return 0;
+}
