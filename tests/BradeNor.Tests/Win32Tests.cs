@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Security.Principal;
+using System.Threading;
+using BradeNor;
+using BradeNor.IO;
+using Obsaria.Win32;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    public class Win32Tests
+    {
+        [Fact]
+        public void HighResolutionTimerTicksAtItsIntervalInMillisecondsUntilStopped()
+        {
+            int ticks = 0;
+            using (var timer = new HighResolutionTimer(5f))
+            {
+                timer.Elapsed += (s, e) => Interlocked.Increment(ref ticks);
+                var clock = Stopwatch.StartNew();
+                timer.Start();
+                Thread.Sleep(500);
+                timer.Stop();
+                double ratio = Volatile.Read(ref ticks) / (clock.Elapsed.TotalMilliseconds / 5);
+                Assert.InRange(ratio, 0.5, 1.2);
+                int afterStop = Volatile.Read(ref ticks);
+                Thread.Sleep(50);
+                Assert.Equal(afterStop, Volatile.Read(ref ticks));
+            }
+        }
+
+        [Fact]
+        public void HighResolutionTimerWithoutAutoResetFiresOnce()
+        {
+            int ticks = 0;
+            using (var timer = new HighResolutionTimer(5f) { AutoReset = false })
+            {
+                timer.Elapsed += (s, e) => Interlocked.Increment(ref ticks);
+                timer.Start();
+                Thread.Sleep(200);
+                timer.Stop();
+            }
+            Assert.Equal(1, ticks);
+        }
+
+        [Fact]
+        public void SignaledObjectEventReleasesWaitsTimesOutAndRaisesFromItsAsyncWait()
+        {
+            using (var signaled = new SignaledObjectEvent())
+            {
+                int occurred = 0;
+                signaled.EventOccurred += (s, e) => Interlocked.Increment(ref occurred);
+                signaled.WaitForEvent(50);
+                Assert.Equal(0, occurred);
+
+                ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(50); signaled.SignalEvent(); });
+                signaled.WaitForEvent();
+                Assert.Equal(1, occurred);
+
+                var raised = new ManualResetEventSlim();
+                signaled.EventOccurred += (s, e) => raised.Set();
+                signaled.AsyncWait();
+                signaled.SignalEvent();
+                Assert.True(raised.Wait(2000));
+            }
+        }
+
+        [Fact]
+        public void StdFileWritesSeeksAndReadsBackBytesAndAWideString()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                StdFile file = StdFile.OpenFile(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
+                file.WriteBytes(new byte[] { 1, 2, 3 });
+                file.WriteWideString("héllo\n");
+                file.Seek(1, SeekOrigin.Begin);
+                var bytes = new byte[2];
+                Assert.Equal(2, file.ReadBytes(bytes, 2));
+                Assert.Equal(new byte[] { 2, 3 }, bytes);
+                Assert.Equal("héllo\n", file.ReadWideString(20));
+                file.Rewind();
+                Assert.Equal(1, file.ReadByte());
+                file.Seek(0, SeekOrigin.End);
+                Assert.False(file.Eof);
+                file.ReadByte();
+                Assert.True(file.Eof);
+                file.Close();
+                Assert.False(file.IsOpen);
+
+                File.Delete(path);
+                Assert.Null(StdFile.OpenFile(path, FileMode.Open, FileAccess.Read, FileShare.Read));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void WorldSidIsS110()
+        {
+            Assert.Equal("S-1-1-0", AdvApi32.AdvCreateWellKnownSid(WellKnownSidType.WorldSid));
+        }
+
+        private sealed class NamedStrings : NamedGenericCollectionBase<string>
+        {
+            protected override string GetKeyForObject(string item) { return item; }
+        }
+
+        [Fact]
+        public void ForeachWalksANamedGenericCollection()
+        {
+            var collection = new NamedStrings { "a", "b", "c" };
+            var seen = new List<string>();
+            foreach (string item in collection)
+                seen.Add(item);
+            Assert.Equal(new[] { "a", "b", "c" }, seen);
+        }
+    }
+}
