@@ -940,8 +940,8 @@ namespace BradeNor.IO
             BinaryWriter destWriter = null;
             bool completedSuccessfully = false;
 
-            // CreateFile uses FileMode.CreateNew, so Save returns false, reporting through
-            // StreamException, if newFileName already exists.
+            // CreateFile replaces an existing newFileName; Save returns false, reporting through
+            // StreamException, if the file cannot be created.
             destFileStream = CreateFile(newFileName);
 
             if (destFileStream != null)
@@ -1400,8 +1400,8 @@ namespace BradeNor.IO
 
             try
             {
-                // Deletes the file at _tempFileName, not at newFileToCreate.
-                fileExists = System.IO.File.Exists(_tempFileName);
+                // An existing file at newFileToCreate is deleted, so Save replaces it.
+                fileExists = System.IO.File.Exists(newFileToCreate);
             }
             catch (System.Exception e)
             {
@@ -1413,7 +1413,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    System.IO.File.Delete(_tempFileName);
+                    System.IO.File.Delete(newFileToCreate);
                 }
                 catch (System.Exception e)
                 {

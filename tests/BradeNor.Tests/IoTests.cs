@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using BradeNor.IO;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    public class IoTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "bradenor-io-" + Guid.NewGuid().ToString("N"));
+
+        public IoTests() { Directory.CreateDirectory(_folder); }
+
+        public void Dispose() { Directory.Delete(_folder, true); }
+
+        private static byte[] Bytes(int count, int seed = 1)
+        {
+            var data = new byte[count];
+            new Random(seed).NextBytes(data);
+            return data;
+        }
+
+        [Fact]
+        public void ValidatedContainersRoundTripAndReportDamage()
+        {
+            byte[] data = Bytes(10000);
+            var blocks = new ValidatedDataContainerCollection(new MemoryStream(data), 4096);
+            Assert.Equal(3, blocks.Count);
+            var stored = new MemoryStream();
+            blocks.SaveToStream(stored);
+
+            var loaded = new ValidatedDataContainerCollection();
+            loaded.LoadFromStream(new MemoryStream(stored.ToArray()));
+            Assert.Equal(data, loaded.SelectMany(block => block.Data).ToArray());
+
+            byte[] damaged = stored.ToArray();
+            damaged[100] ^= 0x40;
+            Assert.ThrowsAny<IOException>(() => new ValidatedDataContainerCollection().LoadFromStream(new MemoryStream(damaged)));
+            Assert.Throws<AiDataFormatException>(() => new ValidatedDataContainerCollection().LoadFromStream(new MemoryStream(stored.ToArray(), 0, 5000)));
+        }
+
+        [Fact]
+        public void FileHeaderRoundTripsAndRefusesABadMarker()
+        {
+            var header = new AiFileHeader(new Version(1, 2, 3, 4), new Version(2, 0, 0, 0)) { ApplicationName = "app", FileTypeName = "type", FileTypeDescription = "description" };
+            var stream = new MemoryStream();
+            header.WriteToStream(stream);
+            stream.Position = 0;
+            var read = new AiFileHeader();
+            read.ReadFromStream(stream);
+            Assert.Equal(new Version(1, 2, 3, 4), read.ApplicationVersion);
+            Assert.Equal("description", read.FileTypeDescription);
+            Assert.Equal(stream.Length, read.EndOfHeaderPosition);
+
+            byte[] bad = stream.ToArray();
+            bad[0] = 0;
+            Assert.Throws<AiDataFormatException>(() => new AiFileHeader().ReadFromStream(new MemoryStream(bad)));
+            Assert.Throws<AiDataFormatException>(() => ReaderUtils.ReadInt64(new BinaryReader(new MemoryStream(new byte[3]))));
+        }
+
+        [Fact]
+        public void DataBlocksSplitAStreamAndWriteItBack()
+        {
+            byte[] data = Bytes(20000);
+            var blocks = new DataBlockCollection(new MemoryStream(data), 8192);
+            Assert.Equal(3, blocks.Count);
+            Assert.Equal(data, blocks.ToStream().ToArray());
+            Assert.Throws<ArgumentOutOfRangeException>(() => new DataBlockCollection(new MemoryStream(data), 5000));
+        }
+
+        [Fact]
+        public void PathSearcherFindsFilesAndCanBeCancelled()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "a", "b"));
+            Directory.CreateDirectory(Path.Combine(_folder, "skip"));
+            File.WriteAllText(Path.Combine(_folder, "top.txt"), "");
+            File.WriteAllText(Path.Combine(_folder, "a", "b", "deep.txt"), "");
+            File.WriteAllText(Path.Combine(_folder, "a", "other.log"), "");
+            File.WriteAllText(Path.Combine(_folder, "skip", "no.txt"), "");
+
+            var searcher = new PathSearcher(_folder, "a*", new[] { "*.txt" });
+            searcher.Search();
+            Assert.Equal(new[] { "top.txt" }, searcher.FileResults.Cast<string>().Select(Path.GetFileName).ToArray());
+
+            bool completed = false;
+            searcher = new PathSearcher(_folder, "*.txt");
+            searcher.SearchCompleted += (s, e) => completed = true;
+            searcher.BeginSearch();
+            searcher.EndSearch();
+            Assert.True(completed);
+            Assert.Equal(new[] { "deep.txt", "no.txt", "top.txt" }, searcher.FileResults.Cast<string>().Select(Path.GetFileName).OrderBy(n => n).ToArray());
+
+            bool aborted = false;
+            searcher = new PathSearcher(_folder, "*.txt");
+            searcher.SearchStart += (s, e) => searcher.CancelSearch();
+            searcher.SearchAborted += (s, e) => aborted = true;
+            searcher.BeginSearch();
+            searcher.EndSearch();
+            Assert.True(aborted);
+            Assert.Empty(searcher.FileResults);
+        }
+
+        [Fact]
+        public void VirtualMemoryStreamReadsWritesSavesAndClones()
+        {
+            var stream = new VirtualMemoryStream();
+            stream.Write(42); stream.Write(7L); stream.Write("text"); stream.Write(true);
+            stream.Seek(0, SeekOrigin.Begin);
+            Assert.Equal(42, stream.ReadInt32());
+            Assert.Equal(7L, stream.ReadInt64());
+            Assert.Equal("text", stream.ReadString());
+            Assert.True(stream.ReadBoolean());
+
+            var clone = stream.Clone();
+            Assert.Equal(stream.Length, clone.Length);
+
+            string target = Path.Combine(_folder, "saved.bin");
+            File.WriteAllText(target, "older content that is longer than the stream");
+            Assert.True(stream.Save(target));
+            var copy = new MemoryStream();
+            clone.Seek(0, SeekOrigin.Begin);
+            clone.CopyTo(copy);
+            Assert.Equal(copy.ToArray(), File.ReadAllBytes(target));
+        }
+
+        [Fact]
+        public void VirtualMemoryStreamAboveItsBoundStartsOnATemporaryFile()
+        {
+            var stream = new VirtualMemoryStream(300L * 1024 * 1024);
+            Assert.IsType<FileStream>(stream.BaseStream);
+            stream.Write(1234);
+            string target = Path.Combine(_folder, "big.bin");
+            File.WriteAllText(target, "x");
+            Assert.True(stream.Save(target));
+            Assert.Equal(stream.Length, new FileInfo(target).Length);
+            stream.Seek(0, SeekOrigin.Begin);
+            Assert.Equal(1234, stream.ReadInt32());
+            stream.Close();
+            File.Delete(target);
+        }
+    }
+}
