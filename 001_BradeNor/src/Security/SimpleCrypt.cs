@@ -125,8 +125,8 @@ namespace BradeNor.Security
         }
 
         /// <summary>
-        /// Returns a new device for each call, and the caller must dispose it. MultiAes gets the
-        /// same AesCryptoDevice type as Aes. Any value not listed yields null.
+        /// Returns a new device for each call, and the caller must dispose it. Any value not listed
+        /// yields null.
         /// </summary>
         public static CryptographicDeviceBase CreateDevice(CryptographicAlgorithm algorithm)
         {
@@ -141,7 +141,7 @@ namespace BradeNor.Security
                     output = new DesCryptoDevice();
                     break;
                 case CryptographicAlgorithm.MultiAes:
-					output = new AesCryptoDevice();
+					output = new MultiAesCryptoDevice();
 					break;
                 case CryptographicAlgorithm.Rc2:
                     output = new Rc2CryptoDevice();
