@@ -44,8 +44,9 @@ namespace BradeNor.Security
             DerivedKeySetCollection keyVariantCollection = null;    // Variant keys
             bool result = false;
             sourceDatablocks = new DataBlockCollection(operation.SourceData, 65536);
-            // The block size and variant count must stay the same as in DoEncrypt, or decryption
-            // works with different blocks and derived keys.
+            // The variant count must stay the same as in DoEncrypt, or decryption works with
+            // different derived keys. The blocks here are cut from the cipher text and only bound
+            // the number of encrypted records, which ends with the source.
             keyVariantCollection = KeyVariantFactory.CreateAesDerivedKeySet(Key, IV, 64);
             result = PerformSymmetricOperation(operation, SafeCreateAes(operation), sourceDatablocks, keyVariantCollection);
             keyVariantCollection.Dispose();

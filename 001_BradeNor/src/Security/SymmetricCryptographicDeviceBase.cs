@@ -268,7 +268,8 @@ namespace BradeNor.Security
 
 					current++;
 				}
-				while((retval == true) && (current < dataBlocks.Count));
+				// blocks cut from the longer cipher text can outnumber its records: stop at its end
+				while((retval == true) && (current < dataBlocks.Count) && ((reader == null) || (reader.BaseStream.Position < reader.BaseStream.Length)));
 
 				if(retval == true)
 				{
