@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BradeNor.IO;
+using BradeNor.Security;
 using Xunit;
 
 namespace BradeNor.Tests
@@ -138,6 +139,60 @@ namespace BradeNor.Tests
             Assert.Equal(1234, stream.ReadInt32());
             stream.Close();
             File.Delete(target);
+        }
+
+        [Fact]
+        public void SecureFileRoundTripsAndRefusesAWrongKey()
+        {
+            string name = Path.Combine(_folder, "secure.dat");
+            byte[] data = Bytes(150000);
+            byte[] key = CryptoKeyFactory.GenerateAesKey(), iv = CryptoKeyFactory.GenerateAesIV();
+            var file = new AiSecureFile(name) { Key = key, IV = iv, DataContent = data };
+            Assert.True(file.Save());
+            Assert.True(file.Load());
+            Assert.Equal(data, file.DataContent);
+
+            var other = new AiSecureFile(name) { Key = key, IV = iv };
+            Assert.True(other.Load());
+            Assert.Equal(data, other.DataContent);
+
+            var wrong = new AiSecureFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = iv };
+            Assert.ThrowsAny<Exception>(() => wrong.Load());
+        }
+
+        [Fact]
+        public void ProtectedFileRoundTrips()
+        {
+            string name = Path.Combine(_folder, "protected.dat");
+            byte[] data = Bytes(5000);
+            var file = new AiProtectedFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = CryptoKeyFactory.GenerateAesIV(), DataContent = data };
+            Assert.True(file.Save());
+            var read = new AiProtectedFile(name);
+            Assert.True(read.Load());
+            Assert.Equal(data, read.DataContent);
+        }
+
+        [Fact]
+        public void TextDocumentsRoundTripInClearAndSecureText()
+        {
+            string name = Path.Combine(_folder, "clear.txt");
+            var manager = new TextDocumentManager(name) { Text = "first line\r\nsecond line" };
+            Assert.True(manager.Save());
+            var reader = new TextDocumentManager(name);
+            Assert.True(reader.Load());
+            Assert.Equal(manager.Text, reader.Text);
+
+            name = Path.Combine(_folder, "secure.txt");
+            var secure = new SecureTextDocument { FileName = name, Text = "secret text" };
+            secure.SetPassword("correct horse");
+            Assert.True(secure.Save());
+            var secureReader = new SecureTextDocument { FileName = name };
+            secureReader.SetPassword("correct horse");
+            Assert.True(secureReader.Load());
+            Assert.Equal("secret text", secureReader.Text);
+            var wrongReader = new SecureTextDocument { FileName = name };
+            wrongReader.SetPassword("wrong password");
+            Assert.False(wrongReader.Load());
         }
     }
 }

@@ -152,6 +152,15 @@ namespace BradeNor.IO
 			return encryptedData;
 		}
 
+		/// <summary>
+		/// Every load and save starts again at the first derived key.
+		/// </summary>
+		protected override void OnFileOpened(EventArgs e)
+		{
+			_keyIndex = 0;
+			base.OnFileOpened(e);
+		}
+
 		protected override string GetApplicationName()
 		{
 			return BASE_APP_NAME;

@@ -49,10 +49,12 @@ namespace BradeNor.IO
         {
             get { return _textFile.ToString(); }
             // Replaces the whole content. Clearing first keeps old lines from surviving ahead of
-            // the new text.
+            // the new text; Clear also blanks the file name, so it is put back.
             set
             {
+                string fileName = _textFile.FileName;
                 _textFile.Clear();
+                _textFile.FileName = fileName;
                 _textFile.AppendText(value);
             }
         }
