@@ -20,6 +20,7 @@ namespace BradeNor {
 		private int _relaxations;
 		private uint _algorithmId;
 		private MyVersionSources _source = MyVersionSources.CurrentClassLibrary;
+		private Assembly _callingAssembly;
 		private string _fullName = string.Empty;
 		private string _imageRuntimeVersion = string.Empty;
 		private string _location = string.Empty;
@@ -51,11 +52,13 @@ namespace BradeNor {
 		/// Specific Source constructor
 		/// </summary>
 		/// <param name="source">source to be used when building version data</param>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MyVersion(MyVersionSources source)
 		{
 			// The source must be set before extraction, since the worker thread reads _source to
-			// pick the assembly.
+			// pick the assembly. The caller is taken here, as the worker thread has no caller.
 			_source = source;
+			_callingAssembly = Assembly.GetCallingAssembly();
 			ExtractVersionData();
 		}
 
@@ -295,9 +298,7 @@ namespace BradeNor {
 					versionAssembly = Assembly.GetExecutingAssembly();
 					break;
 					case MyVersionSources.CallingAssembly:
-					// GetCallingAssembly is evaluated here on the worker thread, inside this
-					// class, so the assembly it returns is judged from that frame.
-					versionAssembly = Assembly.GetCallingAssembly();
+					versionAssembly = _callingAssembly;
 					break;
 					case MyVersionSources.CurrentExecutable:
 					// GetEntryAssembly can return null, for example when hosted from unmanaged
