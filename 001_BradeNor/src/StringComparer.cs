@@ -236,7 +236,7 @@ namespace BradeNor
 			bool bResult = false;
 
 			comparer = obj as CultureAwareComparer;
-			bResult = (comparer != null && _ignoreCase == comparer._ignoreCase);
+			bResult = (comparer != null && _ignoreCase == comparer._ignoreCase && _compareInfo.Equals(comparer._compareInfo));
 
 			return bResult;
 		}
