@@ -354,7 +354,7 @@ namespace BradeNor {
 			progressEvents = new ProgressEventArgs();
 			this.OnIoOperationProgress(progressEvents);
 
-			try {
+			if (fileStream != null) try {
 				writer = new StreamWriter(fileStream);
 				upperBounds = this._contents.Count;
 			} catch(IOException ioe) {
@@ -373,7 +373,7 @@ namespace BradeNor {
 						success = true;
 
 						// Send an event with the new percent complete.
-						progressEvents.PercentComplete = (int)(((float)index / (float)upperBounds) * 100);
+						progressEvents.PercentComplete = (int)(((float)(index + 1) / (float)upperBounds) * 100);
 						this.OnIoOperationProgress(progressEvents);
 					} catch(IOException ioe) {
 						this.OnSaveException(new ExceptionEventArgs(ioe));
@@ -477,9 +477,7 @@ namespace BradeNor {
 				// first.
 				fs = new FileStream(this._fileName,FileMode.CreateNew,FileAccess.Write);
 			} catch(IOException ioe) {
-				// Open failures from the write path are raised through LoadException, not
-				// SaveException.
-				this.OnLoadException(new ExceptionEventArgs(ioe));
+				this.OnSaveException(new ExceptionEventArgs(ioe));
 				fs = null;
 			}
 			return fs;
