@@ -7,7 +7,7 @@ namespace BradeNor.Parsing {
     /// The list overload parses each token collection separately, returning one result per input
     /// list.
     /// </summary>
-    public interface IParser<T> {
+    public interface IParser<T> : IParser {
 
         T Parse(RawTokenCollection tokenList);
 

@@ -173,6 +173,14 @@ namespace BradeNor.Tokenizers
                     returnValue = CharacterTokenValues.EqualsSign;
                     break;
 
+                case '\x80':
+                    returnValue = CharacterTokenValues.HighOrderCharacter;
+                    break;
+
+                case '\xFF':
+                    returnValue = CharacterTokenValues.HighOrderMaxAscii;
+                    break;
+
                 // Carriage return, tab, linefeed, backspace and bell each get their own token,
                 // separate from Space, so callers can tell kinds of whitespace and control
                 // characters apart.
@@ -298,14 +306,13 @@ namespace BradeNor.Tokenizers
                     returnValue = '!';
                     break;
 						
-                // These two tokens have no case in GetTokenValue, so the characters returned here
-                // map back to Undefined rather than to the same token.
+                // The first and the last high-order (8-bit) character, 128 and 255.
                 case CharacterTokenValues.HighOrderCharacter:
-                    returnValue = 'Ĩ';
+                    returnValue = '\x80';
                     break;
 						
                 case CharacterTokenValues.HighOrderMaxAscii:
-                    returnValue = 'ɕ';
+                    returnValue = '\xFF';
                     break;
 						
                 case CharacterTokenValues.Linefeed:

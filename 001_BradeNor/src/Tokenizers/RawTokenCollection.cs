@@ -38,8 +38,8 @@ namespace BradeNor.Tokenizers
 		protected override string GetKeyForObject(RawToken newObjectToBeAdded)
 		{
 			// A non-empty name is preferred as the key, then an index that is already set.
-			// Otherwise the token is given Count-1 as its index; for example, with Count 4 the
-			// index and the key are both 3.
+			// Otherwise the token is given its position, Count before it is added, as its index;
+			// for example, with Count 4 the index and the key are both 4.
 			if (newObjectToBeAdded.Name.Length > 0)
 				return newObjectToBeAdded.Name;
 			else if (newObjectToBeAdded.ItemIndex > -1)
@@ -47,8 +47,8 @@ namespace BradeNor.Tokenizers
 			else
 			{
 				// Set the index for the key =)
-				newObjectToBeAdded.ItemIndex = Count-1;
-				return ((Count-1)).ToString();
+				newObjectToBeAdded.ItemIndex = Count;
+				return Count.ToString();
 			}
 		}
 		#endregion
