@@ -47,6 +47,7 @@ namespace BradeNor.Tokenizers
             switch (typeEntry.Value)
             {
                 case CharacterTokenValues.Dash:
+                case CharacterTokenValues.Comma:
                 case CharacterTokenValues.SemiColon:
                 case CharacterTokenValues.Colon:
                 case CharacterTokenValues.Slash:
