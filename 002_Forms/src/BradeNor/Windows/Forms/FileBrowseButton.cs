@@ -32,8 +32,7 @@ namespace BradeNor.Windows.Forms
 		#region Instance Variables
 
 		/// <summary>
-		/// Starts as Cancel and is only ever set on an OK result, so after one success it stays OK
-		/// even when later dialogs are cancelled.
+		/// Starts as Cancel and takes the result of every dialog shown.
 		/// </summary>
 		private DialogResult _lastDialogResult = DialogResult.Cancel;
 		private bool _autoSize = false;
@@ -276,6 +275,7 @@ namespace BradeNor.Windows.Forms
 			openFileDialog.ValidateNames = true;
 
 			dialogResult = openFileDialog.ShowDialog();
+			_lastDialogResult = dialogResult;
 
 			if (dialogResult == DialogResult.OK)
 			{
@@ -289,7 +289,6 @@ namespace BradeNor.Windows.Forms
 				// Reset first so that a multi-select result never leaves the previous single path
 				// in FileName.
 				_fileName = string.Empty;
-				_lastDialogResult = dialogResult;
 
 				if (openFileDialog.Multiselect)
 					this._fileNames.AddRange(openFileDialog.FileNames);
@@ -332,13 +331,13 @@ namespace BradeNor.Windows.Forms
 			saveFileDialog.ValidateNames = true;
 
 			dialogResult = saveFileDialog.ShowDialog();
+			_lastDialogResult = dialogResult;
 
 			if (dialogResult == DialogResult.OK)
 			{
 				// The save dialog never touches _fileNames, so a list from an earlier open stays
 				// in FileNames.
 				_fileName = string.Empty;
-				_lastDialogResult = dialogResult;
 				_fileName = saveFileDialog.FileName;
 				OnOperationSuccess(EventArgs.Empty);
 			}
