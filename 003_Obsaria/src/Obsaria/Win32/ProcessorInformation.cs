@@ -9,7 +9,7 @@ namespace Obsaria.Win32
 	/// <summary>
 	/// Wraps and manages the system infotmation struct of the win32 platform.
 	/// </summary>
-	public sealed class ProcessorInformation 
+	public sealed partial class ProcessorInformation 
 		:	
 		DisposableObjectBase
 	{
