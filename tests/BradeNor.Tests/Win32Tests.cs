@@ -84,7 +84,8 @@ namespace BradeNor.Tests
                 Assert.Equal("héllo\n", file.ReadWideString(20));
                 file.Rewind();
                 Assert.Equal(1, file.ReadByte());
-                file.Seek(0, SeekOrigin.End);
+                file.Seek(-1, SeekOrigin.End);
+                Assert.Equal(0, file.ReadByte());
                 Assert.False(file.Eof);
                 file.ReadByte();
                 Assert.True(file.Eof);
