@@ -5,6 +5,7 @@ set -e
 cd "$(dirname "$0")"
 
 PACKAGES="mono-complete xvfb xauth libgdiplus"
+PACKAGES="$PACKAGES postgresql odbc-postgresql unixodbc"   # data tests
 missing=""
 for p in $PACKAGES; do
     dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"
@@ -14,5 +15,17 @@ if [ -n "$missing" ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 fi
+
+# --- Data tests: PostgreSQL 15 on 127.0.0.1:5432, role bradenor, database bradenor_test ---
+if [ "$(id -u)" = 0 ]; then
+    pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
+    su - postgres -c "psql -q -v ON_ERROR_STOP=1" <<'SQL'
+DO $$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'bradenor') THEN
+    CREATE ROLE bradenor LOGIN PASSWORD 'bradenor'; END IF; END$$;
+SELECT 'CREATE DATABASE bradenor_test OWNER bradenor'
+    WHERE NOT EXISTS (SELECT FROM pg_database WHERE datname = 'bradenor_test')\gexec
+SQL
+fi
+# --- end of data tests block ---
 
 xvfb-run -a dotnet test tests/BradeNor.Tests "$@"

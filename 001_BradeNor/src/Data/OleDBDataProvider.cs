@@ -67,7 +67,7 @@ namespace BradeNor.Data
 		public IDataParameter CreateParameterInstance(string parameterName, DbType parameterType, System.Data.ParameterDirection direction)
 		{
 			OleDbParameter retValue=null;
-			retValue=new OleDbParameter(parameterName, (object)parameterType);
+			retValue=new OleDbParameter { ParameterName=parameterName };
 			// DbType and Direction are set explicitly after construction.
 			retValue.DbType=parameterType;
 			retValue.Direction=direction;

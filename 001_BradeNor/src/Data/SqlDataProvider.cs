@@ -69,7 +69,7 @@ namespace BradeNor.Data
 		public IDataParameter CreateParameterInstance(string parameterName, DbType parameterType, System.Data.ParameterDirection direction)
 		{
 			SqlParameter retValue=null;
-			retValue=new SqlParameter(parameterName, (object)parameterType);
+			retValue=new SqlParameter { ParameterName=parameterName };
 			// DbType and Direction are set explicitly after construction.
 			retValue.DbType=parameterType;
 			retValue.Direction=direction;

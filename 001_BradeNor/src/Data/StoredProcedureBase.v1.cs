@@ -317,6 +317,8 @@ public abstract class StoredProcedureBase : DisposableObjectBase
         {
           parameterEventArgs = new SqlParameterEventArgs(_parameterList.Value);
           OnParameterDataRequest(parameterEventArgs);
+          if (parameterEventArgs.ParameterData != null)
+            _parameterList.Value.Value = parameterEventArgs.ParameterData;
         }
         if (_parameterList.Value.Value == null)
           _parameterList.Value.Value = DBNull.Value;
@@ -339,6 +341,7 @@ public abstract class StoredProcedureBase : DisposableObjectBase
           ExecuteNonQuery(ref result, command);
           break;
       }
+      command.Parameters.Clear();
       TryClose(dataSource);
     }
     OnCompleteExecution(EventArgs.Empty);

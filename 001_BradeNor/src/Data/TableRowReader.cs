@@ -37,11 +37,12 @@ namespace BradeNor.Data
 
 		#region Properties
 		/// <summary>
-		/// True once MoveNext has stepped past the last row, where the index equals Rows.Count.
+		/// True once MoveNext has stepped past the last row, where the index equals Rows.Count, and
+		/// for a table without rows, where the index stays -1.
 		/// </summary>
 		public bool Eof
 		{
-			get {return (this._sourceTable == null || this._currentRowIndex >= this._sourceTable.Rows.Count);}
+			get {return (this.CurrentRow == null);}
 		}
 	
 		public int Length
@@ -153,7 +154,7 @@ namespace BradeNor.Data
 			// default value instead of throwing.
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -207,7 +208,7 @@ namespace BradeNor.Data
 			bool retVal = false;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -259,7 +260,7 @@ namespace BradeNor.Data
 			int retVal = 0;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -286,7 +287,7 @@ namespace BradeNor.Data
 			long retVal = 0;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -339,7 +340,7 @@ namespace BradeNor.Data
 			decimal retVal = 0;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -390,7 +391,7 @@ namespace BradeNor.Data
 			Single retVal = 0;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
@@ -445,7 +446,7 @@ namespace BradeNor.Data
 			DateTime retVal = DateTime.MinValue;
 			if(columnName != null &&
 				this._sourceTable != null &&
-				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null)
+				columnName.Length > 0 && this._sourceTable.Columns[columnName] != null && this.CurrentRow != null)
 			{
 				if(!this._sourceTable.Rows[this._currentRowIndex].IsNull(columnName))
 				{
