@@ -34,9 +34,9 @@ namespace BradeNor.Reflection
 			string dirPath = string.Empty;
 
 			msCorLib = Assembly.GetAssembly(typeof(object));
-			// CodeBase is a URI, so stripping the scheme prefix leaves a local file path that
-			// Path.GetDirectoryName can split.
-			filePath = msCorLib.CodeBase.Replace("file:///", string.Empty);
+			// CodeBase is a URI; its local path is the file path that Path.GetDirectoryName can
+			// split.
+			filePath = new Uri(msCorLib.CodeBase).LocalPath;
 			dirPath = Path.GetDirectoryName(filePath);
 			filePath = null;
 			msCorLib = null;
