@@ -39,6 +39,7 @@ namespace BradeNor.IO.Zip
 	public enum ZipOriginationType
 	{
 		O = 0,
+		MSDos = 0,
 		OS2 = 1,
 		MacIntosh = 2,
 		CPM = 3,

@@ -52,7 +52,7 @@ namespace BradeNor.IO.Zip
         {
             //###########################################################
             //###########################################################
-            _versionMadeBy = new ZipCreatedByVersion(ZipOriginationType.Ms_DOS, 21);
+            _versionMadeBy = new ZipCreatedByVersion(ZipOriginationType.MSDos, 21);
             // Called from the base constructor, so an override runs before the derived constructor
             // body. It must not depend on the subclass's own fields.
             _versionNeeded = new ZipRequiredVersion(21);

@@ -1,0 +1,10 @@
+namespace BradeNor.IO.Zip
+{
+	/// <summary>
+	/// The compression method field of a zip header, as numbered by the zip format.
+	/// </summary>
+	public enum CompressionMethods : short
+	{
+		Deflated = 8
+	}
+}

@@ -1,0 +1,7 @@
+namespace BradeNor.IO.Zip
+{
+	/// <summary>
+	/// Handles an event that carries IoExceptionEventArgs.
+	/// </summary>
+	public delegate void IoExceptionEventHandler(object sender, IoExceptionEventArgs e);
+}
