@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 
-PACKAGES="mono-complete xvfb xauth libgdiplus"
+PACKAGES="mono-complete xvfb xauth libgdiplus unzip"
 missing=""
 for p in $PACKAGES; do
     dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"

@@ -195,7 +195,7 @@ namespace BradeNor.IO.WipeDisk
 
 			// Same file name that CreateData clears. Deleting first lets FileMode.CreateNew
 			// succeed.
-			TempFile = this._Drive.Name + "~CS.bin";
+			TempFile = Path.Combine(this._Drive.Name, "~CS.bin");
 
 			if(File.Exists(TempFile))
 				File.Delete(TempFile);
@@ -232,8 +232,8 @@ namespace BradeNor.IO.WipeDisk
 			int j = 0;
 
 			// make sure cleared!
-			if (System.IO.File.Exists(this._Drive.Name + "~CS.bin") == true)
-				System.IO.File.Delete( this._Drive.Name + "~CS.bin" );
+			if (System.IO.File.Exists(Path.Combine(this._Drive.Name, "~CS.bin")) == true)
+				System.IO.File.Delete( Path.Combine(this._Drive.Name, "~CS.bin") );
 
 			// Get the free space available on the drive.
 			this._MaxSize = this._Drive.TotalFreeSpace;

@@ -257,8 +257,7 @@ namespace BradeNor.IO.WipeDisk
 
         /// <summary>
         /// Iterations 0 to 38 each map to a 3-byte pattern. Any other value returns null. The
-        /// pattern fills the start of a 65536 byte buffer. The copy loop stops at offset 21845, so
-        /// it fills bytes 0 to 21847, and the rest of the buffer stays zero.
+        /// pattern repeats over the whole 65536 byte buffer.
         /// </summary>
         private byte[] GetDataContentForIteration(int iteration)
         {
@@ -428,8 +427,8 @@ namespace BradeNor.IO.WipeDisk
             {
                 // The buffer is 65536 bytes, which matches blockSize in OverwriteContent.
                 data = new byte[65535 + 1];
-                for (counter = 0; counter <= 21845; counter += 3)
-                    Array.Copy(pattern, 0, data, counter, 3);
+                for (counter = 0; counter < data.Length; counter++)
+                    data[counter] = pattern[counter % 3];
             }
             return data;
         }

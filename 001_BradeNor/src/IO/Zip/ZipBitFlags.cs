@@ -4,8 +4,8 @@ using System.Collections;
 namespace BradeNor.IO.Zip
 {
     /// <summary>
-    /// Holds the 16 header flag bits as a BitArray. Indexes 0–7 map to the high byte of Value,
-    /// least significant bit first, and 8–15 map to the low byte.
+    /// Holds the 16 header flag bits as a BitArray. Index n is bit n of Value, as the zip format
+    /// numbers them: 0 encrypted, 1-2 deflate option, 3 data descriptor.
     /// </summary>
     public sealed class ZipBitFlags : AiObjectBase
     {
@@ -31,10 +31,9 @@ namespace BradeNor.IO.Zip
             //##########################################################
             byte[] tempBytes = null;
             tempBytes = new byte[2];
-            // (value << 8) >> 8 sign-extends back to the original value, and the byte cast keeps
-            // the low 8 bits. For example, 0x0102 gives {0x01, 0x02}.
-            tempBytes[0] = (byte)(value >> 8);
-            tempBytes[1] = (byte)((value << 8) >> 8);
+            // Low byte first, as BitArray numbers its bits. For example, 0x0102 gives {0x02, 0x01}.
+            tempBytes[0] = (byte)value;
+            tempBytes[1] = (byte)(value >> 8);
             _bitArray = new BitArray(tempBytes);
         }
 
@@ -51,7 +50,7 @@ namespace BradeNor.IO.Zip
 
         public bool HasDataDescriptor
         {
-            get { return _bitArray[2]; }
+            get { return _bitArray[3]; }
         }
 
         public bool Encrypted
@@ -65,19 +64,18 @@ namespace BradeNor.IO.Zip
             {
                 DeflateCompressionMethods method;
 
-                // Bit pairs (0,1) map as follows: 11 SuperFast, 10 Fast, 01 Maximum, 00 Normal.
-                // Bit 0 is the same bit that Encrypted reads.
-                if ((_bitArray[0] == true) && (_bitArray[1] == true))
+                // Bit pairs (2,1) map as follows: 11 SuperFast, 10 Fast, 01 Maximum, 00 Normal.
+                if ((_bitArray[2] == true) && (_bitArray[1] == true))
                 {
                     method = DeflateCompressionMethods.SuperFast;
                 }
 
-                else if ((_bitArray[0] == true) && (_bitArray[1] == false))
+                else if ((_bitArray[2] == true) && (_bitArray[1] == false))
                 {
                     method = DeflateCompressionMethods.Fast;
                 }
 
-                else if ((_bitArray[0] == false) && (_bitArray[1] == true))
+                else if ((_bitArray[2] == false) && (_bitArray[1] == true))
                 {
                     method = DeflateCompressionMethods.Maximum;
                 }
@@ -103,7 +101,7 @@ namespace BradeNor.IO.Zip
                 _bitArray.CopyTo(tempBuffer, 0);
                 // This reverses the setter's byte split, so any Int16 round-trips. For example,
                 // {0xFF, 0xFF} gives 65535, which the unchecked cast turns into -1.
-                returnValue = (Int16)((tempBuffer[0] << 8) + tempBuffer[1]);
+                returnValue = (Int16)((tempBuffer[1] << 8) + tempBuffer[0]);
                 return returnValue;
             }
 
@@ -112,8 +110,8 @@ namespace BradeNor.IO.Zip
                 //###############################################################
                 //###############################################################
                 byte[] tempBuffer = new byte[2];
-                tempBuffer[0] = (byte)(value >> 8);
-                tempBuffer[1] = (byte)((value << 8) >> 8);
+                tempBuffer[0] = (byte)value;
+                tempBuffer[1] = (byte)(value >> 8);
                 _bitArray = new BitArray(tempBuffer);
             }
         }

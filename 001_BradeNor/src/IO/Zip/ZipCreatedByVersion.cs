@@ -111,6 +111,9 @@ namespace BradeNor.IO.Zip
 		}
 	}
 
+	/// <summary>
+	/// The version a reader needs, held in the low byte as in ZipCreatedByVersion: 20 means 2.0.
+	/// </summary>
 	public sealed class ZipRequiredVersion : ZipVersionBase
 	{
 		public ZipRequiredVersion()
@@ -119,7 +122,7 @@ namespace BradeNor.IO.Zip
 		}
 
 		public ZipRequiredVersion(Byte majorVersion, Byte minorVersion)
-			: base(majorVersion, minorVersion)
+			: base(0, (Byte)(majorVersion * 10 + minorVersion))
 		{
 		}
 
@@ -130,14 +133,14 @@ namespace BradeNor.IO.Zip
 
 		public Byte MajorVersion
 		{
-			get { return HighByte; }
-			set { HighByte = value; }
+			get { return (Byte)(LowByte / 10); }
+			set { LowByte = (Byte)(value * 10 + LowByte % 10); }
 		}
 
 		public Byte MinorVersion
 		{
-			get { return LowByte; }
-			set { LowByte = value; }
+			get { return (Byte)(LowByte % 10); }
+			set { LowByte = (Byte)(LowByte - LowByte % 10 + value); }
 		}
 	}
 

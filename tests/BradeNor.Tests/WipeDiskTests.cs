@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BradeNor.IO.WipeDisk;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    public class WipeDiskTests
+    {
+        private static void Run(string file, string arguments)
+        {
+            Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+        }
+
+        // Erases the file and returns the events raised, once EraseComplete has arrived.
+        private static ConcurrentQueue<string> Erase(string path)
+        {
+            var events = new ConcurrentQueue<string>();
+            var complete = new ManualResetEventSlim();
+            using (var eraser = new SecureFileEraser(path))
+            {
+                eraser.EraseStart += (s, e) => events.Enqueue("start");
+                eraser.Update += (s, e) => events.Enqueue("update");
+                eraser.EraseFailure += (s, e) => events.Enqueue("failure");
+                eraser.EraseComplete += (s, e) => { events.Enqueue("complete"); complete.Set(); };
+                eraser.BeginEraseFile();
+                eraser.EndEraseFile();
+                Assert.True(complete.Wait(10000));
+            }
+            Thread.Sleep(200);
+            return events;
+        }
+
+        [Fact]
+        public void SecureEraseOverwritesTheFileDeletesItAndRaisesItsEvents()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string path = Path.Combine(dir, "secret.txt"), link = Path.Combine(dir, "link");
+                File.WriteAllBytes(path, Enumerable.Repeat((byte)'S', 100000).ToArray());
+                Run("ln", path + " " + link);
+
+                var events = Erase(path);
+
+                Assert.False(File.Exists(path));
+                Assert.DoesNotContain((byte)'S', File.ReadAllBytes(link));
+                Assert.Contains("start", events);
+                Assert.Contains("update", events);
+                Assert.Contains("complete", events);
+                Assert.DoesNotContain("failure", events);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void SecureEraseOfAMissingFileRaisesEraseFailure()
+        {
+            var events = Erase(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
+            Assert.Contains("failure", events);
+        }
+
+        [Fact]
+        public void EveryPatternPassFillsItsWholeBlock()
+        {
+            MethodInfo content = typeof(SecureFileEraser).GetMethod("GetDataContentForIteration", BindingFlags.NonPublic | BindingFlags.Instance);
+            var block = (byte[])content.Invoke(new SecureFileEraser("unused"), new object[] { 8 });
+            Assert.Equal(65536, block.Length);
+            Assert.Equal(new byte[] { 0x92, 0x49, 0x24, 0x92 }, block.Skip(65532).ToArray());
+        }
+
+        [Fact]
+        public void FreeSpaceWipeFillsTheDriveWithThePatternAndStopsWhenCancelled()
+        {
+            string mount = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(mount);
+            // A source name that starts with '/' makes Mono list the tmpfs among its drives.
+            Run("mount", "-t tmpfs -o size=8m /wipedisk " + mount);
+            try
+            {
+                var drive = new DriveInfo(mount);
+                Assert.Equal(mount, drive.Name.TrimEnd('/'));
+                byte[] pattern = { 0xDE, 0xAD, 0xBE }; // each operation gets a copy: Dispose zeroes it
+                string fill = Path.Combine(mount, "~CS.bin");
+
+                int percent = -1;
+                using (var wipe = new DiskWriteOperation(drive, (byte[])pattern.Clone()))
+                {
+                    wipe.Update += (s, e) => percent = e.PercentComplete;
+                    wipe.BeginWriteOperation();
+                    wipe.EndWriteOperation();
+                    Assert.Equal(wipe.MaxBytes, wipe.Position);
+                }
+                Assert.Equal(100, percent);
+                Assert.True(new DriveInfo(mount).AvailableFreeSpace < 64 * 1024);
+                byte[] written = File.ReadAllBytes(fill);
+                Assert.True(written.Length > 8 * 1024 * 1024 - 64 * 1024);
+                Assert.Equal(pattern, written.Take(3));
+                Assert.True(written.All(b => Array.IndexOf(pattern, b) >= 0));
+
+                using (var wipe = new DiskWriteOperation(new DriveInfo(mount), (byte[])pattern.Clone()))
+                {
+                    wipe.Update += (s, e) => wipe.CancelOperation = true;
+                    wipe.BeginWriteOperation();
+                    wipe.EndWriteOperation();
+                    Assert.True(wipe.Position < wipe.MaxBytes);
+                    Assert.Equal(wipe.Position, new FileInfo(fill).Length);
+                }
+            }
+            finally
+            {
+                Run("umount", mount);
+                Directory.Delete(mount, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using BradeNor.IO.Zip;
+using Xunit;
+
+namespace BradeNor.Tests
+{
+    public class ZipTests
+    {
+        private static readonly byte[] Text = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("zip me, zip me again. ", 500)));
+        private static readonly byte[] Noise = Enumerable.Range(0, 70000).Select(i => (byte)(i * 7919 >> 3)).ToArray();
+
+        // Writes each file as a compressed entry, then the central directory and its end record.
+        private static byte[] WriteArchive(params (string Name, byte[] Data)[] files)
+        {
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            var directory = new ZipCentralDirectory();
+            foreach (var file in files)
+            {
+                var entry = new ZipEntry { Name = file.Name };
+                entry.Compress(file.Data);
+                ZipLocalFileHeader header = entry.LocalHeader;
+                var central = new ZipCentralDirectoryEntry
+                {
+                    FileName = file.Name, CompressionMethod = header.CompressionMethod,
+                    LastModifiedDate = header.LastModifiedDate, LastModifiedTime = header.LastModifiedTime,
+                    Crc32 = header.Crc32, CompressedSize = header.CompressedSize,
+                    UncompressedSize = header.UncompressedSize, DataLocationInFile = (int)stream.Position
+                };
+                central.VersionNeeded.MajorVersion = 2;
+                central.VersionNeeded.MinorVersion = 0;
+                Assert.True(entry.Save(writer, true));
+                directory.EntryList.Add(central);
+            }
+            Assert.True(directory.Save(writer));
+            return stream.ToArray();
+        }
+
+        // Finds the directory through the end record, then loads and inflates each entry.
+        private static Dictionary<string, (byte[] Data, DateTime Modified)> ReadArchive(byte[] archive)
+        {
+            var reader = new BinaryReader(new MemoryStream(archive));
+            reader.BaseStream.Seek(-22, SeekOrigin.End);
+            var end = new ZipCentralDirectoryEndRecord();
+            Assert.True(end.Load(reader));
+            reader.BaseStream.Seek(end.DirectoryOffset, SeekOrigin.Begin);
+            var directory = new ZipCentralDirectory();
+            Assert.True(directory.Load(reader));
+            var files = new Dictionary<string, (byte[], DateTime)>();
+            foreach (ZipCentralDirectoryEntry central in directory.EntryList)
+            {
+                reader.BaseStream.Seek(central.DataLocationInFile, SeekOrigin.Begin);
+                var entry = new ZipEntry();
+                Assert.True(entry.Load(reader, true, central.CompressedSize));
+                files[entry.Name] = (entry.Decompress(), central.LastModifiedDateAndTime);
+            }
+            return files;
+        }
+
+        [Fact]
+        public void AnArchiveTheLibraryWritesIsReadBackByItAndByOtherZipReaders()
+        {
+            DateTime before = DateTime.Now.AddSeconds(-2);
+            byte[] archive = WriteArchive(("docs/a.txt", Text), ("b.bin", Noise));
+
+            var read = ReadArchive(archive);
+            Assert.Equal(new[] { "docs/a.txt", "b.bin" }, read.Keys);
+            Assert.Equal(Text, read["docs/a.txt"].Data);
+            Assert.Equal(Noise, read["b.bin"].Data);
+            Assert.InRange(read["b.bin"].Modified, before, DateTime.Now);
+
+            using (var other = new ZipArchive(new MemoryStream(archive), ZipArchiveMode.Read))
+            {
+                ZipArchiveEntry entry = other.GetEntry("b.bin");
+                var inflated = new MemoryStream();
+                using (Stream s = entry.Open()) s.CopyTo(inflated);
+                Assert.Equal(Noise, inflated.ToArray());
+                Assert.InRange(entry.LastWriteTime.DateTime, before, DateTime.Now);
+            }
+
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            File.WriteAllBytes(path, archive);
+            try
+            {
+                var unzip = Process.Start(new ProcessStartInfo("unzip", "-p " + path + " docs/a.txt")
+                    { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+                unzip.StandardInput.Close();
+                string output = unzip.StandardOutput.ReadToEnd();
+                unzip.WaitForExit();
+                Assert.Equal(0, unzip.ExitCode);
+                Assert.Equal(Encoding.ASCII.GetString(Text), output);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void AnArchiveThatZipArchiveWritesIsReadByTheLibrary()
+        {
+            var modified = new DateTime(2001, 2, 3, 4, 5, 6);
+            var stream = new MemoryStream();
+            using (var other = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            {
+                foreach (var file in new[] { ("a.txt", Text), ("sub/b.bin", Noise) })
+                {
+                    ZipArchiveEntry entry = other.CreateEntry(file.Item1);
+                    entry.LastWriteTime = modified;
+                    using (Stream s = entry.Open()) s.Write(file.Item2, 0, file.Item2.Length);
+                }
+            }
+
+            var read = ReadArchive(stream.ToArray());
+            Assert.Equal(Text, read["a.txt"].Data);
+            Assert.Equal(Noise, read["sub/b.bin"].Data);
+            Assert.Equal(modified, read["sub/b.bin"].Modified);
+        }
+
+        [Fact]
+        public void HeaderFlagBitsAreReadAsTheZipFormatNumbersThem()
+        {
+            Assert.True(new ZipBitFlags(0x0001).Encrypted);
+            Assert.False(new ZipBitFlags(0x0008).Encrypted);
+            Assert.True(new ZipBitFlags(0x0008).HasDataDescriptor);
+            Assert.False(new ZipBitFlags(0x0004).HasDataDescriptor);
+            Assert.Equal(DeflateCompressionMethods.Maximum, new ZipBitFlags(0x0002).CompressionMethod);
+            Assert.Equal(DeflateCompressionMethods.Fast, new ZipBitFlags(0x0004).CompressionMethod);
+            Assert.Equal(DeflateCompressionMethods.SuperFast, new ZipBitFlags(0x0006).CompressionMethod);
+            Assert.Equal(DeflateCompressionMethods.Normal, new ZipBitFlags(0x0809).CompressionMethod);
+            Assert.Equal((short)0x0809, new ZipBitFlags(0x0809).Value);
+        }
+    }
+}
