@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 
-PACKAGES="mono-complete xvfb xauth libgdiplus"
+PACKAGES="mono-complete xvfb xauth libgdiplus unzip"
 PACKAGES="$PACKAGES postgresql odbc-postgresql unixodbc"   # data tests
 missing=""
 for p in $PACKAGES; do
