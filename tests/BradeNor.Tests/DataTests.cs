@@ -28,8 +28,9 @@ namespace BradeNor.Tests
 
     /// <summary>
     /// Mono's settings provider reads the application settings from the entry assembly's config
-    /// file, and the test host's domain has no entry assembly; so under Mono the settings of
-    /// App.config are copied, as user settings, into the per-user file that provider also reads.
+    /// file, and the test host's domain has none (it falls back to System.dll's); so under Mono
+    /// the settings of App.config are copied, as user settings, into the per-user local file that
+    /// provider reads last (its roaming file's values are lost when the local level inherits them).
     /// </summary>
     public sealed class MonoSettingsFile : IDisposable
     {
