@@ -159,8 +159,9 @@ namespace BradeNor.Tests
                 manager.ClientDisconnect += (s, e) => disconnects.Add(e.SocketConnection);
                 Assert.True(first.Connect(IPAddress.Loopback, (short)port));
                 Assert.True(second.Connect(IPAddress.Loopback, (short)port));
-                manager.AddRange(new ISocketConnection[] { first, second });
-                Assert.Equal(2, manager.Count);
+                var unconnected = new SocketsConnection();
+                manager.AddRange(new ISocketConnection[] { first, second, unconnected });
+                Assert.Equal(3, manager.Count);
                 using (var firstPeer = listener.AcceptTcpClient())
                 using (var secondPeer = listener.AcceptTcpClient())
                 {
@@ -174,7 +175,7 @@ namespace BradeNor.Tests
                     Assert.Equal(0, manager.Count);
                     Assert.Equal(new ISocketConnection[] { first, second }, disconnects);
                     Assert.False(first.Connected || second.Connected);
-                    Assert.True(first.Disposed && second.Disposed);
+                    Assert.True(first.Disposed && second.Disposed && unconnected.Disposed);
                 }
             }
             listener.Stop();

@@ -97,8 +97,10 @@ namespace Obsaria.Network.Sockets
         #endregion
         #region Ctor
         /// <summary>Default constructor</summary>
-        public SocketsConnection() : base()
+        public unsafe SocketsConnection() : base()
         {
+            _threadLock = (_RTL_CRITICAL_SECTION*)Marshal.AllocHGlobal(sizeof(_RTL_CRITICAL_SECTION));
+            Module1.InitializeCriticalSection(_threadLock);
             _socketHandle   = null;
             _dataPollingThread = null;
             _remoteEndPoint = null;
@@ -125,6 +127,7 @@ namespace Obsaria.Network.Sockets
                         // Deleting the section while another thread is inside it is undefined, so
                         // Close must have returned first.
                         Win32Kernel.DeleteCriticalSection(_threadLock);
+                        Marshal.FreeHGlobal((IntPtr)_threadLock);
                         _threadLock = null;
                     }
                     #endregion
@@ -148,7 +151,7 @@ namespace Obsaria.Network.Sockets
                     // The finalizer path skips Close and only frees the native lock; it checks for
                     // null so a second pass does not delete it twice.
                     if (_threadLock != null)
-                    {Win32Kernel.DeleteCriticalSection(_threadLock);}
+                    {Win32Kernel.DeleteCriticalSection(_threadLock); Marshal.FreeHGlobal((IntPtr)_threadLock);}
                     _threadLock = null;
                     #endregion
                     _socketHandle       = null;
