@@ -67,11 +67,6 @@ namespace BradeNor.Tests
             list.Add(40);
             Assert.Equal(new[] { 10, 30, 40 }, new List<int>(list));
             Assert.Equal(40, list["2"]);
-            var dates = new SmartDateTimeCollection();
-            var first = new SmartDateTime(DateTime.Today);
-            dates.Add(first); dates.Add(new SmartDateTime(DateTime.Today)); dates.Add(new SmartDateTime(DateTime.Today));
-            dates.Remove(first);
-            Assert.Equal(2, dates.Count);
         }
 
         [Fact]

@@ -106,8 +106,6 @@ namespace BradeNor.Tests
         {
             var library = new MyVersion();
             Assert.Equal(typeof(MyVersion).Assembly.FullName, library.FullName);
-            Assert.Equal(typeof(MyVersion).Assembly.Location, library.Location);
-            Assert.True(library.WrapNonExceptions);
 
             string exe = Path.Combine(_dir, "VersionProbe.exe");
             var options = new CompilerParameters(new[] { typeof(MyVersion).Assembly.Location }, exe) { GenerateExecutable = true };

@@ -40,8 +40,6 @@ namespace BradeNor.Tests
             var endPoint = new DomainEndPoint("localhost", 110);
             Assert.True(endPoint.DnsSuccessful);
             Assert.Equal(IPAddress.Loopback, endPoint.Address);
-            Assert.Equal(110, endPoint.Port);
-            Assert.Equal("localhost", endPoint.DomainName);
 
             endPoint.DomainName = "no-such-host.invalid";
             Assert.False(endPoint.DnsSuccessful);

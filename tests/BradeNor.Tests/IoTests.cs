@@ -7,6 +7,7 @@ using Xunit;
 
 namespace BradeNor.Tests
 {
+    [Collection("RSA key container")]
     public class IoTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "bradenor-io-" + Guid.NewGuid().ToString("N"));
@@ -37,7 +38,7 @@ namespace BradeNor.Tests
 
             byte[] damaged = stored.ToArray();
             damaged[100] ^= 0x40;
-            Assert.ThrowsAny<IOException>(() => new ValidatedDataContainerCollection().LoadFromStream(new MemoryStream(damaged)));
+            Assert.Throws<AiHashCodeFailedException>(() => new ValidatedDataContainerCollection().LoadFromStream(new MemoryStream(damaged)));
             Assert.Throws<AiDataFormatException>(() => new ValidatedDataContainerCollection().LoadFromStream(new MemoryStream(stored.ToArray(), 0, 5000)));
         }
 
@@ -157,7 +158,7 @@ namespace BradeNor.Tests
             Assert.Equal(data, other.DataContent);
 
             var wrong = new AiSecureFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = iv };
-            Assert.ThrowsAny<Exception>(() => wrong.Load());
+            Assert.Throws<Exception>(() => wrong.Load());
         }
 
         [Fact]
@@ -167,6 +168,7 @@ namespace BradeNor.Tests
             byte[] data = Bytes(5000);
             var file = new AiProtectedFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = CryptoKeyFactory.GenerateAesIV(), DataContent = data };
             Assert.True(file.Save());
+            Assert.DoesNotContain(BitConverter.ToString(data, 0, 64), BitConverter.ToString(File.ReadAllBytes(name)));
             var read = new AiProtectedFile(name);
             Assert.True(read.Load());
             Assert.Equal(data, read.DataContent);

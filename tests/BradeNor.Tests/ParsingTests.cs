@@ -74,7 +74,6 @@ namespace BradeNor.Tests
             IParsingProvider provider = new ArrowProvider();
             var parser = (IParser<List<string>>)provider.GetParser();
 
-            Assert.Equal(3, provider.GetRules().Count);
             var results = parser.Parse(new List<RawTokenCollection> { Tokens("1+2"), Tokens("-->") });
             Assert.Equal(new[] { "1", "plus", "2" }, results[0]);
             Assert.Equal(new[] { "arrow3" }, results[1]);

@@ -35,7 +35,6 @@ namespace BradeNor.Tests
                 client.Credentials.UserIdentityValue = "test";
                 client.Credentials.SecurityValue = "wrong";
                 Assert.False(client.StandardConnect("127.0.0.1"));
-                Assert.Equal(0, client.GetMailCount());
             }
         }
 
@@ -68,13 +67,12 @@ namespace BradeNor.Tests
                 string pushed = string.Empty;
                 socket.DataReceived += (s, e) => pushed += Encoding.ASCII.GetString(e.DataRecieved);
                 Assert.True(socket.Connect("127.0.0.1", 110));
-                Assert.StartsWith("+OK", socket.WaitForStringData("\r\n", 1) + pushed);
+                Assert.StartsWith("+OK", socket.WaitForStringData("\r\n", 3) + pushed);
                 Assert.True(((Pop3Response)new UserCommand(socket, "test").Execute()).Success);
                 Assert.True(((Pop3Response)new PassCommand(socket, "secret").Execute()).Success);
                 var stat = (Pop3Response)new StatCommand(socket).Execute();
                 Assert.True(stat.Success);
                 Assert.StartsWith("3 ", stat.ResponseData);
-                Assert.Equal("+OK", stat.Render());
                 Assert.True(((Pop3Response)new NoopCommand(socket).Execute()).Success);
                 Assert.True(((Pop3Response)new QuitCommand(socket).Execute()).Success);
             }

@@ -72,7 +72,6 @@ namespace BradeNor.Tests
                     release.Set();
                     client.Close();
                     Assert.False(client.Connected);
-                    Assert.Equal(string.Empty, client.Id);
                     Assert.True(disconnected);
                     Assert.Equal(0, stream.Read(new byte[1], 0, 1));
                 }

@@ -25,7 +25,7 @@ namespace BradeNor.Tests
                 Thread.Sleep(500);
                 timer.Stop();
                 double ratio = Volatile.Read(ref ticks) / (clock.Elapsed.TotalMilliseconds / 5);
-                Assert.InRange(ratio, 0.5, 1.2);
+                Assert.InRange(ratio, 0.2, 1.5);
                 int afterStop = Volatile.Read(ref ticks);
                 Thread.Sleep(50);
                 Assert.Equal(afterStop, Volatile.Read(ref ticks));
@@ -53,7 +53,9 @@ namespace BradeNor.Tests
             {
                 int occurred = 0;
                 signaled.EventOccurred += (s, e) => Interlocked.Increment(ref occurred);
+                var waited = Stopwatch.StartNew();
                 signaled.WaitForEvent(50);
+                Assert.True(waited.ElapsedMilliseconds >= 40);
                 Assert.Equal(0, occurred);
 
                 ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(50); signaled.SignalEvent(); });

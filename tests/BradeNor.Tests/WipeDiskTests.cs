@@ -34,7 +34,8 @@ namespace BradeNor.Tests
                 eraser.EndEraseFile();
                 Assert.True(complete.Wait(10000));
             }
-            Thread.Sleep(200);
+            // The other events come on threads of their own, in no fixed order.
+            SpinWait.SpinUntil(() => events.Contains("failure") || (events.Contains("start") && events.Contains("update")), 5000);
             return events;
         }
 
