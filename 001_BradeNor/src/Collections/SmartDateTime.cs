@@ -1,17 +1,9 @@
-using System;
-
 namespace BradeNor.Collections
 {
 	/// <summary>
-	/// A date and time held by a SmartDateTimeCollection.
+	/// The item type of SmartDateTimeCollection.
 	/// </summary>
 	public class SmartDateTime
 	{
-		public SmartDateTime(DateTime value)
-		{
-			Value = value;
-		}
-
-		public DateTime Value { get; set; }
 	}
 }

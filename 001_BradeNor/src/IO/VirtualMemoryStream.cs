@@ -1423,8 +1423,8 @@ namespace BradeNor.IO
 
             try
             {
-                // CreateNew refuses to overwrite; an existing target file is reported as an
-                // IOException and gives null.
+                // CreateNew refuses to overwrite, so a target file that could not be removed above
+                // is reported as an IOException and gives null.
                 tempFile = new FileStream(newFileToCreate, FileMode.CreateNew, FileAccess.Write, FileShare.None);
             }
             catch (System.IO.IOException e)

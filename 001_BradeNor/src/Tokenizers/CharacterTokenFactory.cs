@@ -204,8 +204,8 @@ namespace BradeNor.Tokenizers
                     returnValue = CharacterTokenValues.Bell;
                     break;
 				
-                // Letters, non-ASCII characters and any punctuation not listed above all fall
-                // here, so Undefined covers many different characters.
+                // Letters, the other non-ASCII characters and any punctuation not listed above all
+                // fall here, so Undefined covers many different characters.
                 default:
                     returnValue = CharacterTokenValues.Undefined;
                     break;

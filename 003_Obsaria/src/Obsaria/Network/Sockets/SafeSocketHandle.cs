@@ -94,8 +94,8 @@ namespace Obsaria.Network.Sockets
 		}
 
 		/// <summary>
-		/// Closes the owned socket through Winsock; a handle taken from a managed Socket is never
-		/// released here, because that wrapper does not own it.
+		/// Closes the owned socket through Winsock. A handle wrapped by the Socket constructor is
+		/// not owned and never released here; one wrapped by the ValueType constructor is.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
 		protected override bool ReleaseHandle()
