@@ -513,8 +513,9 @@ namespace Obsaria.Network.Sockets
             data = new StringBuilder();
 
             // Setting this flag makes the polling thread skip its reads, so the bytes that arrive
-            // during the wait are collected here instead of being raised through DataReceived.
-            _suspendThreadReading = true;
+            // during the wait are collected here instead of being raised through DataReceived. It is
+            // set under the lock that the thread reads under, so a read already begun ends first.
+            lock (_threadLock) { _suspendThreadReading = true; }
 
             // TickCount is sampled once here; the loop runs until currentTime - startTime reaches
             // timeOutValue * 1000 ms, so a timeOutValue of 5 gives a 5000 ms window and 0 or a
@@ -558,7 +559,8 @@ namespace Obsaria.Network.Sockets
             currentTime = 0;
             data = new StringBuilder();
 
-            _suspendThreadReading = true;
+            // As in WaitForData, the flag is set under the polling thread's lock.
+            lock (_threadLock) { _suspendThreadReading = true; }
 
             startTime = Environment.TickCount;
             do
@@ -697,7 +699,8 @@ namespace Obsaria.Network.Sockets
                 _dataBytesPending = Win32Socket.GetPendingReadByteCount(_socketHandle);
 
                 // The pending count is read without holding the lock, and reading is skipped while
-                // a wait or SendAndReceive owns the incoming data.
+                // a wait or SendAndReceive owns the incoming data; the flag is checked again under
+                // the lock, so the thread never reads beside a wait (the later reader would block).
                 if ((_dataBytesPending > 0) && (_suspendThreadReading == false))
                 {
                     if (HasData == true)
@@ -705,7 +708,7 @@ namespace Obsaria.Network.Sockets
                         // The lock is held only around the read, so Close cannot free the handle
                         // in the middle of a receive on this thread.
                         Monitor.Enter(_threadLock);
-                        _dataBytes = ReadAllBytes();
+                        _dataBytes = (_suspendThreadReading == false) ? ReadAllBytes() : null;
                         Monitor.Exit(_threadLock);
 
                         if (_dataBytes != null)
