@@ -209,9 +209,9 @@ namespace BradeNor
             if (_dataContent != null && _dataContent.Length > 0)
             {
                 ++_currentPosition;
-                if (_currentPosition >= _dataContent.Length)
+                if (_currentPosition > _dataContent.Length)
                 {
-                    _currentPosition = _dataContent.Length - 1; 
+                    _currentPosition = _dataContent.Length; 
                 }
             }
             else
@@ -247,9 +247,9 @@ namespace BradeNor
             if (_dataContent != null && _dataContent.Length > 0)
             {
                 _currentPosition += bytesToMove;
-                if (_currentPosition >= _dataContent.Length)
+                if (_currentPosition > _dataContent.Length)
                 {
-                    _currentPosition = _dataContent.Length - 1;
+                    _currentPosition = _dataContent.Length;
                 }
             }
             else
@@ -305,7 +305,7 @@ namespace BradeNor
         /// </summary>
         public byte Peek()
         {
-            if (_dataContent != null && _dataContent.Length > 0 )
+            if (CanRead)
             {
                 return _dataContent[_currentPosition] ; 
             }
@@ -322,7 +322,7 @@ namespace BradeNor
         {
             byte value = 0;
 
-            if (_dataContent != null && _dataContent.Length > 0)
+            if (CanRead)
             {
                 value = _dataContent[_currentPosition];
                 _currentPosition++;
@@ -462,8 +462,8 @@ namespace BradeNor
         public void Concat(byte[] dataToAdd)
         {
             int orignalMemoryArrayLength = 0; 
-            orignalMemoryArrayLength = _dataContent.Length; 
-            ReDimPreserve(_dataContent.Length + dataToAdd.Length );
+            orignalMemoryArrayLength = Length; 
+            ReDimPreserve(orignalMemoryArrayLength + dataToAdd.Length );
             Array.Copy(dataToAdd, 0, _dataContent, orignalMemoryArrayLength, dataToAdd.Length ); 
 
         }
@@ -514,9 +514,9 @@ namespace BradeNor
             {
                 _currentPosition = -1;
             }
-            else if (_currentPosition >= _dataContent.Length)
+            else if (_currentPosition > _dataContent.Length)
             {
-                _currentPosition = _dataContent.Length - 1;
+                _currentPosition = _dataContent.Length;
             }
             else if (_currentPosition < 0)
             {

@@ -223,12 +223,13 @@ namespace BradeNor {
 		/// Appends a block of text onto the end of the file content. The text can still use CarriageReturn/LineFeed characters.
 		/// </summary>
 		public void AppendText(string textToAppend) {
-			string[] lines = null;
+			StringReader reader = null;
+			string line = null;
 
-			// The split is on '\r' and '\n' separately, and empty entries are dropped. For
-			// example, "a\r\n\r\nb" gives the two lines "a" and "b", so blank lines are lost.
-			lines = textToAppend.Split("\r\n".ToCharArray() ,StringSplitOptions.RemoveEmptyEntries);
-			this._contents.AddRange(lines);
+			// Lines are read as Load reads them, so "a\r\n\r\nb" gives "a", "" and "b", and a
+			// final line break adds no empty line.
+			reader = new StringReader(textToAppend);
+			while ((line = reader.ReadLine()) != null) this._contents.Add(line);
 		}
 
 
@@ -436,7 +437,7 @@ namespace BradeNor {
 			string result = string.Empty;
 
 			text = new TextFile(fileName);
-			// The text goes through AppendText, so blank lines are dropped. WriteLine then ends
+			// The text goes through AppendText, so blank lines are kept. WriteLine then ends
 			// each line with Environment.NewLine.
 			text.AppendText(textToWrite);
 			text.Save();

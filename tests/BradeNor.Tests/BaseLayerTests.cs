@@ -82,8 +82,14 @@ namespace BradeNor.Tests
             var loaded = new StringCollection();
             loaded.Load(new BinaryReader(stream));
             Assert.Equal(list.ToArray(), loaded.ToArray());
-            var unique = new UniqueStringCollection("x;y", ";");
-            Assert.Equal(-1, unique.Add("x"));
+            Assert.Equal(new[] { "a", "b", "c" }, new StringCollection("a, b, c", ", ").ToArray());
+            Assert.Equal(new[] { "a" }, new StringCollection("a", ", ").ToArray());
+            var holes = new StringCollection(2);
+            holes.Add(" ");
+            holes.RemoveEmpty();
+            Assert.Equal(new string[2], holes.ToArray());
+            var unique = new UniqueStringCollection("x;y;x", ";");
+            Assert.Equal(-1, unique.Add("X"));
             Assert.Equal(2, unique.Add("z"));
         }
 
@@ -92,14 +98,14 @@ namespace BradeNor.Tests
         {
             var task = new CountingTask();
             var seen = new List<string>();
-            task.TaskStart += (s, e) => { lock (seen) seen.Add("start"); };
+            // The start handler waits for the task's first step, if it is already running.
+            task.TaskStart += (s, e) => { task.Started.WaitOne(200); lock (seen) seen.Add("start"); };
             task.ProgressUpdate += (s, e) => { lock (seen) if (!seen.Contains("progress")) seen.Add("progress"); };
             task.TaskCompleted += (s, e) => { lock (seen) seen.Add("completed"); };
             task.BeginExecute();
             task.EndExecute();
             Assert.Equal(5, task.Steps);
-            Assert.Contains("start", seen);
-            Assert.Equal(new[] { "progress", "completed" }, seen.FindAll(x => x != "start"));
+            Assert.Equal(new[] { "start", "progress", "completed" }, seen);
         }
 
         [Fact]
@@ -121,10 +127,12 @@ namespace BradeNor.Tests
         public void BaseObjectsRaiseNameChangedAndDisposing()
         {
             var named = new NamedThing();
-            int renames = 0, disposing = 0;
+            int renames = 0, disposing = 0, clearing = 0;
             named.NameChanged += (s, e) => renames++;
             named.Name = "one"; named.Name = "one"; named.Name = "two";
             Assert.Equal(2, renames);
+            named.Clearing += (s, e) => clearing++;
+            named.Clear();
             named.Disposing += (s, e) => disposing++;
             named.Dispose();
             Assert.True(named.Disposed);
@@ -137,8 +145,10 @@ namespace BradeNor.Tests
             Assert.Equal(2, disposing);
 
             var clearable = new Clearable();
+            clearable.Clearing += (s, e) => clearing++;
             clearable.Dispose();
             Assert.True(clearable.Cleared);
+            Assert.Equal(2, clearing);
 
             var instance = new Named();
             instance.NameChanged += (s, e) => renames++;

@@ -64,8 +64,15 @@ namespace BradeNor.Tests
             Assert.Equal(0x12345678, pointer.ReadInt32());
             Assert.Equal(-2L, pointer.ReadInt64());
             Assert.Equal('Z', pointer.ReadChar());
+            Assert.False(pointer.CanRead);
+            Assert.Equal(0, pointer.ReadByte());
             Assert.Null(pointer.ReadBytes(pointer.Length + 1));
             Assert.Equal(source.Skip(1).Concat(BitConverter.GetBytes(-2L)).Concat(new[] { (byte)'Z' }), pointer.ToStream().ToArray());
+
+            var empty = new DataPointer();
+            empty += new byte[] { 0x34, 0x12, 1 };
+            Assert.Equal(3, empty.Length);
+            Assert.Equal(0x1234, empty.ReadInt16());
         }
 
         [Fact]
@@ -167,8 +174,8 @@ namespace BradeNor.Tests
             Assert.Equal("100", events.Last());
             Assert.Equal("ONE\r\ntwo\r\nthree\r\n", TextFile.LoadText(path));
 
-            TextFile.SaveText(path, "x\r\ny");
-            Assert.Equal("x\r\ny\r\n", TextFile.LoadText(path));
+            TextFile.SaveText(path, "x\r\n\r\ny");
+            Assert.Equal("x\r\n\r\ny\r\n", TextFile.LoadText(path));
 
             events.Clear();
             Assert.False(file.Load(Path.Combine(_dir, "missing.txt")));

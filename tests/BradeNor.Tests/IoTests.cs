@@ -178,11 +178,11 @@ namespace BradeNor.Tests
         public void TextDocumentsRoundTripInClearAndSecureText()
         {
             string name = Path.Combine(_folder, "clear.txt");
-            var manager = new TextDocumentManager(name) { Text = "first line\r\nsecond line" };
+            var manager = new TextDocumentManager(name) { Text = "first line\r\n\r\nsecond line\r\n" };
             Assert.True(manager.Save());
             var reader = new TextDocumentManager(name);
             Assert.True(reader.Load());
-            Assert.Equal(manager.Text, reader.Text);
+            Assert.Equal("first line\r\n\r\nsecond line\r\n", reader.Text);
 
             name = Path.Combine(_folder, "secure.txt");
             var secure = new SecureTextDocument { FileName = name, Text = "secret text" };

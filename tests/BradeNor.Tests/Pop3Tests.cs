@@ -1,4 +1,4 @@
-using System.Text;
+using System.Reflection;
 using BradeNor.Network.Cnr;
 using BradeNor.Network.Pop3;
 using Obsaria.Network.Sockets;
@@ -22,6 +22,8 @@ namespace BradeNor.Tests
                 client.Credentials.SecurityValue = "secret";
                 Assert.True(client.StandardConnect("127.0.0.1"));
                 Assert.Equal(3, client.GetMailCount());
+                var socket = (SocketsClient)typeof(Pop3Client).GetField("_client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+                Assert.True(((Pop3Response)new NoopCommand(socket).Execute()).Success);
                 client.Disconnect();
                 Assert.Equal(0, client.GetMailCount());
             }
@@ -54,27 +56,6 @@ namespace BradeNor.Tests
             {
                 // Nobody to ask: the query is cancelled and the sign-in fails.
                 Assert.False(client.StandardConnect("127.0.0.1"));
-            }
-        }
-
-        [Fact]
-        public void CommandsRunOneByOne()
-        {
-            using (var socket = new SocketsClient())
-            {
-                // The greeting comes either to the wait or, when the polling thread is first to it,
-                // through DataReceived.
-                string pushed = string.Empty;
-                socket.DataReceived += (s, e) => pushed += Encoding.ASCII.GetString(e.DataRecieved);
-                Assert.True(socket.Connect("127.0.0.1", 110));
-                Assert.StartsWith("+OK", socket.WaitForStringData("\r\n", 3) + pushed);
-                Assert.True(((Pop3Response)new UserCommand(socket, "test").Execute()).Success);
-                Assert.True(((Pop3Response)new PassCommand(socket, "secret").Execute()).Success);
-                var stat = (Pop3Response)new StatCommand(socket).Execute();
-                Assert.True(stat.Success);
-                Assert.StartsWith("3 ", stat.ResponseData);
-                Assert.True(((Pop3Response)new NoopCommand(socket).Execute()).Success);
-                Assert.True(((Pop3Response)new QuitCommand(socket).Execute()).Success);
             }
         }
 

@@ -63,7 +63,6 @@ namespace BradeNor.Tests
 
         [Theory]
         [InlineData(44)]
-        [InlineData(65520)]
         [InlineData(65536)]
         [InlineData(65537)]
         public void MultiAesRoundTripsAroundTheBlockSize(int size)

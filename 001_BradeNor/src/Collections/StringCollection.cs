@@ -260,11 +260,10 @@ namespace BradeNor.Collections {
 			if (original.Length > 0) {
 				this.Clear();
 				if (delimiter.Length > 1) {
-					// Only a trailing two-character delimiter is trimmed. Split then breaks on
-					// each character of the delimiter separately, so with ", " the text "a, b"
-					// gives "a", "" and "b".
-					if (original.Substring(original.Length-2,2) == delimiter) original = original.Substring(0,original.Length-2); // Remove the last delimiter.
-					base.AddRange(original.Split(delimiter.ToCharArray()));
+					// A trailing delimiter is trimmed, and Split breaks on the whole delimiter, so
+					// with ", " the text "a, b" gives "a" and "b".
+					if (original.EndsWith(delimiter,StringComparison.Ordinal)) original = original.Substring(0,original.Length-delimiter.Length); // Remove the last delimiter.
+					base.AddRange(original.Split(new string[] {delimiter},StringSplitOptions.None));
 				} else {
 					do {
 						nextDelimiter = original.IndexOf(delimiter,index);
@@ -364,7 +363,7 @@ namespace BradeNor.Collections {
 
 			// The loop walks backwards so removals do not shift indexes still to be visited.
 			for (index = this.Count - 1; index >= 0; index--) {
-				if (this[index].Trim() == string.Empty) this.Remove(index);
+				if (this[index] != null && this[index].Trim() == string.Empty) this.Remove(index);
 			}
 		}
 

@@ -20,7 +20,9 @@ namespace BradeNor.Collections {
 		/// Initializes an instance of the <c>UniqueStringCollection</c> class and parses the specified string using the provided delimiter.
 		/// </summary>
 		/// <remarks>If the delimiter is more than one character long, quotes will not be used.</remarks>
-		public UniqueStringCollection(string itemToParse,string delimiter) : base(itemToParse,delimiter) {}
+		public UniqueStringCollection(string itemToParse,string delimiter) : base() {
+			this.AddRange(new StringCollection(itemToParse,delimiter));
+		}
 
 
 		/// <summary>
@@ -40,8 +42,9 @@ namespace BradeNor.Collections {
 			// reference, AddRange(string[]) or Parse are not checked for duplicates.
 			int index = -1;
 
-			// IndexOf uses exact string equality, so "A" and "a" are both kept.
-			if(this.IndexOf(newValue) == -1) index = base.Add(newValue);
+			// The comparison ignores case, so "A" and "a" are one item.
+			foreach (string item in this) if (string.Compare(item,newValue,true) == 0) return index;
+			index = base.Add(newValue);
 			return index;
 		}
 

@@ -211,6 +211,7 @@ namespace BradeNor
 
             // This is the only place, apart from disposal, that sets Cleared to true; setters
             // reset it through SetDirty.
+            OnClearing(EventArgs.Empty);
             _cleared = true;
 
         }

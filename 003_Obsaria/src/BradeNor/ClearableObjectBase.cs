@@ -94,8 +94,9 @@ namespace BradeNor
         /// </summary>
         public virtual void Clear()
         {
-            // Only marks the flag; derived types that hold data clear it themselves and then call
-            // this base.
+            // Raises Clearing and marks the flag; derived types that hold data clear it themselves
+            // and then call this base.
+            OnClearing(EventArgs.Empty);
             _cleared = true;
         }
 

@@ -245,10 +245,10 @@ namespace BradeNor.Threading
 				// Both flags are set before Start so the worker loop sees them on its first test.
 				_executionFlag = true;
 				_cancelIndicator = false;
-				_executionThread.Start();
-				// TaskStart is raised on the caller's thread after the worker has started, so the
-				// worker may already be running when handlers see this event.
+				// TaskStart is raised on the caller's thread before the worker starts, so handlers
+				// see it ahead of any event of the task.
 				OnTaskStart(EventArgs.Empty);
+				_executionThread.Start();
 			}
 			Thread.EndCriticalRegion();
 		}
