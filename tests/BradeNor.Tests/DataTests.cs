@@ -127,6 +127,9 @@ namespace BradeNor.Tests
                 Assert.True(actor.TestConnectivity());
                 Assert.Equal(6, successes);
             }
+            // psqlODBC's Servername= form has no Server key, so there is just no background socket.
+            using (var actor = new OdbcDataActor(ConnectString.Replace("Server=", "Servername=")))
+                Assert.Equal(1, actor.GetTable("SELECT 1").Rows.Count);
         }
 
         [Fact]
@@ -219,6 +222,13 @@ namespace BradeNor.Tests
                 procedure[0] = null;
                 Assert.Equal(3, actor.ExecuteStoredProcedure(procedure).DataTableResult.Rows.Count);
                 Assert.Equal(new[] { "lo" }, requested);
+
+                // A failed call rolls back and raises TransactionRollback once.
+                int rollbacks = 0;
+                procedure.TransactionRollback += (s, e) => rollbacks++;
+                procedure[0] = "x";
+                Assert.False(actor.ExecuteStoredProcedure(procedure).Success);
+                Assert.Equal(1, rollbacks);
             }
         }
 

@@ -65,6 +65,9 @@ namespace BradeNor.Tests
             Assert.Equal(new[] { "a", "plus", "arrow3", "b" }, parser.Parse(Tokens("a+-->b")));
             // A pattern begun and then broken falls back to each token's own rule, or to data.
             Assert.Equal(new[] { "a", "dash", "dash", "b", ">" }, parser.Parse(Tokens("a--b>")));
+            // So does a pattern left unfinished at the end of the input, or begun by its last token.
+            Assert.Equal(new[] { "a", "dash", "dash" }, parser.Parse(Tokens("a--")));
+            Assert.Equal(new[] { "dash" }, parser.Parse(Tokens("-")));
             Assert.Empty(parser.Parse(Tokens(string.Empty)));
         }
 

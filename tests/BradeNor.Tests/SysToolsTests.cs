@@ -15,7 +15,7 @@ namespace BradeNor.Tests
     public class SysToolsTests
     {
         [Fact]
-        public void RegistrySettingsRoundTripUnderCurrentUser()
+        public void RegistrySettingsAndValuesRoundTrip()
         {
             string app = "BradeNorTests" + Guid.NewGuid().ToString("N");
             try
@@ -25,10 +25,20 @@ namespace BradeNor.Tests
                 Assert.Equal("main", RegistryOps.ReadSetting(app, "Window", "Title", string.Empty));
                 Assert.Equal(640, RegistryOps.ReadSetting(app, "Window", "Width", 0));
                 Assert.Equal(string.Empty, RegistryOps.ReadSetting(app, "Missing", "Title", string.Empty));
+
+                // As root, Mono's HKLM (a file store) is writable. A DWORD or QWORD value gives its text.
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + app))
+                {
+                    key.SetValue("Count", 7);
+                    key.SetValue("Size", 8L, RegistryValueKind.QWord);
+                }
+                Assert.Equal("7", RegistryOps.GetValueForSoftwareKey(app, "Count"));
+                Assert.Equal("8", RegistryOps.GetValueForLocalMachineKey(@"SOFTWARE\" + app, "Size"));
             }
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\" + app, false);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\" + app, false);
             }
         }
 

@@ -94,8 +94,8 @@ namespace BradeNor.Data
             String source = null;
 
             builder = _provider.CreateConnectStringBuilder(_connectString);
-            // The Server value is the host name for the background socket.
-            source = (String)builder["Server"];
+            // The Server value, if the string has one, is the host name for the background socket.
+            source = builder.ContainsKey("Server") ? (String)builder["Server"] : null;
 
             // Open background connection to server, if one exists.
             OpenBackgroundConnection(source);

@@ -417,6 +417,7 @@ public abstract class StoredProcedureBase : DisposableObjectBase
     catch (Exception exception)
     {
       transaction.Rollback();
+      OnTransactionRollback(new ExceptionEventArgs(exception));
       OnDataException(new DataExceptionEventArgs(exception));
       result.Success = false;
       result.LastException = exception;

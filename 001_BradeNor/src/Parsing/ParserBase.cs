@@ -128,8 +128,9 @@ namespace BradeNor.Parsing
 					if(tmpList.Count == 0)
 					{
 						//Determine if the token in the starting position
-						//of the rule pattern
-						if(_rules.IsTokenInRulePatternStart(token))
+						//of the rule pattern (the last token can only be
+						//handed on, as below)
+						if(_rules.IsTokenInRulePatternStart(token) && i + 1 < totalTokens)
 						{
 							//Add the token to the temp list for further analysis
 							tmpList.Add(token);
@@ -176,8 +177,9 @@ namespace BradeNor.Parsing
 						}
 						else
 						{
-							//No pattern found
-							if(!_rules.IsInPattern(tmpList))
+							//No pattern found, or none can be finished
+							//since the input ends here
+							if(!_rules.IsInPattern(tmpList) || i + 1 == totalTokens)
 							{
 								//No, then we need to analyze each
 								//of the tokens currently in tmpList

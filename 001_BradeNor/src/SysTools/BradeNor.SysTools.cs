@@ -209,11 +209,10 @@ namespace BradeNor.SysTools {
 		private void SetProcessName() {
 			int pos = 0;
 
-			// Removes quotes before splitting. The first '-' anywhere in the path separates the
-			// arguments, so a hyphen inside a folder or file name splits the path in the wrong
-			// place.
+			// Removes quotes before splitting. The arguments begin at the first '-' that follows a
+			// space, so a hyphen inside a folder or file name stays in the path.
 			this._path = this._path.Replace("\"", string.Empty);
-			pos = this._path.IndexOf("-");
+			pos = this._path.IndexOf(" -");
 			if (pos != -1) {
 				this._commandParams = this._path.Substring(pos, this._path.Length-pos).Trim();
 				this._path = this._path.Substring(0, pos).Trim();

@@ -696,9 +696,10 @@ namespace BradeNor.SysTools
                     // Only the first returned instance is read.
                     wmiResult = wmiResultArray[0];
 
-                    // Each cast unboxes, so the stored value must have exactly the cast type. A
-                    // mismatch throws InvalidCastException, which ends Populate at that field with
-                    // the earlier fields already set.
+                    // Each cast unboxes, so the stored value must have exactly the cast type. The
+                    // numbers whose WMI type differs from their field, or that may be null (stored
+                    // as an int 0), are read with Convert instead; the strings kept in int fields
+                    // are parsed, and give 0 when null (stored as "") or not a number.
                     this._bootDevice = (string)wmiResult["BootDevice"].OriginalData;
 
                     this._buildNumber = (string)wmiResult["BuildNumber"].OriginalData;
@@ -753,7 +754,7 @@ namespace BradeNor.SysTools
                     // ParseDate throws on an empty or short string, ending population here.
                     this._installDate = ParseDate((string)wmiResult["InstallDate"].OriginalData);
 
-                    this._largeSystemCache = (uint)wmiResult["LargeSystemCache"].OriginalData;
+                    this._largeSystemCache = Convert.ToUInt32(wmiResult["LargeSystemCache"].OriginalData);
 
                     this._lastBootUpTime = ParseDate((string)wmiResult["LastBootUpTime"].OriginalData);
 
@@ -770,7 +771,7 @@ namespace BradeNor.SysTools
                     // Name is kept in the base class, not in a field of this class.
                     base.Name = (string)wmiResult["Name"].OriginalData;
 
-                    this._numberOfLicensedUsers = (int)wmiResult["NumberOfLicensedUsers"].OriginalData;
+                    this._numberOfLicensedUsers = Convert.ToInt32(wmiResult["NumberOfLicensedUsers"].OriginalData);
 
                     this._numberOfProcesses = (uint)wmiResult["NumberOfProcesses"].OriginalData;
 
@@ -780,15 +781,15 @@ namespace BradeNor.SysTools
 
                     this._osLanguage = (uint)wmiResult["OSLanguage"].OriginalData;
 
-                    this._osProductSuite = (int)wmiResult["OSProductSuite"].OriginalData;
+                    this._osProductSuite = Convert.ToInt32(wmiResult["OSProductSuite"].OriginalData);
 
                     this._osType = (ushort)wmiResult["OSType"].OriginalData;
 
-                    this._otherTypeDescription = (int)wmiResult["OtherTypeDescription"].OriginalData;
+                    int.TryParse((string)wmiResult["OtherTypeDescription"].OriginalData, out this._otherTypeDescription);
 
-                    this._plusProductID = (int)wmiResult["PlusProductID"].OriginalData;
+                    int.TryParse((string)wmiResult["PlusProductID"].OriginalData, out this._plusProductID);
 
-                    this._plusVersionNumber = (int)wmiResult["PlusVersionNumber"].OriginalData;
+                    int.TryParse((string)wmiResult["PlusVersionNumber"].OriginalData, out this._plusVersionNumber);
 
                     this._primary = (bool)wmiResult["Primary"].OriginalData;
 
@@ -819,7 +820,7 @@ namespace BradeNor.SysTools
                     this._systemDrive = (string)wmiResult["SystemDrive"].OriginalData;
 
                     // This is retrieved in *KB*
-                    this._totalSwapSpaceSize = (int)wmiResult["TotalSwapSpaceSize"].OriginalData;
+                    this._totalSwapSpaceSize = Convert.ToInt32(wmiResult["TotalSwapSpaceSize"].OriginalData);
 
                     // This is retrieved in *KB*
                     this._totalVirtualMemorySize = (ulong)wmiResult["TotalVirtualMemorySize"].OriginalData;

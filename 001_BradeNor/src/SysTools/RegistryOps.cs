@@ -218,8 +218,8 @@ namespace BradeNor.SysTools
         }
 
         /// <summary>
-        /// Reads under HKLM\SOFTWARE read-only. The value must be a string kind or the cast fails;
-        /// a missing value gives an empty string.
+        /// Reads under HKLM\SOFTWARE read-only. A value that is not a string gives its text; a
+        /// missing value gives an empty string.
         /// </summary>
         public static string GetValueForSoftwareKey(string sKey, string itemName)
         {
@@ -239,7 +239,7 @@ namespace BradeNor.SysTools
 
             if (key != null)
             {
-                returnValue = (string)key.GetValue(itemName, string.Empty);
+                returnValue = key.GetValue(itemName, string.Empty).ToString();
                 key.Close();
             }
 
@@ -251,7 +251,7 @@ namespace BradeNor.SysTools
 
         /// <summary>
         /// A missing value gives an empty string. A multi-string value is joined with CRLF after
-        /// every line, so {"a","b"} becomes "a\r\nb\r\n".
+        /// every line, so {"a","b"} becomes "a\r\nb\r\n". Other values give their text.
         /// </summary>
         public static string GetValueForLocalMachineKey(string keyName, string itemName)
         {
@@ -298,7 +298,7 @@ namespace BradeNor.SysTools
                 }
 
                 else
-                    tempString = (string)tempData;
+                    tempString = tempData.ToString();
 
                 localMachine.Close();
             }
