@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 
-PACKAGES="mono-complete xvfb xauth libgdiplus unzip"
+PACKAGES="mono-complete xvfb xauth libgdiplus unzip zip"
 PACKAGES="$PACKAGES postgresql odbc-postgresql unixodbc"   # data tests
 PACKAGES="$PACKAGES gcc"   # builds the Windows DLL stand-in, stubs/win32
 PACKAGES="$PACKAGES dovecot-pop3d"   # POP3 tests

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BradeNor.IO;
@@ -114,8 +115,10 @@ namespace BradeNor.Tests
             Assert.Equal("text", stream.ReadString());
             Assert.True(stream.ReadBoolean());
 
+            stream.Seek(4, SeekOrigin.Begin);
             var clone = stream.Clone();
             Assert.Equal(stream.Length, clone.Length);
+            Assert.Equal(4, clone.Position);
 
             string target = Path.Combine(_folder, "saved.bin");
             File.WriteAllText(target, "older content that is longer than the stream");
@@ -138,6 +141,19 @@ namespace BradeNor.Tests
             Assert.Equal(stream.Length, new FileInfo(target).Length);
             stream.Seek(0, SeekOrigin.Begin);
             Assert.Equal(1234, stream.ReadInt32());
+
+            // Shrinking below the bound pages the data back into memory, which can grow again.
+            string temp = ((FileStream)stream.BaseStream).Name;
+            var events = new List<string>();
+            stream.PageIn += (s, e) => events.Add("in");
+            stream.PageOut += (s, e) => events.Add("out");
+            stream.PageComplete += (s, e) => events.Add("complete");
+            stream.SetLength(1000);
+            Assert.Equal(new[] { "in", "complete" }, events);
+            Assert.False(File.Exists(temp));
+            stream.Seek(0, SeekOrigin.End);
+            stream.Write(5678);
+            Assert.Equal(1004, stream.Length);
             stream.Close();
             File.Delete(target);
         }
@@ -159,6 +175,17 @@ namespace BradeNor.Tests
 
             var wrong = new AiSecureFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = iv };
             Assert.Throws<Exception>(() => wrong.Load());
+
+            // A document saved twice is still encrypted under its password the second time.
+            var document = new SecureDocument { FileName = Path.Combine(_folder, "document.dat"), Text = "first" };
+            document.SetPassword("pass");
+            Assert.True(document.SaveDocument());
+            document.Text = "second";
+            Assert.True(document.SaveDocument());
+            var reopened = new SecureDocument { FileName = document.FileName };
+            reopened.SetPassword("pass");
+            Assert.True(reopened.LoadDocument());
+            Assert.Equal("second", reopened.Text);
         }
 
         [Fact]
@@ -195,6 +222,12 @@ namespace BradeNor.Tests
             var wrongReader = new SecureTextDocument { FileName = name };
             wrongReader.SetPassword("wrong password");
             Assert.False(wrongReader.Load());
+
+            var empty = new SecureTextDocument { FileName = name, Text = "" };
+            empty.SetPassword("correct horse");
+            Assert.True(empty.Save());
+            Assert.True(secureReader.Load());
+            Assert.Equal("", secureReader.Text);
         }
     }
 }

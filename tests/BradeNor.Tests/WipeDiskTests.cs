@@ -93,27 +93,27 @@ namespace BradeNor.Tests
                 string fill = Path.Combine(mount, "~CS.bin");
 
                 int percent = -1;
+                long written = 0;
                 using (var wipe = new DiskWriteOperation(drive, (byte[])pattern.Clone()))
                 {
-                    wipe.Update += (s, e) => percent = e.PercentComplete;
+                    wipe.Update += (s, e) => { percent = e.PercentComplete; written = new FileInfo(fill).Length; };
                     wipe.BeginWriteOperation();
                     wipe.EndWriteOperation();
                     Assert.Equal(wipe.MaxBytes, wipe.Position);
                 }
                 Assert.Equal(100, percent);
-                Assert.True(new DriveInfo(mount).AvailableFreeSpace < 64 * 1024);
-                byte[] written = File.ReadAllBytes(fill);
-                Assert.True(written.Length > 8 * 1024 * 1024 - 64 * 1024);
-                Assert.Equal(pattern, written.Take(3));
-                Assert.True(written.All(b => Array.IndexOf(pattern, b) >= 0));
+                Assert.True(written > 8 * 1024 * 1024 - 64 * 1024);
+                // The fill file is deleted once written, so the space is free again.
+                Assert.False(File.Exists(fill));
+                Assert.True(new DriveInfo(mount).AvailableFreeSpace > 8 * 1024 * 1024 - 64 * 1024);
 
                 using (var wipe = new DiskWriteOperation(new DriveInfo(mount), (byte[])pattern.Clone()))
                 {
-                    wipe.Update += (s, e) => wipe.CancelOperation = true;
+                    wipe.Update += (s, e) => { wipe.CancelOperation = true; written = new FileInfo(fill).Length; };
                     wipe.BeginWriteOperation();
                     wipe.EndWriteOperation();
                     Assert.True(wipe.Position < wipe.MaxBytes);
-                    Assert.Equal(wipe.Position, new FileInfo(fill).Length);
+                    Assert.Equal(wipe.Position, written);
                 }
             }
             finally

@@ -63,15 +63,30 @@ namespace BradeNor.Tests
             return files;
         }
 
+        // Runs a system tool with input on its standard input and returns its standard output.
+        private static byte[] Run(string tool, string arguments, byte[] input)
+        {
+            var process = Process.Start(new ProcessStartInfo(tool, arguments)
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            process.StandardInput.BaseStream.Write(input, 0, input.Length);
+            process.StandardInput.Close();
+            var output = new MemoryStream();
+            process.StandardOutput.BaseStream.CopyTo(output);
+            process.WaitForExit();
+            Assert.Equal(0, process.ExitCode);
+            return output.ToArray();
+        }
+
         [Fact]
         public void AnArchiveTheLibraryWritesIsReadBackByItAndByOtherZipReaders()
         {
             DateTime before = DateTime.Now.AddSeconds(-2);
-            byte[] archive = WriteArchive(("docs/a.txt", Text), ("b.bin", Noise));
+            byte[] archive = WriteArchive(("docs/a.txt", Text), ("b.bin", Noise), ("empty", new byte[0]));
 
             var read = ReadArchive(archive);
-            Assert.Equal(new[] { "docs/a.txt", "b.bin" }, read.Keys);
+            Assert.Equal(new[] { "docs/a.txt", "b.bin", "empty" }, read.Keys);
             Assert.Equal(Text, read["docs/a.txt"].Data);
+            Assert.Empty(read["empty"].Data);
             Assert.Equal(Noise, read["b.bin"].Data);
             Assert.InRange(read["b.bin"].Modified, before, DateTime.Now);
 
@@ -86,21 +101,19 @@ namespace BradeNor.Tests
 
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
             File.WriteAllBytes(path, archive);
-            try
-            {
-                var unzip = Process.Start(new ProcessStartInfo("unzip", "-p " + path + " docs/a.txt")
-                    { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-                unzip.StandardInput.Close();
-                string output = unzip.StandardOutput.ReadToEnd();
-                unzip.WaitForExit();
-                Assert.Equal(0, unzip.ExitCode);
-                Assert.Equal(Encoding.ASCII.GetString(Text), output);
-            }
+            try { Assert.Equal(Text, Run("unzip", "-p " + path + " docs/a.txt empty", new byte[0])); }
             finally { File.Delete(path); }
+
+            var extra = new MemoryStream();
+            Assert.True(new ZipArchiveExtraDataRecord(Text).Save(new BinaryWriter(extra)));
+            Assert.Equal(new byte[] { 0x50, 0x4B, 0x06, 0x08 }, extra.ToArray().Take(4));
+            var record = new ZipArchiveExtraDataRecord();
+            Assert.True(record.Load(new BinaryReader(new MemoryStream(extra.ToArray()))));
+            Assert.Equal(Text, record.ExtraFieldData);
         }
 
         [Fact]
-        public void AnArchiveThatZipArchiveWritesIsReadByTheLibrary()
+        public void AnArchiveThatOtherZipWritersMakeIsReadByTheLibrary()
         {
             var modified = new DateTime(2001, 2, 3, 4, 5, 6);
             var stream = new MemoryStream();
@@ -118,6 +131,16 @@ namespace BradeNor.Tests
             Assert.Equal(Text, read["a.txt"].Data);
             Assert.Equal(Noise, read["sub/b.bin"].Data);
             Assert.Equal(modified, read["sub/b.bin"].Modified);
+
+            // zip writing to a pipe puts the sizes in a data descriptor; -0 stores the data as it is.
+            Assert.Equal(Text, ReadArchive(Run("zip", "-q -fz- - -", Text))["-"].Data);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            try
+            {
+                Run("zip", "-q -0 -fz- " + path + " -", Noise);
+                Assert.Equal(Noise, ReadArchive(File.ReadAllBytes(path))["-"].Data);
+            }
+            finally { File.Delete(path); }
         }
 
         [Fact]

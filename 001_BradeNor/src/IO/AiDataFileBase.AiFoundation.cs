@@ -541,7 +541,7 @@ namespace BradeNor.IO
 		{
 			BinaryWriter writerInstance = null;
 			ValidatedDataContainerCollection dataList = null;
-			bool dataSaved = false;
+			bool dataSaved = true;
 			ProgressEventArgs eventData = null;
 			int itemCounter = 0;
 			int collectionCount = 0;
@@ -558,8 +558,8 @@ namespace BradeNor.IO
 			eventData = new ProgressEventArgs();
 			collectionCount = dataList.Count;
 
-			//write the data container collection to the output stream
-			do
+			//write the data container collection to the output stream; empty data writes no block
+			while (itemCounter < collectionCount && dataSaved == true)
 			{
 				//raise the progress event
 				eventData.PercentComplete = (int)(((float)itemCounter/(float)collectionCount) * 100);
@@ -594,7 +594,7 @@ namespace BradeNor.IO
 				itemCounter++;
 
 				//loop until the last item or the save data flag is set to false
-			} while (itemCounter < collectionCount && dataSaved == true);
+			}
 
 			if (dataSaved == true)
 				OnFileSaveComplete(System.EventArgs.Empty);

@@ -87,8 +87,9 @@ namespace BradeNor.IO
 		{
 			AiSecureFile file = new AiSecureFile(_fileName);
 
-			file.Key = _key;
-			file.IV = _iv;
+			// The file zeroes its key and IV when disposed, so it is handed copies.
+			file.Key = (byte[])_key.Clone();
+			file.IV = (byte[])_iv.Clone();
 			return file;
 		}
 	}

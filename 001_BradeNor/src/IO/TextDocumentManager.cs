@@ -203,12 +203,13 @@ namespace BradeNor.IO {
 			if (this._document is ClearTextDocument) {
 				document = new SecureTextDocument();
 				document.FileName = this._document.FileName;
-				document.SetPassword(userPassword);
+				document.SetPassword(this._documentPassword.Value);
 				// The text must be copied before the old document is disposed below.
 				document.Text = this._document.Text;
 				((IDisposable)this._document).Dispose();
 				this._document = null;
 				this._document = document;
+				this._type = TextDocumentType.SecureText;
 			}
 		}
 

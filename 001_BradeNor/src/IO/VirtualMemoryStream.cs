@@ -593,12 +593,11 @@ namespace BradeNor.IO
         {
             VirtualMemoryStream newStream = null;
 
-            // Clone does not set the clone's position; after CopyTo, the new stream is left at its
-            // end and not at this stream's position.
             _streamPointer.Flush();
 
             newStream = new VirtualMemoryStream();
             CopyTo(newStream);
+            newStream.Position = _streamPointer.Position;
 
             return newStream;
         }
@@ -1529,9 +1528,10 @@ namespace BradeNor.IO
         {
             if (_memoryStream == null)
             {
-                // A MemoryStream over a given array cannot grow, so writing past the content
-                // length fails until the data moves to a file.
-                _memoryStream = new MemoryStream(content);
+                // The content is copied into a stream that can grow, so writes may pass its end.
+                _memoryStream = new MemoryStream(content.Length);
+                _memoryStream.Write(content, 0, content.Length);
+                _memoryStream.Position = 0;
                 _reader = new BinaryReader(_memoryStream);
                 _writer = new BinaryWriter(_memoryStream);
                 _tempFileName = string.Empty;
@@ -1796,9 +1796,9 @@ namespace BradeNor.IO
         private void TransferToMemoryStream(int maxBytes)
         {
             long savedPosition = 0;
+            byte[] content = null;
 
-            // The move from disk to memory raises PageOut, not PageIn.
-            OnPageOut(EventArgs.Empty);
+            OnPageIn(EventArgs.Empty);
 
             lock (this)
             {
@@ -1810,25 +1810,25 @@ namespace BradeNor.IO
                 // Buffered writes are flushed before the rewind so ReadBytes sees every byte.
                 _writer.Flush();
                 _fileStream.Seek(0, System.IO.SeekOrigin.Begin);
-                // Reads at most maxBytes from the start; the memory stream is built over that
-                // array and so has a fixed size.
-                InitializeMemoryStream(_reader.ReadBytes(maxBytes));
+                // Reads at most maxBytes from the start.
+                content = _reader.ReadBytes(maxBytes);
 
-                if (_memoryStream != null)
-                {
-                    this._streamPointer = _memoryStream;
-                    // If savedPosition is past the shortened length, later reads return 0.
-                    _streamPointer.Position = savedPosition;
-                }
-
-                // The old reader and writer still point at the closed file until
-                // InitializeMemoryStream runs; it ran above and replaced them.
+                // The file is closed and deleted before InitializeMemoryStream drops its stream
+                // and name.
                 _fileStream.Close();
                 _fileStream.Dispose();
                 _fileStream = null;
 
                 SafeDeleteTempFile();
                 _tempFileName = string.Empty;
+
+                InitializeMemoryStream(content);
+                if (_memoryStream != null)
+                {
+                    this._streamPointer = _memoryStream;
+                    // If savedPosition is past the shortened length, later reads return 0.
+                    _streamPointer.Position = savedPosition;
+                }
 
                 _lock.ReleaseLock();
                 _lock = null;

@@ -218,8 +218,9 @@ namespace BradeNor.IO.WipeDisk
 			} while (this._ByteCount <  this._MaxSize & this._Cancel != true);
 
 			DoUpdate();
-			// The file is closed but left on the drive.
+			// The file is closed and deleted, so the wiped space is free again.
 			_File.Close();
+			File.Delete(TempFile);
 			GC.Collect();
 		}
 		

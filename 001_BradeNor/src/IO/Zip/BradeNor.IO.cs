@@ -311,7 +311,7 @@ namespace BradeNor.IO.Zip {
 		#region "Private Fields"
 		private int _extraFieldLength;
 		private byte[] _extraFieldData;
-		private byte[] _signature = new byte[0];
+		private byte[] _signature = new byte[] {80,75,6,8};
 		#endregion
 
 		#region "Constructors"
@@ -415,8 +415,6 @@ namespace BradeNor.IO.Zip {
 			bool retVal = false;
 
 			try	{
-				// Writes the signature as it was last loaded. A record that was never loaded
-				// starts with an empty signature, so no signature bytes are written.
 				writer.Write(this._signature);
 				if (this._extraFieldLength > 0) {
 					writer.Write(this._extraFieldLength);

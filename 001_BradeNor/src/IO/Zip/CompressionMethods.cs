@@ -5,6 +5,7 @@ namespace BradeNor.IO.Zip
 	/// </summary>
 	public enum CompressionMethods : short
 	{
+		Stored = 0,
 		Deflated = 8
 	}
 }

@@ -25,7 +25,8 @@ namespace BradeNor.IO.Zip
 		// Instance Variables
 		private ZipLocalFileHeader _localHeader = null;
 		/// <summary>
-		/// Raw deflate bytes without any zlib wrapper, the form DeflateStream reads and writes.
+		/// Raw deflate bytes without any zlib wrapper, the form DeflateStream reads and writes (the
+		/// data itself for a stored entry).
 		/// Null until Compress, a Load with loadData, or the CompressedData setter fills it.
 		/// </summary>
 		private byte[] _compressedData = null;
@@ -142,7 +143,9 @@ namespace BradeNor.IO.Zip
 			stream = new System.IO.MemoryStream(_compressedData);
 			defstream = new System.IO.Compression.DeflateStream(stream, 
 				System.IO.Compression.CompressionMode.Decompress);
-			reader = new System.IO.BinaryReader(defstream);
+			// A stored entry (method 0) holds the data as it is, so only other methods are inflated.
+			reader = new System.IO.BinaryReader(_localHeader.CompressionMethod == CompressionMethods.Stored ?
+				(System.IO.Stream)stream : defstream);
 			// Reads at most UncompressedSize bytes. If the deflate stream ends sooner, the array
 			// is shorter and no error is raised.
 			decompressedData = reader.ReadBytes(_localHeader.UncompressedSize);
@@ -185,6 +188,10 @@ namespace BradeNor.IO.Zip
 			_localHeader.LastModifiedTime = msdd.Time;			
 
 			_compressedData = stream.ToArray();
+			// DeflateStream writes nothing for empty input; an empty deflate stream is the final
+			// empty block 03 00.
+			if (_compressedData.Length == 0)
+				_compressedData = new byte[] {3, 0};
 			// The size comes from the finished output, so it matches exactly what Save writes.
 			_localHeader.CompressedSize = _compressedData.Length;
 			// 20 is zip version 2.0, the minimum a reader needs for deflate.
@@ -273,6 +280,9 @@ namespace BradeNor.IO.Zip
 				{
 					_dataDescriptor = new ZipDataDescriptor();
 					_dataDescriptor.Load(reader);
+					// A local header that left the size 0 (bit 3) takes it from the descriptor.
+					if (_localHeader.UncompressedSize == 0)
+						_localHeader.UncompressedSize = _dataDescriptor.UncompressedSize;
 				}
 			}
 
