@@ -1,11 +1,28 @@
 /*
- * Stand-in for msvcrt.dll's fgetws and fputws on a binary stream, where a wide character is
- * two bytes (UTF-16, little-endian). Mono maps msvcrt.dll to the C library, whose wchar_t is
- * four bytes; BradeNor.dll.config points these two functions here instead (os="!windows").
+ * Stand-in for msvcrt.dll's fgetwc, fputwc, fgetws and fputws on a binary stream, where a wide
+ * character is two bytes (UTF-16, little-endian). Mono maps msvcrt.dll to the C library, whose
+ * wide characters go by the locale; BradeNor.dll.config points these functions here instead
+ * (os="!windows").
  * Built into libwin32stub.so with the other C files of stubs/win32.
  */
 #include <stdint.h>
 #include <stdio.h>
+
+/* Reads one character; WEOF (0xFFFF) at the end. */
+uint16_t msvcrt_fgetwc(FILE *stream)
+{
+	int low = fgetc(stream);
+	int high = low == EOF ? EOF : fgetc(stream);
+	return high == EOF ? 0xFFFF : (uint16_t)(low | (high << 8));
+}
+
+/* Writes one character; returns it, or WEOF (0xFFFF) on error. */
+uint16_t msvcrt_fputwc(int character, FILE *stream)
+{
+	if (fputc(character & 0xFF, stream) == EOF || fputc((character >> 8) & 0xFF, stream) == EOF)
+		return 0xFFFF;
+	return (uint16_t)character;
+}
 
 /* Reads up to count - 1 characters, stopping after a newline; NULL if nothing was read. */
 uint16_t *msvcrt_fgetws(uint16_t *buffer, int count, FILE *stream)

@@ -30,6 +30,33 @@ namespace BradeNor.Tests
                 Thread.Sleep(50);
                 Assert.Equal(afterStop, Volatile.Read(ref ticks));
             }
+
+            // Stopped by its own handler at every third tick: Stop returns at once, no tick
+            // follows, and the timer runs again when started (the inner timer twice over).
+            int handled = 0;
+            long slowestStop = 0;
+            using (var outer = new HighResolutionTimer(5f))
+            using (var inner = new InternalTimer(0.005f))
+            {
+                Action<Action> stopAtThird = stop =>
+                {
+                    if (Interlocked.Increment(ref handled) % 3 == 0)
+                    {
+                        var stopping = Stopwatch.StartNew();
+                        stop();
+                        slowestStop = Math.Max(slowestStop, stopping.ElapsedMilliseconds);
+                    }
+                };
+                outer.Elapsed += (s, e) => stopAtThird(outer.Stop);
+                inner.Elapsed += (s, e) => stopAtThird(inner.Stop);
+                foreach (Action start in new Action[] { outer.Start, outer.Start, inner.Start, inner.Start })
+                {
+                    start();
+                    Thread.Sleep(200);
+                }
+            }
+            Assert.Equal(12, handled);
+            Assert.InRange(slowestStop, 0, 100);
         }
 
         [Fact]
@@ -84,6 +111,16 @@ namespace BradeNor.Tests
                 Assert.Equal(2, file.ReadBytes(bytes, 2));
                 Assert.Equal(new byte[] { 2, 3 }, bytes);
                 Assert.Equal("héllo\n", file.ReadWideString(20));
+                file.Seek(0, SeekOrigin.End);
+                file.WriteWideCharacter('Q');
+                file.WriteWideCharacter('ß');
+                file.Seek(-4, SeekOrigin.End);
+                var wide = new byte[4];
+                Assert.Equal(4, file.ReadBytes(wide, 4));
+                Assert.Equal(new byte[] { (byte)'Q', 0, 0xDF, 0 }, wide);
+                file.Seek(-4, SeekOrigin.End);
+                Assert.Equal('Q', file.ReadWideCharacter());
+                Assert.Equal('ß', file.ReadWideCharacter());
                 file.Rewind();
                 Assert.Equal(1, file.ReadByte());
                 file.Seek(-1, SeekOrigin.End);

@@ -105,7 +105,7 @@ namespace BradeNor.IO
         {
             ulong countup;
             ulong numberOfClusters;
-            byte[] bitmap = null;
+            BitArray bitmap = null;
             ulong bitmapSize;
             ulong requestedMinClusters;
             long startAddress = 0;
@@ -118,21 +118,20 @@ namespace BradeNor.IO
             countup = 0;
             numberOfClusters = 0;
             bitmapSize = 0;
-            // This loop reads one byte per cluster, so the bitmap is assumed to hold one byte for
-            // each cluster.
-            bitmapSize = ( ulong ) GetVolumeBitmapSize( driveLetter );
+            // The volume map holds one bit per cluster, set when the cluster is in use.
+            bitmap = DiskIoAssistant.GetVolumeMap( driveLetter.ToString() );
 
-            bitmap = DiskIoAssistant.GetVolumeBitmap( driveLetter );
+            bitmapSize = ( ulong ) bitmap.Length;
 
             if( bitmap != null )
             {
                 // Loop through cluster map looking for an open area
                 //  on the disk based on the required space of bytes requested
-                while( true )
+                while( countup + requestedMinClusters < bitmapSize )
                 {
-                    // A non-zero byte means the cluster is in use, and the scan moves on to the
-                    // next one.
-                    if( bitmap[countup] > 0 )
+                    // A set bit means the cluster is in use, and the scan moves on to the next
+                    // one.
+                    if( bitmap[( int ) countup] )
                     {
                         countup += 1; // next
                     }
@@ -147,11 +146,9 @@ namespace BradeNor.IO
                             numberOfClusters += 1;
 
                         }
-                        // The run is counted up to requestedMinClusters + 1, and it reads
-                        // bitmap[countup + numberOfClusters] without checking against the array
-                        // length.
-                        while( bitmap[countup + numberOfClusters] == 0 &&
-                        numberOfClusters <= requestedMinClusters );
+                        // The run is counted up to requestedMinClusters, within the map.
+                        while( numberOfClusters < requestedMinClusters &&
+                        !bitmap[( int ) ( countup + numberOfClusters )] );
 
 
                         // Returns 0 when nothing fits, the same value as a fit that starts at
@@ -220,7 +217,7 @@ namespace BradeNor.IO
         {
             ulong countup;
             ulong numberOfClusters;
-            byte[] bitmap = null;
+            BitArray bitmap = null;
             ulong bitmapSize;
             ulong requestedMinClusters;
             long startAddress = 0;
@@ -233,9 +230,9 @@ namespace BradeNor.IO
             countup = 0;
             numberOfClusters = 0;
             bitmapSize = 0;
-            bitmapSize = ( ulong ) GetVolumeBitmapSize( driveLetter );
+            bitmap = DiskIoAssistant.GetVolumeMap( driveLetter.ToString() );
 
-            bitmap = DiskIoAssistant.GetVolumeBitmap( driveLetter );
+            bitmapSize = ( ulong ) bitmap.Length;
 
             if( bitmap != null )
             {
@@ -243,9 +240,10 @@ namespace BradeNor.IO
                 //  on the disk based on the required space of bytes requested
                 countup = bitmapSize - 1;
 
-                while( true )
+                // Below cluster 0 countup wraps to the largest value, which ends the loop.
+                while( countup >= requestedMinClusters && countup < bitmapSize )
                 {
-                    if( bitmap[countup] > 0 )
+                    if( bitmap[( int ) countup] )
                     {
                         countup -= 1; // next
                     }
@@ -260,16 +258,16 @@ namespace BradeNor.IO
                             numberOfClusters += 1;
 
                         }
-                        // Counts the free run downward from countup, so the start address is the
-                        // highest cluster of the run.
-                        while( bitmap[countup - numberOfClusters] == 0 &&
-                        numberOfClusters <= requestedMinClusters );
+                        // Counts the free run downward from countup, so the space found starts
+                        // numberOfClusters - 1 clusters below it.
+                        while( numberOfClusters < requestedMinClusters &&
+                        !bitmap[( int ) ( countup - numberOfClusters )] );
 
 
                         if( numberOfClusters >= requestedMinClusters )
                         {
 
-                            startAddress = ( long ) countup;
+                            startAddress = ( long ) ( countup + 1 - numberOfClusters );
 
                         }
                         else
@@ -277,9 +275,7 @@ namespace BradeNor.IO
                             countup -= 1; // next
                         }
 
-                        // Don't flow off the end of the free space tables
-                        if( numberOfClusters >= requestedMinClusters ||
-                        countup + requestedMinClusters >= bitmapSize )
+                        if( numberOfClusters >= requestedMinClusters )
                         {
                             break;
                         }
@@ -431,12 +427,12 @@ namespace BradeNor.IO
                         counterToLength += 1;
 
                     }
-                    while( counterToLength < stopper && fatBits[counterToLength] );
+                    while( counterToLength < stopper && !fatBits[counterToLength] );
 
                     counterToLength -= 1;
 
-                    // The length counts from the start up to the last index the inner loop passed.
-                    spaceHolder.ClusterSize = counterToLength - spaceHolder.StartCluster;
+                    // The length counts from the start up to the last clear bit, both included.
+                    spaceHolder.ClusterSize = counterToLength - spaceHolder.StartCluster + 1;
 
 
                     // Runs of length 0 or 1 are dropped.

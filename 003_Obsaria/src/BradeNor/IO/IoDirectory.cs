@@ -165,17 +165,11 @@ namespace BradeNor.IO
             // Bit 0 of the mask is drive A, bit 1 is B, and so on up to bit 25 for Z.
             bits = GlobalMethods._getdrives();
 
-            bitRef = new int[2];
+            bitRef = new int[1];
 
-            // The high 16 bits (drives Q to Z) go into the second int, so they land at BitArray
-            // positions 32 and above.
-            bitRef[1] = ( int ) ( bits >> 16 );
-            // Shifting left by 16 and then dividing by 65536 keeps only the low 16 bits (drives A
-            // to P); for example 0x0000000C gives 12.
-            bitRef[0] = ( int ) ( ( bits << 16 ) / 65536 );
+            bitRef[0] = ( int ) bits;
 
-            // The BitArray is 64 bits long: bits 0 to 15 are A to P, bits 16 to 31 are always
-            // zero, and bits 32 to 41 are Q to Z.
+            // The BitArray is 32 bits long: bit n is drive n, A = 0 to Z = 25.
             returnBitArray = new BitArray( bitRef );
             bitRef = null;
 

@@ -83,11 +83,10 @@ namespace BradeNor.IO
                 LoadDll(fileName);
 
                 //calc our progress
-                _progress = (int)(((double)((float)i) / (double)((float)count)) * (100d));
+                _progress = (int)(((double)((float)(i + 1)) / (double)((float)count)) * (100d));
 
-                // Progress is taken before the increment, so it counts the files finished before
-                // this one. With 200 files it reads 0 after the first and 99 after the last, never
-                // 100.
+                // Progress counts the files finished, this one included, so it reads 100 after
+                // the last.
                 i++;
 
                 //raise our event every 5 files; external handlers  will invoke code to update their

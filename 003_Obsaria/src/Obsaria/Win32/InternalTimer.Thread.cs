@@ -2,6 +2,7 @@
 
 using System;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 #endregion
 
@@ -31,6 +32,8 @@ namespace Obsaria.Win32
 		/// <summary>
 		/// Raises Elapsed each time the interval has passed on the performance counter, until
 		/// Stop clears the run flag, or once when AutoReset is false; then signals the end event.
+		/// A thread that Stop has let go (stopped from its handler) ends without touching the
+		/// timer again, since a handler may also dispose it or start a new thread.
 		/// </summary>
 		private void RunThread()
 		{
@@ -53,7 +56,7 @@ namespace Obsaria.Win32
 					break;
 				}
 				raise_Elapsed(this, EventArgs.Empty);
-				if (!_autoReset)
+				if (!_autoReset || _timeThread != Thread.CurrentThread)
 				{
 					break;
 				}

@@ -133,17 +133,18 @@ namespace Obsaria.Win32
 				LeaveCriticalSection(_ct);
 				// Without an end event the thread is polled every 10 ms with no limit; with one,
 				// the wait is limited to THREAD_TERMINATION_TIMEOUT and the handle is then closed
-				// and zeroed.
+				// and zeroed. Called from the timer thread itself (an Elapsed handler), Stop does
+				// not wait: the thread ends when the handler returns.
 				if (_threadEndEvent == IntPtr.Zero)
 				{
-					while (_timeThread.IsAlive)
+					while (_timeThread.IsAlive && _timeThread != Thread.CurrentThread)
 					{
 						Thread.Sleep(10);
 					}
 				}
 				else
 				{
-					WaitForSingleObject(_threadEndEvent, THREAD_TERMINATION_TIMEOUT);
+					WaitForSingleObject(_threadEndEvent, _timeThread == Thread.CurrentThread ? 0 : THREAD_TERMINATION_TIMEOUT);
 					CloseHandle(_threadEndEvent);
 					_threadEndEvent = IntPtr.Zero;
 				}

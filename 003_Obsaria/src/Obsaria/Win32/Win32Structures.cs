@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Obsaria.Win32
 {
 	/// <summary>
-	/// The kernel32, user32 and C runtime calls behind Kernel32 and SafeGdiHandle.
+	/// The kernel32, user32 and C runtime calls behind Kernel32.
 	/// </summary>
 	internal static unsafe class Win32Structures
 	{

@@ -54,15 +54,15 @@ namespace Obsaria.Win32.Gdi
 		/// </summary>
 		/// <returns></returns>
 		[return:MarshalAs(UnmanagedType.I1)]
-		protected override bool ReleaseHandle()
+		protected override unsafe bool ReleaseHandle()
 		{	
 			// did we release it?
 			bool returnValue = false ; 
 			// check to see if this is already't released
 			if ( this.IsInvalid == false )
 			{
-				// release the handle
-				Win32Structures.CloseHandle ( (int)base.handle ) ; 
+				// release the GDI object
+				Module1.DeleteObject ( (void*)base.handle ) ; 
 				// postition to zero
 				base.SetHandle ( IntPtr.Zero ) ; 
 				// release it
