@@ -51,6 +51,9 @@ internal static unsafe partial class Module1
     internal static extern int select(int nfds, fd_set* readSet, fd_set* writeSet, fd_set* errorSet, timeval* timeOut);
 
     [DllImport("ws2_32.dll")]
+    internal static extern int setsockopt(UInt32 s, int level, int name, sbyte* value, int length);
+
+    [DllImport("ws2_32.dll")]
     internal static extern int getpeername(UInt32 s, sockaddr* name, int* nameLength);
 
     [DllImport("ws2_32.dll")]
@@ -72,8 +75,8 @@ internal static unsafe partial class Module1
 
     #region dnsapi
 
-    [DllImport("dnsapi.dll", CharSet = CharSet.Unicode)]
-    internal static extern int DnsQuery_W(string name, UInt16 type, UInt32 options, IntPtr extra, out IntPtr results, IntPtr reserved);
+    [DllImport("dnsapi.dll", CharSet = CharSet.Ansi)]
+    internal static extern int DnsQuery_A(string name, UInt16 type, UInt32 options, IntPtr extra, out IntPtr results, IntPtr reserved);
 
     [DllImport("dnsapi.dll")]
     internal static extern void DnsRecordListFree(IntPtr recordList, int freeType);

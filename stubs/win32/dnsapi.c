@@ -1,5 +1,5 @@
 /*
- * Stand-in for dnsapi.dll's DnsQuery_W and DnsRecordListFree, so the library's DNS lookup
+ * Stand-in for dnsapi.dll's DnsQuery_A and DnsRecordListFree, so the library's DNS lookup
  * (DnsQuery_W.PerformDnsQuery) runs under Mono on Linux. It is built with the other C files of
  * stubs/win32 into libwin32stub.so, which BradeNor.dll.config maps dnsapi.dll to with
  * os="!windows". Only A records are answered, resolved with getaddrinfo, so the hosts file
@@ -26,8 +26,8 @@
 #define DNS_ERROR_RCODE_NAME_ERROR 9003
 #define DNS_ERROR_RCODE_NOT_IMPLEMENTED 9004
 #define DNS_INFO_NO_RECORDS 9501
-/* Flags: answer section, UTF-8 names. */
-#define RECORD_FLAGS (1 | (2 << 3))
+/* Flags: answer section, ANSI names. */
+#define RECORD_FLAGS (1 | (3 << 3))
 
 #ifdef MAP_32BIT
 #define LOW_MAPPING MAP_32BIT
@@ -46,9 +46,8 @@ static void Put32(uint8_t *at, uint32_t value)
 }
 
 /* The mapping starts with its own size; the records follow at HEADER_SIZE. */
-int32_t DnsQuery_W(const uint16_t *name, uint16_t type, uint32_t options, void *extra, void **results, void *reserved)
+int32_t DnsQuery_A(const char *name, uint16_t type, uint32_t options, void *extra, void **results, void *reserved)
 {
-	char narrowName[256];
 	struct addrinfo hints, *found, *entry;
 	size_t length = 0, size, count = 0, i;
 	uint8_t *block, *record;
@@ -59,19 +58,15 @@ int32_t DnsQuery_W(const uint16_t *name, uint16_t type, uint32_t options, void *
 	if (name == NULL || results == NULL)
 		return ERROR_INVALID_PARAMETER;
 	*results = NULL;
-	for (; name[length] != 0; length++)
-	{
-		if (name[length] > 0x7F || length + 1 >= sizeof narrowName)
-			return ERROR_INVALID_NAME;
-		narrowName[length] = (char)name[length];
-	}
-	narrowName[length] = 0;
+	length = strlen(name);
+	if (length >= 256)
+		return ERROR_INVALID_NAME;
 	if (type != DNS_TYPE_A)
 		return DNS_ERROR_RCODE_NOT_IMPLEMENTED;
 	memset(&hints, 0, sizeof hints);
 	hints.ai_family = AF_INET;
 	hints.ai_socktype = SOCK_STREAM;
-	status = getaddrinfo(narrowName, NULL, &hints, &found);
+	status = getaddrinfo(name, NULL, &hints, &found);
 	if (status == EAI_NONAME)
 		return DNS_ERROR_RCODE_NAME_ERROR;
 	if (status == EAI_NODATA)
@@ -93,7 +88,7 @@ int32_t DnsQuery_W(const uint16_t *name, uint16_t type, uint32_t options, void *
 		return ERROR_OUTOFMEMORY;
 	}
 	Put32(block, (uint32_t)size);
-	memcpy(block + HEADER_SIZE + count * RECORD_SIZE, narrowName, length + 1);
+	memcpy(block + HEADER_SIZE + count * RECORD_SIZE, name, length + 1);
 	for (entry = found, i = 0; entry != NULL; entry = entry->ai_next, i++)
 	{
 		record = block + HEADER_SIZE + i * RECORD_SIZE;

@@ -4,11 +4,13 @@
  * stubs/win32 into libwin32stub.so, which BradeNor.dll.config maps ws2_32.dll to with
  * os="!windows"; the functions whose names libc also has are exported as ws2_socket, ws2_bind
  * and so on, and the config maps those names. Sockets are POSIX sockets, the descriptor serving
- * as the 32-bit SOCKET handle; Winsock's flags, ioctl command, fd_set and error codes are
- * translated. sockaddr and sockaddr_in are laid out alike on both. htons, htonl, ntohs and ntohl
- * are libc's own.
+ * as the 32-bit SOCKET handle; Winsock's flags, ioctl command, fd_set, option numbers and error
+ * codes are translated. sockaddr and sockaddr_in are laid out alike on both. htons, htonl, ntohs
+ * and ntohl are libc's own.
  */
 #include <errno.h>
+#include <netinet/in.h>
+#include <netinet/tcp.h>
 #include <poll.h>
 #include <stdint.h>
 #include <string.h>
@@ -21,6 +23,9 @@
 #define WS_MSG_WAITALL 0x8
 #define WS_FIONREAD 0x4004667F
 #define WS_FD_SETSIZE 64
+#define WS_SOL_SOCKET 0xFFFF
+#define WS_SO_LINGER 0x0080
+#define WS_SO_DONTLINGER (~WS_SO_LINGER)
 #define WSAEINVAL 10022
 #define WSANOTINITIALISED 10093
 
@@ -57,11 +62,30 @@ static const int errorCodes[][2] = {
 	{ EINTR, 10004 }, { EBADF, 10009 }, { EACCES, 10013 }, { EFAULT, 10014 },
 	{ EINVAL, 10022 }, { EMFILE, 10024 }, { EAGAIN, 10035 }, { EINPROGRESS, 10036 },
 	{ EALREADY, 10037 }, { ENOTSOCK, 10038 }, { EMSGSIZE, 10040 }, { EPROTONOSUPPORT, 10043 },
-	{ EOPNOTSUPP, 10045 }, { EAFNOSUPPORT, 10047 }, { EADDRINUSE, 10048 },
+	{ ENOPROTOOPT, 10042 }, { EOPNOTSUPP, 10045 }, { EAFNOSUPPORT, 10047 }, { EADDRINUSE, 10048 },
 	{ EADDRNOTAVAIL, 10049 }, { ENETDOWN, 10050 }, { ENETUNREACH, 10051 },
 	{ ECONNABORTED, 10053 }, { ECONNRESET, 10054 }, { ENOBUFS, 10055 }, { EISCONN, 10056 },
 	{ ENOTCONN, 10057 }, { EPIPE, 10058 }, { ETIMEDOUT, 10060 }, { ECONNREFUSED, 10061 },
 	{ EHOSTUNREACH, 10065 }
+};
+
+/*
+ * Winsock's level and option numbers of the options that SocketOptionFactory offers, and Linux's
+ * for them. The Tcp-level 2 (BsdUrgent), Udp-level 20 (ChecksumCoverage) and IP-level 0x40
+ * (UseLoopback) have none.
+ */
+static const int optionCodes[][4] = {
+	{ WS_SOL_SOCKET, 0x0001, SOL_SOCKET, SO_DEBUG }, { WS_SOL_SOCKET, 0x0002, SOL_SOCKET, SO_ACCEPTCONN },
+	{ WS_SOL_SOCKET, 0x0004, SOL_SOCKET, SO_REUSEADDR }, { WS_SOL_SOCKET, 0x0008, SOL_SOCKET, SO_KEEPALIVE },
+	{ WS_SOL_SOCKET, 0x0010, SOL_SOCKET, SO_DONTROUTE }, { WS_SOL_SOCKET, 0x0020, SOL_SOCKET, SO_BROADCAST },
+	{ WS_SOL_SOCKET, WS_SO_LINGER, SOL_SOCKET, SO_LINGER },
+	{ WS_SOL_SOCKET, WS_SO_DONTLINGER, SOL_SOCKET, SO_LINGER },
+	{ WS_SOL_SOCKET, 0x1001, SOL_SOCKET, SO_SNDBUF }, { WS_SOL_SOCKET, 0x1002, SOL_SOCKET, SO_RCVBUF },
+	{ WS_SOL_SOCKET, 0x1007, SOL_SOCKET, SO_ERROR }, { WS_SOL_SOCKET, 0x1008, SOL_SOCKET, SO_TYPE },
+	{ IPPROTO_IP, 1, IPPROTO_IP, IP_OPTIONS }, { IPPROTO_IP, 2, IPPROTO_IP, IP_HDRINCL },
+	{ IPPROTO_IP, 3, IPPROTO_IP, IP_TOS }, { IPPROTO_IP, 4, IPPROTO_IP, IP_TTL },
+	{ IPPROTO_IP, 10, IPPROTO_IP, IP_MULTICAST_TTL }, { IPPROTO_IP, 11, IPPROTO_IP, IP_MULTICAST_LOOP },
+	{ IPPROTO_TCP, 1, IPPROTO_TCP, TCP_NODELAY }, { IPPROTO_UDP, 1, SOL_SOCKET, SO_NO_CHECK }
 };
 
 /* Records errno as the thread's Winsock error and gives SOCKET_ERROR. */
@@ -168,6 +192,41 @@ int ioctlsocket(SOCKET s, int32_t command, uint32_t *argument)
 		return Fail();
 	*argument = (uint32_t)pending;
 	return 0;
+}
+
+/*
+ * Winsock's linger is two 16-bit values, Linux's two ints; SO_DONTLINGER, which Linux lacks, sets
+ * SO_LINGER off when true. Other values (BOOL, DWORD, bytes) are alike on both.
+ */
+int ws2_setsockopt(SOCKET s, int level, int name, const char *value, int length)
+{
+	struct linger linger;
+	uint16_t wsLinger[2];
+	int32_t dontLinger;
+	size_t i;
+	for (i = 0; i < sizeof optionCodes / sizeof optionCodes[0]; i++)
+		if (optionCodes[i][0] == level && optionCodes[i][1] == name)
+			break;
+	if (i == sizeof optionCodes / sizeof optionCodes[0])
+	{
+		errno = ENOPROTOOPT;
+		return Fail();
+	}
+	if (level == WS_SOL_SOCKET && (name == WS_SO_LINGER || name == WS_SO_DONTLINGER))
+	{
+		if (value == NULL || length < 4)
+		{
+			errno = EFAULT;
+			return Fail();
+		}
+		memcpy(wsLinger, value, sizeof wsLinger);
+		memcpy(&dontLinger, value, sizeof dontLinger);
+		linger.l_onoff = name == WS_SO_LINGER ? wsLinger[0] != 0 : dontLinger == 0;
+		linger.l_linger = name == WS_SO_LINGER ? wsLinger[1] : 0;
+		value = (const char *)&linger;
+		length = (int)sizeof linger;
+	}
+	return setsockopt((int)s, optionCodes[i][2], optionCodes[i][3], value, (socklen_t)length) == 0 ? 0 : Fail();
 }
 
 int ws2_getpeername(SOCKET s, struct sockaddr *name, int *nameLength)

@@ -40,6 +40,9 @@ namespace BradeNor.Tests
             var endPoint = new DomainEndPoint("localhost", 110);
             Assert.True(endPoint.DnsSuccessful);
             Assert.Equal(IPAddress.Loopback, endPoint.Address);
+            // A port above 32767 comes as a negative short and is read as unsigned.
+            Assert.Equal(50000, new DomainEndPoint("localhost", unchecked((short)50000)).Port);
+            Assert.Equal(50000, new DomainEndPoint(IPAddress.Loopback, unchecked((short)50000)).Port);
 
             endPoint.DomainName = "no-such-host.invalid";
             Assert.False(endPoint.DnsSuccessful);

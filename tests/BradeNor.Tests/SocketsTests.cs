@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -26,6 +27,15 @@ namespace BradeNor.Tests
         {
             var bytes = Encoding.ASCII.GetBytes(text);
             stream.Write(bytes, 0, bytes.Length);
+        }
+
+        // Decodes what it receives by taking 1 from each byte.
+        class DecodingClient : SocketsClient
+        {
+            protected override byte[] TransformAfterReceive(byte[] originalData)
+            {
+                return originalData?.Select(b => (byte)(b - 1)).ToArray();
+            }
         }
 
         [Fact]
@@ -74,6 +84,27 @@ namespace BradeNor.Tests
                     Assert.False(client.Connected);
                     Assert.True(disconnected);
                     Assert.Equal(0, stream.Read(new byte[1], 0, 1));
+                }
+            }
+            // With no DataReceived subscriber what arrives stays for the reads, and ReadString gives
+            // a short reply at once; the polling thread decodes once for its subscribers.
+            using (var client = new DecodingClient())
+            {
+                Assert.True(client.Connect(IPAddress.Loopback, (short)port));
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    Write(stream, "+OK\r\n");
+                    Thread.Sleep(100);
+                    var read = Task.Run(() => client.ReadString());
+                    Assert.True(read.Wait(5000));
+                    Assert.Equal("+OK\r\n", read.Result);
+
+                    gotPush.Reset();
+                    client.DataReceived += (s, e) => { pushed = Encoding.ASCII.GetString(e.DataRecieved); gotPush.Set(); };
+                    Write(stream, "Ibm");
+                    Assert.True(gotPush.Wait(5000));
+                    Assert.Equal("Hal", pushed);
                 }
             }
             listener.Stop();
@@ -133,6 +164,14 @@ namespace BradeNor.Tests
                 Write(peer.GetStream(), "xy");
                 Assert.True(SpinWait.SpinUntil(() => Win32Socket.SelectSocketReadble(handle), 5000));
                 Assert.Equal(2, Win32Socket.GetPendingReadByteCount(handle));
+
+                // The Socket overloads only borrow the socket's handle: after a GC it still works.
+                Assert.True(Win32Socket.SelectSocketWriteable(peer.Client));
+                Win32Socket.SelectSocketReadble(peer.Client);
+                Win32Socket.SelectSocketErrors(peer.Client);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Assert.Equal(1, peer.Client.Send(new byte[] { 1 }));
             }
             Win32Socket.CloseSocket(handle);
             Assert.True(handle.IsClosed);
@@ -196,10 +235,26 @@ namespace BradeNor.Tests
             Assert.IsType<LingerSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.Linger));
             Assert.Null(SocketOptionFactory.CreateOptionByName(SocketOptionName.MaxConnections));
 
-            // A name that its level does not have is refused and not stored.
-            var error = Assert.Throws<SocketOptionException>(() => buffer.Name = SocketOptionName.Linger);
-            Assert.Equal(SocketOptionName.Linger, error.InvalidName);
+            Assert.Equal(SocketOptionLevel.Socket, Assert.IsType<BooleanSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.ReuseAddress)).Level);
+
+            // KeepAlive is a Socket-level boolean; set through either overload, it reads back.
+            var keepAlive = Assert.IsType<BooleanSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.KeepAlive));
+            Assert.Equal(SocketOptionLevel.Socket, keepAlive.Level);
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                keepAlive.Value = true;
+                Win32Socket.SetSocketOption(socket, keepAlive);
+                Assert.True(Win32Socket.GetSocketOption<bool>(socket, SocketOptionName.KeepAlive).Value);
+                keepAlive.Value = false;
+                Win32Socket.SetSocketOption(new SafeSocketHandle(socket), keepAlive);
+                Assert.False(Win32Socket.GetSocketOption<bool>(socket, SocketOptionName.KeepAlive).Value);
+            }
+
+            // A name that its level does not have is refused and not stored; one it has is taken.
+            var error = Assert.Throws<SocketOptionException>(() => buffer.Name = SocketOptionName.MulticastTimeToLive);
+            Assert.Equal(SocketOptionName.MulticastTimeToLive, error.InvalidName);
             Assert.Equal(SocketOptionName.SendBuffer, buffer.Name);
+            keepAlive.Name = SocketOptionName.DontRoute;
         }
     }
 }

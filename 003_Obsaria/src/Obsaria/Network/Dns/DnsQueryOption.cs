@@ -1,7 +1,7 @@
 namespace Obsaria.Network.Dns
 {
 	/// <summary>
-	/// Options of a DnsQuery_W call, with dnsapi's values.
+	/// Options of a DnsQuery_A call, with dnsapi's values.
 	/// </summary>
 	public enum DnsQueryOption
 	{

@@ -28,7 +28,7 @@ namespace Obsaria.Network.Dns
 			List<ManagedDnsRecord> records;
 
 			recordList = IntPtr.Zero;
-			if ((Module1.DnsQuery_W(name, (ushort)queryType, (uint)queryOption, IntPtr.Zero, out recordList, IntPtr.Zero) != 0) || (recordList == IntPtr.Zero))
+			if ((Module1.DnsQuery_A(name, (ushort)queryType, (uint)queryOption, IntPtr.Zero, out recordList, IntPtr.Zero) != 0) || (recordList == IntPtr.Zero))
 			{
 				return null;
 			}

@@ -46,7 +46,7 @@ namespace Obsaria.Network.Sockets
 		///</summary>
 		///<param name="ipAddress">(IP Address)</param>
 		///<param name="internetPort">(Port Number)</param>
-		public DomainEndPoint(IPAddress ipAddress, short internetPort) : base(ipAddress, internetPort)
+		public DomainEndPoint(IPAddress ipAddress, short internetPort) : base(ipAddress, (ushort)internetPort)
 		{
 			_domainName = string.Empty;
 			_dnsSuccess = false;
@@ -58,7 +58,7 @@ namespace Obsaria.Network.Sockets
 		///</summary>
 		///<param name="domainNameOrAddress">(connection name of ip address)</param>
 		///<param name="internetPort">(intername port number)</param>
-		public DomainEndPoint(string domainNameOrAddress, short internetPort) : base(IPAddress.Any, internetPort)
+		public DomainEndPoint(string domainNameOrAddress, short internetPort) : base(IPAddress.Any, (ushort)internetPort)
 		{	
 		  // The endpoint starts at IPAddress.Any; the address is filled only by the DNS step.
 		  _domainName = domainNameOrAddress;

@@ -97,7 +97,8 @@ namespace Obsaria.Network.Sockets {
             ISocketOption ret = null;
 
             // The cases switch on the numeric value. Names that share a value, such as
-            // ReuseAddress and IpTimeToLive, can only appear once as case labels.
+            // ReuseAddress and IpTimeToLive, can only appear once as case labels, and the value
+            // does not tell them apart, so such a value gives the Socket-level option.
             switch (name) {
                 case System.Net.Sockets.SocketOptionName.SendBuffer:
                     ret = new DwordSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.SendBuffer);
@@ -112,18 +113,7 @@ namespace Obsaria.Network.Sockets {
                     ret = new DwordSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.Type);
                     break;
                 case System.Net.Sockets.SocketOptionName.ReuseAddress:
-                    // The inner switch uses the text of the name to choose between aliases of one
-                    // value. The string in each label must match an enum member name exactly.
-                    switch (name.ToString()) {
-                        case "ReuseAddress":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress);
-                            break;
-                        case "IpTimeToLive":
-                            // IP-level time-to-live is an integer, so it is created as an integer
-                            // option rather than the boolean used for ReuseAddress.
-                            ret = new DwordSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.ReuseAddress);
-                            break;
-                    }
+                    ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress);
                     break;
                 case System.Net.Sockets.SocketOptionName.KeepAlive:
                     ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.KeepAlive);
@@ -138,22 +128,7 @@ namespace Obsaria.Network.Sockets {
 
                     break;
                 case System.Net.Sockets.SocketOptionName.AcceptConnection:
-                    // AcceptConnection, HeaderIncluded, BsdUrgent and Expedited all share one
-                    // value. The level chosen here decides which of them the option means.
-                    switch (name.ToString()) {
-                        case "AcceptConnection":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.AcceptConnection);
-                            break;
-                        case "HeaderIncluded":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.AcceptConnection);
-                            break;
-                        case "BsdUrgent":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Tcp, System.Net.Sockets.SocketOptionName.AcceptConnection);
-                            break;
-                        case "Expedited":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Tcp, System.Net.Sockets.SocketOptionName.AcceptConnection);
-                            break;
-                    }
+                    ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.AcceptConnection);
                     break;
                 case System.Net.Sockets.SocketOptionName.DontLinger:
                     ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.DontLinger);
@@ -168,22 +143,7 @@ namespace Obsaria.Network.Sockets {
 
                     break;
                 case System.Net.Sockets.SocketOptionName.Debug:
-                    // Debug, NoDelay, NoChecksum and IPOptions share one value. IPOptions is the
-                    // only one of these created as an integer option.
-                    switch (name.ToString()) {
-                        case "Debug":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.Debug);
-                            break;
-                        case "NoDelay":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Tcp, System.Net.Sockets.SocketOptionName.Debug);
-                            break;
-                        case "NoChecksum":
-                            ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Udp, System.Net.Sockets.SocketOptionName.Debug);
-                            break;
-                        case "IPOptions":
-                            ret = new DwordSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.Debug);
-                            break;
-                    }
+                    ret = new BooleanSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.Debug);
                     break;
                 case System.Net.Sockets.SocketOptionName.Linger:
                     ret = new LingerSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.Linger);

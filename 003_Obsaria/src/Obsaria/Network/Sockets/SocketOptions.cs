@@ -216,13 +216,17 @@ namespace Obsaria.Network.Sockets
                         valid = true;
                     }
                     break;
-                // At Socket level these eleven names are accepted; Linger is not among them, so
-                // setting Name to Linger through this property throws.
+                // At Socket level these fifteen names are accepted, the factory's Socket-level
+                // options among them.
                 case SocketOptionLevel.Socket:
-                    valid = ((name == SocketOptionName.Broadcast) || 
+                    valid = ((name == SocketOptionName.AcceptConnection) || 
+                                            (name == SocketOptionName.Broadcast) || 
                                             (name == SocketOptionName.DontLinger) || 
+                                            (name == SocketOptionName.DontRoute) || 
                                             (name == SocketOptionName.Debug) || 
                                             (name == SocketOptionName.Error) || 
+                                            (name == SocketOptionName.KeepAlive) || 
+                                            (name == SocketOptionName.Linger) || 
                                             (name == SocketOptionName.OutOfBandInline) || 
                                             (name == SocketOptionName.ReceiveBuffer) || 
                                             (name == SocketOptionName.ReceiveTimeout) || 

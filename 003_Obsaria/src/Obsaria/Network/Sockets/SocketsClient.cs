@@ -355,9 +355,8 @@ namespace Obsaria.Network.Sockets
             dataString = null;
             if ((Connected == true) && (HasData == true))
             {
-                // WaitForAll is passed here, unlike the byte readers, and the result is decoded as
-                // ASCII without going through TransformAfterReceive.
-                dataBytes = Win32Socket.Recieve(_socketHandle, SocketRecieveFlags.WaitForAll);
+                // The result is decoded as ASCII without going through TransformAfterReceive.
+                dataBytes = Win32Socket.Recieve(_socketHandle, SocketRecieveFlags.NoFlags);
                 if ((dataBytes != null) && (dataBytes.Length > 0))
                 {
                     dataString = Encoding.ASCII.GetString(dataBytes);
@@ -699,9 +698,10 @@ namespace Obsaria.Network.Sockets
                 _dataBytesPending = Win32Socket.GetPendingReadByteCount(_socketHandle);
 
                 // The pending count is read without holding the lock, and reading is skipped while
-                // a wait or SendAndReceive owns the incoming data; the flag is checked again under
+                // a wait or SendAndReceive owns the incoming data, or while nothing is subscribed to
+                // DataReceived, so the data stays for the reads; the flag is checked again under
                 // the lock, so the thread never reads beside a wait (the later reader would block).
-                if ((_dataBytesPending > 0) && (_suspendThreadReading == false))
+                if ((_dataBytesPending > 0) && (_suspendThreadReading == false) && (DataReceived != null))
                 {
                     if (HasData == true)
                     {
@@ -713,10 +713,7 @@ namespace Obsaria.Network.Sockets
 
                         if (_dataBytes != null)
                         {
-                            // ReadAllBytes has already applied TransformAfterReceive, so
-                            // subscribers receive data that has been transformed twice; any
-                            // override must allow for that.
-                            _dataBytes = TransformAfterReceive(_dataBytes);
+                            // ReadAllBytes has already applied TransformAfterReceive.
                             OnDataReceived(new DataReceivedEventArgs(_dataBytes));
                         }
                     }
@@ -731,12 +728,11 @@ namespace Obsaria.Network.Sockets
         {
             if (!Disposed)
             {
-                // Close runs only on the first dispose, but Winsock shutdown is called every time
-                // Dispose(true) runs.
+                // Close runs only on the first dispose. The lock is kept, since a polling thread
+                // that Close stopped waiting for may still leave it; Winsock stays started for the
+                // other sockets of the process.
                 Close();
-                _threadLock = null;
             }
-            Win32Socket.ShutdownWinsock();
             _socketHandle = null;
             _dataPollingThread = null;
             _remoteEndPoint = null;

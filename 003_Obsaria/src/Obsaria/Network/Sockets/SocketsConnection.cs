@@ -131,9 +131,6 @@ namespace Obsaria.Network.Sockets
                         _threadLock = null;
                     }
                     #endregion
-                    // Winsock cleanup runs on every explicit dispose, even when the object was
-                    // already disposed.
-                    Win32Socket.ShutdownWinsock();
                      _socketHandle      = null;
                     _dataPollingThread  = null;
                     _remoteEndPoint     = null;

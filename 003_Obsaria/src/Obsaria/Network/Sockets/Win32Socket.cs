@@ -240,7 +240,7 @@ namespace Obsaria.Network.Sockets
             if (retVal.GetType() == typeof(BooleanSocketOption))
             {
                 boolOption = (BooleanSocketOption)retVal;
-                boolOption.Value = (bool)socket.GetSocketOption(boolOption.Level, boolOption.Name);
+                boolOption.Value = ((int)socket.GetSocketOption(boolOption.Level, boolOption.Name) != 0);
             }
             if (retVal.GetType() == typeof(DwordSocketOption))
             {
@@ -262,14 +262,61 @@ namespace Obsaria.Network.Sockets
             return (SocketOptionBase<T>)retVal;
         }
 
+        /// <summary>
+        /// Applies the option through the Socket overload that takes its value type.
+        /// </summary>
         public static void SetSocketOption<T>(Socket socket, SocketOptionBase<T> option)
         {
-            return;
+            object value;
+            value = option.Value;
+            if (value is bool)
+            {
+                socket.SetSocketOption(option.Level, option.Name, (bool)value);
+            }
+            else if (value is int)
+            {
+                socket.SetSocketOption(option.Level, option.Name, (int)value);
+            }
+            else if (value is byte[])
+            {
+                socket.SetSocketOption(option.Level, option.Name, (byte[])value);
+            }
+            else
+            {
+                socket.SetSocketOption(option.Level, option.Name, value);
+            }
         }
 
-        public static void SetSocketOption<T>(SafeSocketHandle socket, SocketOptionBase<T> option)
+        /// <summary>
+        /// Applies the option through setsockopt: a boolean or integer as a 4-byte int, a Linger as
+        /// Winsock's linger (two 16-bit values, on/off then seconds), a byte array as it is.
+        /// </summary>
+        public static unsafe void SetSocketOption<T>(SafeSocketHandle socket, SocketOptionBase<T> option)
         {
-            return;
+            object value;
+            byte[] optionValue;
+            Linger linger;
+            value = option.Value;
+            linger = value as Linger;
+            if (value is byte[])
+            {
+                optionValue = (byte[])value;
+            }
+            else if (linger != null)
+            {
+                optionValue = BitConverter.GetBytes((linger.Enabled ? 1 : 0) | (linger.LingerTime << 16));
+            }
+            else
+            {
+                optionValue = BitConverter.GetBytes(Convert.ToInt32(value));
+            }
+            fixed (byte* pOptionValue = optionValue)
+            {
+                if (Module1.setsockopt(Win32Socket.SocketToUnmanaged(socket), (int)option.Level, (int)option.Name, (sbyte*)pOptionValue, optionValue.Length) == -1)
+                {
+                    throw new SocketException(Module1.WSAGetLastError());
+                }
+            }
         }
 
         /// <summary>
@@ -433,9 +480,9 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = 0;
             successful = false;
             checkRead = new SafeSocketHandle[1];
-            // The raw handle of the managed Socket is wrapped in a new SafeSocketHandle so it can
-            // be passed to Select.
-            checkRead[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
+            // The handle of the managed Socket is wrapped in a SafeSocketHandle that does not own
+            // it, so it can be passed to Select and the socket stays open when the wrapper goes.
+            checkRead[0] = new SafeSocketHandle(socket);
             numSocketsAvailable = Win32Socket.Select(checkRead, null, null, 1);
             checkRead = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
@@ -471,7 +518,7 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = 0;
             successful = false;
             checkWrite = new SafeSocketHandle[1];
-            checkWrite[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
+            checkWrite[0] = new SafeSocketHandle(socket);
             numSocketsAvailable = Win32Socket.Select(null, checkWrite, null, 1);
             checkWrite = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
@@ -507,7 +554,7 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = 0;
             successful = false;
             checkErrors = new SafeSocketHandle[1];
-            checkErrors[0] = new SafeSocketHandle((UInt32)socket.Handle.ToInt32());
+            checkErrors[0] = new SafeSocketHandle(socket);
             numSocketsAvailable = Win32Socket.Select(null, null, checkErrors, 1);
             checkErrors = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
