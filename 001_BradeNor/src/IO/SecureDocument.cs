@@ -88,8 +88,8 @@ namespace BradeNor.IO
 			AiSecureFile file = new AiSecureFile(_fileName);
 
 			// The file zeroes its key and IV when disposed, so it is handed copies.
-			file.Key = (byte[])_key.Clone();
-			file.IV = (byte[])_iv.Clone();
+			file.Key = (byte[])_key?.Clone();
+			file.IV = (byte[])_iv?.Clone();
 			return file;
 		}
 	}
