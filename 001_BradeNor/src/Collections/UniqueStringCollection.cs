@@ -57,7 +57,7 @@ namespace BradeNor.Collections {
 			// after their first copy.
 			foreach (string item in items)
 				//Add each string, not the entire collection
-				if(this.IndexOf(item) == -1) this.Add(item);
+				this.Add(item);
 		}
 		#endregion Methods
 	}
