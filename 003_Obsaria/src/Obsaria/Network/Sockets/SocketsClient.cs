@@ -158,7 +158,7 @@ namespace Obsaria.Network.Sockets
 
                 // Polling is stopped before the socket is shut down so the thread does not query a
                 // handle that is already closed.
-                StopPollingThread();
+                StopPollingThread(ref _dataPollingThread, ref _threadExecute);
                 Win32Socket.ShutdownSocket(_socketHandle, SocketShutdown.Both);
                 Win32Socket.CloseSocket(_socketHandle);
 

@@ -221,7 +221,7 @@ namespace Obsaria.Network.Sockets
                 Win32Kernel.EnterCriticalSection(_threadLock);
                 // The poller stops before the handle is closed so it never queries a closed
                 // handle.
-                this.StopPollingThread();
+                SocketsClient.StopPollingThread(ref _dataPollingThread, ref _threadExecute);
                 Win32Socket.ShutdownSocket(_socketHandle,SocketShutdown.Both);
                 Win32Socket.CloseSocket(_socketHandle);
                 _socketHandle.Close();
