@@ -5,7 +5,8 @@ using System.Collections;
 namespace BradeNor
 {
 	/// <summary>
-	/// The BitSplicer class provides a mechanism for doing basic encryption and decryption of data.
+	/// The BitSplicer class scrambles and restores data by interleaving the bits of its two halves.
+	/// It takes no key, so anyone with this class can restore the data: it is no encryption.
 	/// </summary>
 	public class BitSplicer
 	{
@@ -14,10 +15,10 @@ namespace BradeNor
 		}
 
 		/// <summary>
-		/// Performs an in-place encryption of the contents of a file. If successful, the file will
-		/// be entirely erased and re-written with the encrypted contents.
+		/// Scrambles the contents of a file in place. If successful, the file will be entirely
+		/// re-written with the scrambled contents.
 		/// </summary>
-		/// <param name="fileName">The file to encrypt.</param>
+		/// <param name="fileName">The file to scramble.</param>
 		public void SpliceDataFile(String fileName)
 		{
 			Byte[] fileContent = null;
@@ -99,10 +100,10 @@ namespace BradeNor
 		}
 
 		/// <summary>
-		/// Decrypts the contents of a file on a subtractive method. If successful, the original file
-		/// content will be re-written with decrypted contents.
+		/// Restores the contents of a file scrambled by SpliceDataFile. If successful, the original
+		/// file content will be re-written.
 		/// </summary>
-		/// <param name="fileName">The file to decrypt.</param>
+		/// <param name="fileName">The file to restore.</param>
 		public void UnSpliceDataFile(String fileName)
 		{
 			Byte[] fileContent = null;
@@ -221,21 +222,14 @@ namespace BradeNor
 			FileStream fs = null;
 			BinaryWriter bw = null;
 
-			try
-			{
-				if (File.Exists(fileName))
-					File.Delete(fileName);
+			//The file is written over in place, so a file that cannot be opened keeps its
+			//content, and a failure reaches the caller
+			fs = new FileStream(fileName, FileMode.Truncate, FileAccess.Write);
+			bw = new BinaryWriter(fs);
+			bw.Write(content);
 
-				fs = new FileStream(fileName, FileMode.CreateNew, FileAccess.Write);
-				bw = new BinaryWriter(fs);
-				bw.Write(content);
-
-				bw.Close();
-				fs.Close();
-			}
-			catch(IOException)
-			{
-			}
+			bw.Close();
+			fs.Close();
 
 			bw = null;
 			fs = null;

@@ -148,7 +148,7 @@ namespace BradeNor
         /// </summary>
         public virtual DataPointer Copy()
         {
-            return new DataPointer(_dataContent);
+            return (_dataContent == null) ? new DataPointer() : new DataPointer(_dataContent);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace BradeNor
             byte[] bytes = null;
             int cnt = 0;
 
-            if (_dataContent != null && _dataContent.Length >= numberOfBytes)
+            if (_dataContent != null && _dataContent.Length - Math.Max(_currentPosition, 0) >= numberOfBytes)
             {
                 bytes = new byte[numberOfBytes];
                 for (cnt = 0; cnt < numberOfBytes; cnt++)
@@ -476,7 +476,10 @@ namespace BradeNor
         /// </summary>
         public static DataPointer operator +(DataPointer original, DataPointer newItem)
         {
-            original.Concat(newItem.ToArray());
+            if (newItem.Length > 0)
+            {
+                original.Concat(newItem.ToArray());
+            }
 
             return original;
         }

@@ -52,11 +52,11 @@ namespace BradeNor
 		}
 
 		/// <summary>
-		/// The finalizer also calls Dispose, which disposes the collection.
+		/// The finalizer leaves the collection alone: it is managed, and a collection the caller
+		/// handed in may still be in use.
 		/// </summary>
 		~DependentEventArgs()
 		{
-			this.Dispose();
 		}
 
         public ServiceControllerExCollection DependentServices

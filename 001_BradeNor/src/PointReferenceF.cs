@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 
 namespace BradeNor
 {
@@ -192,7 +193,7 @@ namespace BradeNor
 				{
 					try
 					{
-						y = Convert.ToSingle(content.Substring(1));
+						y = Convert.ToSingle(content.Substring(1), CultureInfo.InvariantCulture);
 					}
 					catch {}
 				}
@@ -201,8 +202,8 @@ namespace BradeNor
 					//Extract the x value
 					try
 					{
-						x = Convert.ToSingle(content.Substring(0, pos));
-						y = Convert.ToSingle(content.Substring(pos + 1, content.Length - (pos + 1)));
+						x = Convert.ToSingle(content.Substring(0, pos), CultureInfo.InvariantCulture);
+						y = Convert.ToSingle(content.Substring(pos + 1, content.Length - (pos + 1)), CultureInfo.InvariantCulture);
 					}
 					catch {}
 				}
@@ -215,10 +216,10 @@ namespace BradeNor
 		/// <summary>
 		/// Outputs the point as text
 		/// </summary>
-		/// <returns>The point in the form x,y.</returns>
+		/// <returns>The point in the form x,y, with a '.' before any decimals, as Parse reads it.</returns>
 		public override string ToString()
 		{
-			return (_x.ToString() + "," + _y.ToString());
+			return (_x.ToString(CultureInfo.InvariantCulture) + "," + _y.ToString(CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>

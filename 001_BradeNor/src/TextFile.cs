@@ -480,6 +480,9 @@ namespace BradeNor {
 			} catch(IOException ioe) {
 				this.OnSaveException(new ExceptionEventArgs(ioe));
 				fs = null;
+			} catch(UnauthorizedAccessException uae) {
+				this.OnSaveException(new ExceptionEventArgs(uae));
+				fs = null;
 			}
 			return fs;
 		}

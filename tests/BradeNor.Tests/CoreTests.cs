@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -20,7 +21,30 @@ namespace BradeNor.Tests
 
         public CoreTests() { Directory.CreateDirectory(_dir); }
 
-        public void Dispose() { Directory.Delete(_dir, true); }
+        public void Dispose()
+        {
+            if (Directory.Exists(Path.Combine(_dir, "readonly"))) Run("umount", Path.Combine(_dir, "readonly"));
+            Directory.Delete(_dir, true);
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
+            p.WaitForExit();
+            Assert.Equal(0, p.ExitCode);
+        }
+
+        // A folder that cannot be written, even by root: a small tmpfs holding the given file,
+        // remounted read-only.
+        private string ReadOnlyFolder(string fileName, byte[] content)
+        {
+            string folder = Path.Combine(_dir, "readonly");
+            Directory.CreateDirectory(folder);
+            Run("mount", "-t tmpfs -o size=1m tmpfs " + folder);
+            File.WriteAllBytes(Path.Combine(folder, fileName), content);
+            Run("mount", "-o remount,ro " + folder);
+            return folder;
+        }
 
         [Fact]
         public void ConversionTurnsTextAndIntegersIntoBytesAndHexAndBack()
@@ -67,9 +91,14 @@ namespace BradeNor.Tests
             Assert.False(pointer.CanRead);
             Assert.Equal(0, pointer.ReadByte());
             Assert.Null(pointer.ReadBytes(pointer.Length + 1));
+            pointer.MoveTo(14);
+            Assert.Null(pointer.ReadBytes(3));
+            Assert.Equal(new byte[] { 0xFF, (byte)'Z' }, pointer.ReadBytes(2));
             Assert.Equal(source.Skip(1).Concat(BitConverter.GetBytes(-2L)).Concat(new[] { (byte)'Z' }), pointer.ToStream().ToArray());
 
             var empty = new DataPointer();
+            empty += new DataPointer();
+            Assert.Equal(0, empty.Copy().Length);
             empty += new byte[] { 0x34, 0x12, 1 };
             Assert.Equal(3, empty.Length);
             Assert.Equal(0x1234, empty.ReadInt16());
@@ -195,6 +224,10 @@ namespace BradeNor.Tests
 
             Assert.False(file.Save(Path.Combine(_dir, "no-such-folder", "a.txt")));
             Assert.Equal(new[] { "DirectoryNotFoundException", "SaveComplete" }, events);
+
+            events.Clear();
+            Assert.False(file.Save(Path.Combine(ReadOnlyFolder("a.txt", new byte[0]), "b.txt")));
+            Assert.Equal(new[] { "UnauthorizedAccessException", "SaveComplete" }, events);
         }
 
         [Fact]
@@ -212,6 +245,10 @@ namespace BradeNor.Tests
             Assert.NotEqual(original, scrambled);
 
             splicer.UnSpliceDataFile(path);
+            Assert.Equal(original, File.ReadAllBytes(path));
+
+            path = Path.Combine(ReadOnlyFolder("data.bin", original), "data.bin");
+            Assert.Throws<UnauthorizedAccessException>(() => splicer.SpliceDataFile(path));
             Assert.Equal(original, File.ReadAllBytes(path));
         }
 
@@ -231,6 +268,37 @@ namespace BradeNor.Tests
             Assert.Equal(new PointReferenceF(2.5f, -1f), (pointF + (PointReferenceF)new PointF(1f, 1f)) - new PointReferenceF(0, 0));
             Assert.Equal(pointF, PointReferenceF.Parse(pointF.ToString()));
             Assert.Equal(new PointF(0.75f, -1f), (PointF)(pointF / new PointReferenceF(2, 2)));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(pointF, PointReferenceF.Parse(pointF.ToString()));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void TemplateCollectionKeepsEveryItemUnderItsPosition()
+        {
+            var second = new TemplateClass();
+            var items = new Obsaria.WordNet.TemplateCollectionClass { new TemplateClass(), second };
+            Assert.Equal(2, items.Count);
+            Assert.Same(second, items["1"]);
+        }
+
+        [Fact]
+        public void DependentEventArgsLeaveTheCallersCollectionWhenFinalized()
+        {
+            var services = new BradeNor.SysTools.ServiceControllerExCollection();
+            // Made by reflection: the other constructors take System.ServiceProcess types.
+            ((Action)(() => typeof(DependentEventArgs).GetConstructor(new[] { services.GetType() }).Invoke(new object[] { services })))();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(services.Disposed);
         }
     }
 }

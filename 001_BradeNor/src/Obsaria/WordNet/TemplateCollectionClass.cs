@@ -13,8 +13,9 @@ namespace Obsaria.WordNet {
 
 		// This method is what makes this a generic collection base and allows for object put/set interface using a string name. This way internal systems can use an index and external ones can use a string.
 		protected override string GetKeyForObject(BradeNor.TemplateClass itemToGetKeyFor) {
-			// Every item, null or not, gets an empty key.
-			if (itemToGetKeyFor != null) return "";
+			// The items carry no name, so each is keyed by its position, which Count gives while
+			// it is added; a null item gets an empty key.
+			if (itemToGetKeyFor != null) return this.Count.ToString();
 			else return string.Empty;
 		}
 
