@@ -51,6 +51,18 @@ namespace BradeNor.Tests
             }
             byte[] wrongKey = CryptoKeyFactory.GenerateKey(algorithm);
             Assert.NotEqual(Text, SimpleCrypt.SymmetricDecrypt(algorithm, wrongKey, iv, cipher));
+
+            // a wrong key fails on the padding, which the device records itself
+            key = Pattern(key.Length);
+            iv = Pattern(iv.Length);
+            using (var device = SimpleCrypt.CreateDevice(algorithm))
+            using (var operation = new CryptographicOperation(algorithm, CryptographicOperationType.Decrypt, new MemoryStream(SimpleCrypt.SymmetricEncrypt(algorithm, key, iv, Text))))
+            {
+                ((SymmetricCryptographicDeviceBase)device).Key = key.Reverse().ToArray();
+                ((SymmetricCryptographicDeviceBase)device).IV = iv;
+                Assert.False(device.PerformOperation(operation));
+                Assert.Equal(CryptographicResultType.CryptographicException, operation.Result.ResultType);
+            }
         }
 
         [Fact]
@@ -85,6 +97,15 @@ namespace BradeNor.Tests
             // two records of a length and 65552 encrypted bytes; the same plain block gives two cipher blocks
             Assert.Equal(2 * (4 + 65552), cipher.Length);
             Assert.NotEqual(cipher.Skip(4).Take(65552), cipher.Skip(65560).Take(65552));
+
+            // a wrong key fails on the first record's padding, which the device records itself
+            cipher = SimpleCrypt.SymmetricEncrypt(CryptographicAlgorithm.MultiAes, Pattern(32), Pattern(16), Text);
+            using (var device = new MultiAesCryptoDevice(Pattern(32).Reverse().ToArray(), Pattern(16)))
+            using (var operation = new CryptographicOperation(CryptographicAlgorithm.MultiAes, CryptographicOperationType.Decrypt, new MemoryStream(cipher)))
+            {
+                Assert.False(device.PerformOperation(operation));
+                Assert.Equal(CryptographicResultType.CryptographicException, operation.Result.ResultType);
+            }
         }
 
         [Fact]

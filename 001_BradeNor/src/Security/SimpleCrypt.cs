@@ -72,7 +72,11 @@ namespace BradeNor.Security
             temp = CreateDevice(algorithm);
             // CreateDevice returns null for algorithms it does not list, and an RSA device for
             // Rsa. Both fail this test and raise InvalidAlgorithmException.
-            if ((temp is SymmetricCryptographicDeviceBase) == false) throw new InvalidAlgorithmException();
+            if ((temp is SymmetricCryptographicDeviceBase) == false)
+            {
+                if (temp != null) temp.Dispose();
+                throw new InvalidAlgorithmException();
+            }
             device = (SymmetricCryptographicDeviceBase)temp;
 
             operation = new CryptographicOperation();
@@ -102,7 +106,11 @@ namespace BradeNor.Security
             Byte[] results = null;
 
             temp = CreateDevice(algorithm);
-            if ((temp is SymmetricCryptographicDeviceBase) == false) throw new InvalidAlgorithmException();
+            if ((temp is SymmetricCryptographicDeviceBase) == false)
+            {
+                if (temp != null) temp.Dispose();
+                throw new InvalidAlgorithmException();
+            }
             device = (SymmetricCryptographicDeviceBase)temp;
 
             operation = new CryptographicOperation();

@@ -140,23 +140,39 @@ namespace BradeNor.Security
 						}
 						while((buffer != null) && (buffer.Length > 0));
 
-						// finalize block and return result
-						if(operation.SourceData.Position >= operation.SourceData.Length)
+						// finalize block and return result, unless a read or write failed
+						if((buffer != null) && (operation.SourceData.Position >= operation.SourceData.Length))
 						{
-							stream.FlushFinalBlock();
-							ms.Seek(0, SeekOrigin.Begin);
+							// a wrong key or damaged data fails here, on the padding
+							try
+							{
+								stream.FlushFinalBlock();
+								ms.Seek(0, SeekOrigin.Begin);
 
-							operation.Result.ResultData = ms.Clone();
-							operation.Result.ResultType = CryptographicResultType.Success;
-							operation.Result.Success = true;
+								operation.Result.ResultData = ms.Clone();
+								operation.Result.ResultType = CryptographicResultType.Success;
+								operation.Result.Success = true;
 
-							retvalue = true;
+								retvalue = true;
+							}
+							catch(CryptographicException e)
+							{
+								operation.Result.LastException = e;
+								operation.Result.ResultData = null;
+								operation.Result.ResultType = CryptographicResultType.CryptographicException;
+								operation.Result.Success = false;
+							}
 						}
 
 						reader = null;
 						buffer = null;
 
-						stream.Close();
+						// a final block that failed is transformed again on close, and fails again
+						try
+						{
+							stream.Close();
+						}
+						catch(CryptographicException){}
 						stream.Dispose();
 					}
 
@@ -427,18 +443,34 @@ namespace BradeNor.Security
 
 				if(contentToDecrypt != null)
 				{
-					stream.FlushFinalBlock();
+					// a wrong key or damaged block fails here, on the padding
+					try
+					{
+						stream.FlushFinalBlock();
 
-					contentToDecrypt = ms.ToArray();
+						contentToDecrypt = ms.ToArray();
 
-					writer.Write(contentToDecrypt);
-					writer.Flush();
+						writer.Write(contentToDecrypt);
+						writer.Flush();
 
-					retvalue = true; 
+						retvalue = true; 
+					}
+					catch(CryptographicException e)
+					{
+						operation.Result.LastException = e;
+						operation.Result.ResultData = null;
+						operation.Result.ResultType = CryptographicResultType.CryptographicException;
+						operation.Result.Success = false;
+					}
 				}
 				else retvalue = false;
 
-				stream.Close();
+				// a final block that failed is transformed again on close, and fails again
+				try
+				{
+					stream.Close();
+				}
+				catch(CryptographicException){}
 				stream = null;			
 			}
 			else

@@ -46,9 +46,9 @@ namespace BradeNor.Security
 				string returnValue = string.Empty;
 				if((_content.Value != null) && (_content.Value.Length > 0))
 				{
-					// Trimming removes the spaces added by the setter, and also any leading or
-					// trailing spaces that were part of the password itself.
-					returnValue = Conversion.ToString(_content.Value).Trim();
+					// Trimming removes the null characters added by the setter and keeps any
+					// leading or trailing spaces that are part of the password itself.
+					returnValue = Conversion.ToString(_content.Value).TrimEnd('\0');
 				}
 
 				return returnValue;
@@ -63,10 +63,10 @@ namespace BradeNor.Security
 				{
 					workingValue = value;
 
-					// Pads with spaces to a multiple of 16 characters; for example a 5-character
-					// value becomes 16 characters and a 17-character value becomes 32.
+					// Pads with null characters to a multiple of 16 characters; for example a
+					// 5-character value becomes 16 characters and a 17-character value becomes 32.
 					while(workingValue.Length > 0 && (workingValue.Length % 16) != 0)
-						workingValue += " ";
+						workingValue += "\0";
 
 					_content.Value = Conversion.ToBytes(workingValue);
 				}
