@@ -111,7 +111,8 @@ namespace BradeNor.Tests
             using (var actor = new OdbcDataActor(ConnectString))
             {
                 int successes = 0;
-                actor.ConnectionSuccess += (s, e) => successes++;
+                IDbConnection opened = null;
+                actor.ConnectionSuccess += (s, e) => { successes++; opened = e.Connection; };
                 actor.ExecuteSql("DROP TABLE IF EXISTS bn_actor; CREATE TABLE bn_actor (id int, name text)");
                 Assert.Equal(2, actor.ExecuteSql("INSERT INTO bn_actor VALUES (1, 'one'), (2, 'two')"));
 
@@ -124,6 +125,7 @@ namespace BradeNor.Tests
                     Assert.True(reader.Read());
                     Assert.Equal("two", reader.GetString(0));
                 }
+                Assert.Equal(ConnectionState.Closed, opened.State);
                 Assert.True(actor.TestConnectivity());
                 Assert.Equal(6, successes);
             }
@@ -138,10 +140,13 @@ namespace BradeNor.Tests
             using (var actor = new OdbcDataActor(ConnectString))
             {
                 var errors = new List<Exception>();
+                IDbConnection opened = null;
                 actor.ExceptionCaught += (s, e) => errors.Add(e.ExceptionInstance);
+                actor.ConnectionSuccess += (s, e) => opened = e.Connection;
                 Assert.Equal(0, actor.ExecuteSql("INSERT INTO bn_no_such_table VALUES (1)"));
                 Assert.Null(actor.GetTable("SELECT * FROM bn_no_such_table"));
                 Assert.Null(actor.GetReader("SELECT * FROM bn_no_such_table"));
+                Assert.Equal(ConnectionState.Closed, opened.State);
                 Assert.Equal(3, errors.Count);
                 Assert.Throws<ArgumentNullException>(() => actor.ExecuteSql(""));
             }

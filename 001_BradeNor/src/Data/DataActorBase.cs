@@ -277,8 +277,8 @@ namespace BradeNor.Data
         }
 
         /// <summary>
-        /// The connection and background socket stay open after this returns, for use by the
-        /// reader. Returns null when connecting or executing fails.
+        /// The connection stays open for the reader and closes with it; the background socket
+        /// stays open after this returns. Returns null when connecting or executing fails.
         /// </summary>
         public IDataReader GetReader(String sql)
         {
@@ -292,7 +292,7 @@ namespace BradeNor.Data
                 command = _provider.CreateCommand(sql, connection);
                 try
                 {
-                    output = command.ExecuteReader();
+                    output = command.ExecuteReader(CommandBehavior.CloseConnection);
                 }
                 catch (DataException sqlExp)
                 {
@@ -310,7 +310,12 @@ namespace BradeNor.Data
                     OnExceptionCaught(new ExceptionEventArgs(exp));
                 }
 
-                command.Dispose();
+                // A reader needs its command to close the connection with it.
+                if (output == null)
+                {
+                    command.Dispose();
+                    TryClose(connection);
+                }
             }
 
             return output;
