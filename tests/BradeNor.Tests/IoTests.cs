@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BradeNor.IO;
@@ -60,6 +61,13 @@ namespace BradeNor.Tests
             bad[0] = 0;
             Assert.Throws<AiDataFormatException>(() => new AiFileHeader().ReadFromStream(new MemoryStream(bad)));
             Assert.Throws<AiDataFormatException>(() => ReaderUtils.ReadInt64(new BinaryReader(new MemoryStream(new byte[3]))));
+
+            // Versions of two and three parts read back as they were written.
+            stream = new MemoryStream();
+            new AiFileHeader(new Version(1, 2), new Version(2, 0, 1)).WriteToStream(stream);
+            read.ReadFromStream(new MemoryStream(stream.ToArray()));
+            Assert.Equal(new Version(1, 2), read.ApplicationVersion);
+            Assert.Equal(new Version(2, 0, 1), read.FileFormatVersion);
         }
 
         [Fact]
@@ -176,6 +184,26 @@ namespace BradeNor.Tests
             var wrong = new AiSecureFile(name) { Key = CryptoKeyFactory.GenerateAesKey(), IV = iv };
             Assert.Throws<Exception>(() => wrong.Load());
 
+            // A block hook that rejects its data fails the load.
+            Assert.False(new RejectingFile(name).Load());
+
+            // A file that cannot be deleted (here a mount point) fails the save through FileIOException.
+            string busy = Path.Combine(_folder, "busy.dat");
+            File.WriteAllText(busy, "");
+            Process.Start(new ProcessStartInfo("mount", "--bind " + name + " " + busy) { UseShellExecute = false }).WaitForExit();
+            try
+            {
+                bool reported = false;
+                var blocked = new AiSecureFile(busy) { Key = key, IV = iv, DataContent = data };
+                blocked.FileIOException += (s, e) => reported = true;
+                Assert.False(blocked.Save());
+                Assert.True(reported);
+            }
+            finally
+            {
+                Process.Start(new ProcessStartInfo("umount", busy) { UseShellExecute = false }).WaitForExit();
+            }
+
             // A document saved twice is still encrypted under its password the second time.
             var document = new SecureDocument { FileName = Path.Combine(_folder, "document.dat"), Text = "first" };
             document.SetPassword("pass");
@@ -186,6 +214,13 @@ namespace BradeNor.Tests
             reopened.SetPassword("pass");
             Assert.True(reopened.LoadDocument());
             Assert.Equal("second", reopened.Text);
+        }
+
+        private sealed class RejectingFile : AiSecureFile
+        {
+            public RejectingFile(string fileName) : base(fileName) { }
+
+            protected override byte[] ProcessBlockAfterRead(byte[] originalData) { throw new AiDataFormatException(); }
         }
 
         [Fact]

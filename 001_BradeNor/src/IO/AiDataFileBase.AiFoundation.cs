@@ -386,13 +386,13 @@ namespace BradeNor.IO
 			fileToRead.Seek(_header.EndOfHeaderPosition + _headerAdjustment, SeekOrigin.Begin);
 			try
 			{
-				// dataLoaded is set only after every block loads and validates; a CRC, hash or
-				// format error leaves it false and Data unchanged.
+				// dataLoaded is set only after every block loads, validates and is copied into Data;
+				// a CRC, hash, format or IO error leaves it false and Data unchanged.
 				dataList.LoadFromStream(readerInstance);
-				dataLoaded = true;
-				// Exceptions thrown by ProcessBlockAfterRead or CopyData are not caught here and
-				// pass up to the caller.
+				// Other exceptions thrown by ProcessBlockAfterRead or CopyData are not caught here
+				// and pass up to the caller.
 				CopyData(dataList);
+				dataLoaded = true;
 				OnFileLoadComplete(System.EventArgs.Empty);
 			}
 			catch (AiCrcFailedException ex)
@@ -478,14 +478,14 @@ namespace BradeNor.IO
 		{
 			FileStream instance = null;
 
-			//check to see if the file exists; if it does, delete it
-			//we'll assume the user has selected a new file name already
-			if (System.IO.File.Exists(_fileName))
-				System.IO.File.Delete(_fileName);
-
-			//open the file for writing
 			try
 			{
+				//check to see if the file exists; if it does, delete it
+				//we'll assume the user has selected a new file name already
+				if (System.IO.File.Exists(_fileName))
+					System.IO.File.Delete(_fileName);
+
+				//open the file for writing
 				instance = (FileStream)
 					new FileStream(_fileName,
 					System.IO.FileMode.CreateNew,

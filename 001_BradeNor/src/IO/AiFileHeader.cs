@@ -349,15 +349,17 @@ namespace BradeNor.IO {
 			minor = ReaderUtils.ReadInt32(reader);
 			build = ReaderUtils.ReadInt32(reader);
 			revision = ReaderUtils.ReadInt32(reader);
-			data = new System.Version(major, minor, build, revision);
+			// Undefined build and revision parts are stored as -1.
+			if (build < 0) data = new System.Version(major, minor);
+			else if (revision < 0) data = new System.Version(major, minor, build);
+			else data = new System.Version(major, minor, build, revision);
 			return data;
 		}
 
 
 		/// <summary>
-		/// Version.Build and Revision are -1 when undefined. For a round trip, the versions need
-		/// all four parts, because ReadVersion passes them to the four-argument Version
-		/// constructor, which rejects negatives.
+		/// Version.Build and Revision are -1 when undefined; they are written as they are, and
+		/// ReadVersion gives back a version with the same parts.
 		/// </summary>
 		private void WriteVersion(BinaryWriter writer,System.Version version) {
 			writer.Write(version.Major);

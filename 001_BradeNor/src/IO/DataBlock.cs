@@ -165,7 +165,7 @@ namespace BradeNor.IO
         {
             // Rewrites the block at the offset it was read from; example: sequence 3 with
             // 65536-byte blocks seeks to 196608.
-            writer.Seek(_sequence * _blockSize, SeekOrigin.Begin);
+            writer.BaseStream.Seek((long)_sequence * _blockSize, SeekOrigin.Begin);
 
             writer.Write(_data, 0, _dataSize);
         }
