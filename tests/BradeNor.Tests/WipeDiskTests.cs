@@ -63,10 +63,16 @@ namespace BradeNor.Tests
         }
 
         [Fact]
-        public void SecureEraseOfAMissingFileRaisesEraseFailure()
+        public void SecureEraseOfAFileItCannotOpenRaisesEraseFailure()
         {
-            var events = Erase(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
-            Assert.Contains("failure", events);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Assert.Contains("failure", Erase(path));
+
+            // An immutable file is denied for writing, even to root.
+            File.WriteAllText(path, "S");
+            Run("chattr", "+i " + path);
+            try { Assert.Contains("failure", Erase(path)); }
+            finally { Run("chattr", "-i " + path); File.Delete(path); }
         }
 
         [Fact]
@@ -115,6 +121,11 @@ namespace BradeNor.Tests
                     Assert.True(wipe.Position < wipe.MaxBytes);
                     Assert.Equal(wipe.Position, written);
                 }
+
+                // With terabytes free, the block still fits one array; nothing is written.
+                Run("mount", "-o remount,size=2t " + mount);
+                using (var wipe = new DiskWriteOperation(new DriveInfo(mount), (byte[])pattern.Clone()))
+                    Assert.Equal(2L << 40, wipe.MaxBytes);
             }
             finally
             {

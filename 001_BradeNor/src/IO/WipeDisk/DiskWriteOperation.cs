@@ -246,6 +246,11 @@ namespace BradeNor.IO.WipeDisk
 			if (this._BlockSize < 67108864)
 				this._BlockSize = 67108864;
 
+			// Above 1 GiB (over about 500 GiB free) the block stays at 1 GiB, so it fits one
+			// array and the int count that WriteOperation writes.
+			if (this._BlockSize > 1073741824)
+				this._BlockSize = 1073741824;
+
 			// A drive with less than 64 MiB free gets half its free space as the block, e.g.
 			// 10,000,000 bytes free gives 5,000,000.
 			if (this._BlockSize > this._MaxSize)

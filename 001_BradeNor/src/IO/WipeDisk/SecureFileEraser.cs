@@ -170,8 +170,9 @@ namespace BradeNor.IO.WipeDisk
         }
 
         /// <summary>
-        /// An IOException is reported through the failure event, and the stream is left null.
-        /// OverwriteContent then skips the pass, so the loop carries on instead of stopping.
+        /// An IOException or a denied access is reported through the failure event, and the stream
+        /// is left null. OverwriteContent then skips the pass, so the loop carries on instead of
+        /// stopping.
         /// </summary>
         private void OpenFileForWriting()
         {
@@ -179,7 +180,7 @@ namespace BradeNor.IO.WipeDisk
             {
                 _File = new FileStream(this._FileName, FileMode.Open, FileAccess.Write);
             }
-            catch (IOException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 this._Ex = ex;
                 this.LaunchExceptionEvent(ex);
@@ -197,18 +198,17 @@ namespace BradeNor.IO.WipeDisk
         {
             BinaryWriter bWriter = null;
             int blockSize = 0;
-            int lengthWritten = 0;
+            long lengthWritten = 0;
             byte[] dataContent;
 
-            int iFileSize = 0;
+            long iFileSize = 0;
 
             if (!(this._File == null))
             {
                 try
                 {
                     bWriter = new BinaryWriter(_File);
-                    // The cast to int assumes the file is smaller than 2 GiB.
-                    iFileSize = (int)(_File.Length);
+                    iFileSize = _File.Length;
                     dataContent = GetDataContentForIteration(currentIteration);
 
                     // This must equal the length of the array from GetDataContentForIteration,
@@ -457,7 +457,7 @@ namespace BradeNor.IO.WipeDisk
         {
             Random rndWriter = null;
             long iFileSize = 0;
-            int counter = 0;
+            long counter = 0;
             byte content = 0;
 
             // The seed is the tick count. Calls made within the same tick get the same seed and so
