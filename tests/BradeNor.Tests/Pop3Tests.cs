@@ -74,6 +74,11 @@ namespace BradeNor.Tests
             Assert.Equal("-ERR", refused.Render());
             Assert.Equal("+OK", new PositiveResponseCode().Render());
             Assert.Equal("-ERR no such message", new NegativeResponseCode { Description = "no such message" }.Render());
+            Assert.Equal("-ERR", new NegativeResponseCode { Description = null }.Render());
+            var cleared = new PositiveResponseCode();
+            cleared.Clear();
+            Assert.Equal(string.Empty, cleared.ToString());
+            Assert.Equal(string.Empty, cleared.RenderErrorCodeValue());
             Assert.Equal("STAT", new StatProbe().RenderWith(new Pop3Renderer()));
         }
     }

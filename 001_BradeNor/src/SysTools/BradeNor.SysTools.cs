@@ -154,12 +154,12 @@ namespace BradeNor.SysTools {
 		/// Gets/sets the startup type for the Service
 		/// </summary>
 		public ServiceStartupType StartupType {
-			// The setter writes to the registry immediately. Registry failures are swallowed, so
-			// the field can change even when the write did not happen.
+			// The setter writes to the registry immediately. Registry failures are swallowed, and
+			// the field changes only when the write happened.
 			get { return this._startType;}
 			set {
-				this._startType = value; 
-				WriteStartUpType((int) this._startType);
+				if (WriteStartUpType((int) value))
+					this._startType = value; 
 			}
 		}
 		#endregion
@@ -229,8 +229,8 @@ namespace BradeNor.SysTools {
 			string k = Resources.RegistryBaseKeyName + ServiceName + @"\";
 	
 			try {
-				// Access the requested key in the Service area of the Registry
-				key = RegistryOps.OpenLocalMachineRegistryKey(k);
+				// Access the requested key in the Service area of the service machine's Registry
+				key = RegistryOps.OpenLocalMachineRegistryKey(k, MachineName);
 				if (key != null) {
 					this._logOn = key.GetValue(Resources.ObjectNameValue, string.Empty).ToString();
 					this._description = key.GetValue(Resources.DescriptionValue, string.Empty).ToString();
@@ -303,19 +303,21 @@ namespace BradeNor.SysTools {
 		////////////////////////////////////////////////////////////////////
 		// Method that writes the StartUp value to the service's Confiuration key in the Registry
 		////////////////////////////////////////////////////////////////////
-		private void WriteStartUpType(int startType) {
+		private bool WriteStartUpType(int startType) {
 			RegistryKey key = null;
 			string k = Resources.RegistryBaseKeyName + ServiceName + @"\";
 
 			try {
-				// Access the requested key in the Service area of the Registry
-				key = RegistryOps.OpenLocalMachineRegistryKey(k);
+				// Access the requested key in the Service area of the service machine's Registry
+				key = RegistryOps.OpenLocalMachineRegistryKey(k, MachineName);
 				if (key != null) {
 					key.SetValue(Resources.StartValue, startType);
 					key.Close();
+					return true;
 				}
 			}
 			catch {}
+			return false;
 		}
 		#endregion
 	}

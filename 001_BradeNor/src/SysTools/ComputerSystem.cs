@@ -698,8 +698,8 @@ namespace BradeNor.SysTools
 
                     // Each cast unboxes, so the stored value must have exactly the cast type. The
                     // numbers whose WMI type differs from their field, or that may be null (stored
-                    // as an int 0), are read with Convert instead; the strings kept in int fields
-                    // are parsed, and give 0 when null (stored as "") or not a number.
+                    // as an int 0 unless UInt32), are read with Convert instead; the strings kept in
+                    // int fields are parsed, and give 0 when null (stored as "") or not a number.
                     this._bootDevice = (string)wmiResult["BootDevice"].OriginalData;
 
                     this._buildNumber = (string)wmiResult["BuildNumber"].OriginalData;

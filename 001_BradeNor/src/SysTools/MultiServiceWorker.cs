@@ -55,19 +55,23 @@ namespace BradeNor.SysTools
 		}
 
 		/// <summary>
-		/// Disposes the service list and releases the references held by the worker.
+		/// Disposes the service list and releases the references held by the worker. A running
+		/// operation is left to finish and keeps them.
 		/// </summary>
 		/// <param name="disposing">True when called from Dispose.</param>
 		protected override void Dispose(bool disposing)
 		{
-			if (base.Disposed == false && disposing)
+			if (!Executing)
 			{
-				if (this._itemList != null)
-					this._itemList.Dispose();
-			}
+				if (base.Disposed == false && disposing)
+				{
+					if (this._itemList != null)
+						this._itemList.Dispose();
+				}
 
-			_executionThread = null;
-			_itemList = null;
+				_executionThread = null;
+				_itemList = null;
+			}
 
 			base.Dispose (disposing);
 		}

@@ -32,6 +32,32 @@ namespace BradeNor.SysTools
             return target;
         }
 
+        /// <summary>
+        /// Opens an HKLM subkey of the named machine writable; "." or this machine's name opens it
+        /// here. Returns null when the key is missing or the name is null.
+        /// </summary>
+        public static RegistryKey OpenLocalMachineRegistryKey(string keyName, string machineName)
+        {
+            RegistryKey target = null;
+
+            if (machineName == "." || string.Equals(machineName, Environment.MachineName, StringComparison.OrdinalIgnoreCase))
+                return OpenLocalMachineRegistryKey(keyName);
+
+            //#### Safe Open
+            try
+            {
+                using (RegistryKey machine = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, machineName))
+                    target = machine.OpenSubKey(keyName, true);
+            }
+
+            catch (ArgumentNullException)
+            {
+                target = null;
+            }
+
+            return target;
+        }
+
         //###########################
         //###########################
         public static object ReadSetting(string appName, string section, string itemName, object defaultValue)

@@ -51,13 +51,17 @@ namespace BradeNor.SysTools
 		}
 
 		/// <summary>
-		/// Releases the references held by the worker. A running operation thread is left to finish.
+		/// Releases the references held by the worker. A running operation thread is left to finish
+		/// and keeps them.
 		/// </summary>
 		/// <param name="disposing">True when called from Dispose.</param>
 		protected override void Dispose(bool disposing)
 		{
-			_executionThread = null;
-			_itemToOperateOn = null;
+			if (!Executing)
+			{
+				_executionThread = null;
+				_itemToOperateOn = null;
+			}
 
 			base.Dispose (disposing);
 		}
@@ -260,6 +264,8 @@ namespace BradeNor.SysTools
 						else
 							OnServiceStartFailed(EventArgs.Empty);
 					}
+					else
+						OnServiceStartFailed(EventArgs.Empty);
 				}
 				else
 					OnServiceStartFailed(EventArgs.Empty);
@@ -312,6 +318,8 @@ namespace BradeNor.SysTools
 						else
 							OnServiceStopFailed(EventArgs.Empty);
 					}
+					else
+						OnServiceStopFailed(EventArgs.Empty);
 				}
 				else
 					OnServiceStopFailed(EventArgs.Empty);

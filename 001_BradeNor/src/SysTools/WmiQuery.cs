@@ -94,8 +94,8 @@ namespace BradeNor.SysTools
 						{
 							try
 							{ 
-								// Null values become typed defaults: an empty string, false, or
-								// the int 0 for every other type.
+								// Null values become typed defaults: an empty string, false, the
+								// uint 0 for UInt32, or the int 0 for every other type.
 								if (propData.Value == null)
 								{
 									// We should ALWAYS handle nulls!
@@ -109,7 +109,7 @@ namespace BradeNor.SysTools
 									}
 									else if (propData.Type == CimType.UInt32)
 									{
-										queryCollection[i].Add(new WmiQueryResult(propData.Name, 0));
+										queryCollection[i].Add(new WmiQueryResult(propData.Name, 0u));
 									}
 									else
 									{

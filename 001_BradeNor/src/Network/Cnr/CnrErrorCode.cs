@@ -107,13 +107,13 @@ namespace BradeNor.Network.Cnr {
 			System.Text.StringBuilder locator = null;
 
 			locator = new System.Text.StringBuilder();
-			// The code must not be null here. For a reference-type T, Clear sets it to default(T),
-			// which is null.
-			locator.Append(this._errorCodeValue.ToString()); // Append the error code value.
+			// For a reference-type T, Clear sets the code to default(T), which is null and appends
+			// nothing.
+			locator.Append(this._errorCodeValue); // Append the error code value.
 
-			// A code of "+OK" with the description "ready" gives "+OK ready". An empty description
-			// adds no trailing space.
-			if(this._descriptionText.Length > 0) {
+			// A code of "+OK" with the description "ready" gives "+OK ready". An empty or null
+			// description adds no trailing space.
+			if(!string.IsNullOrEmpty(this._descriptionText)) {
 				locator.Append(" ");
 				locator.Append(this._descriptionText);
 			}
@@ -134,7 +134,7 @@ namespace BradeNor.Network.Cnr {
 		/// Returns a pure <c>string</c> representation of this class. Uses the overriden <c>ToString()</c> method of the type <typeparamref name="T">T</typeparamref>. This method will not use an instance of a <see cref="CnrDataRendererBase"/> class to render this object.
 		/// </summary>
 		public virtual string RenderErrorCodeValue() {
-			return this._errorCodeValue.ToString();
+			return (this._errorCodeValue == null) ? string.Empty : this._errorCodeValue.ToString();
 		}
 
 

@@ -157,9 +157,10 @@ namespace BradeNor.Network.Cnr
 		protected virtual void OnStartExecute(EventArgs e)
 		{
 			// With no subscribers, raising the event does nothing.
-			if (StartExecuteEvent != null)
+			EventHandler handler = StartExecuteEvent;
+			if (handler != null)
 			{
-				StartExecuteEvent(this, e);
+				handler(this, e);
 			}
 		}
 
@@ -169,9 +170,10 @@ namespace BradeNor.Network.Cnr
 		/// <param name="e"></param>
 		protected virtual void OnCompleteExecute(EventArgs e)
 		{
-			if (CompleteExecuteEvent != null)
+			EventHandler handler = CompleteExecuteEvent;
+			if (handler != null)
 			{
-				CompleteExecuteEvent(this, e);
+				handler(this, e);
 			}
 		}		
 
