@@ -68,9 +68,11 @@ namespace BradeNor.Tests
                     Assert.True(gotPush.Wait(5000));
                     Assert.Equal("pushed", pushed);
 
-                    Write(stream, "bytes");
+                    // ReadBytes takes the count asked for and leaves the rest, or takes what is there.
+                    Write(stream, "bytes+");
                     SpinWait.SpinUntil(() => client.HasData, 5000);
                     Assert.Equal("bytes", Encoding.ASCII.GetString(client.ReadBytes(5)));
+                    Assert.Equal("+", Encoding.ASCII.GetString(client.ReadBytes(5)));
 
                     Write(stream, "line\r\n");
                     Assert.Equal("line\r\n", client.WaitForStringData("\r\n", 5));
@@ -128,6 +130,12 @@ namespace BradeNor.Tests
                 client.Close();
                 // A name that does not resolve gives false without a SocketException.
                 Assert.False(client.Connect("no-such-host.invalid", 80));
+
+                // A ConnectionEstablished handler that throws hands its exception to the caller and
+                // leaves the client's lock free, so another thread can close it.
+                client.ConnectionEstablished += (s, e) => { throw new InvalidOperationException(); };
+                Assert.Throws<InvalidOperationException>(() => client.Connect(IPAddress.Loopback, (short)((IPEndPoint)listener.LocalEndpoint).Port));
+                Assert.True(Task.Run(() => client.Close()).Wait(5000));
             }
             listener.Stop();
         }
@@ -209,7 +217,16 @@ namespace BradeNor.Tests
                     Assert.True(gotData.Wait(5000));
                     lock (received) Assert.Equal(new object[] { first }, received);
 
+                    // A CloseAll beside AsyncCloseAll's waits for it, so a connection whose Disposing
+                    // handler is slow is still disposed once.
+                    int firstDisposals = 0;
+                    var release = new ManualResetEventSlim();
+                    first.Disposing += (s, e) => { Interlocked.Increment(ref firstDisposals); release.Wait(1000); };
+                    manager.AsyncCloseAll();
+                    Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref firstDisposals) > 0, 5000));
                     manager.CloseAll();
+                    release.Set();
+                    Assert.Equal(1, firstDisposals);
                     Assert.Equal(0, manager.Count);
                     Assert.Equal(new ISocketConnection[] { first, second }, disconnects);
                     Assert.False(first.Connected || second.Connected);

@@ -449,9 +449,10 @@ namespace Obsaria.Network.Dns
 						break;
 
 					case 1:
-					// Cases 1, 2, 4, 6, 7, 8 and 11 are types 2, 3, 5, 7, 8, 9 and 12. These are
-					// all types the pointer view accepts.
+					// Cases 1, 2, 3, 4, 6, 7, 8 and 11 are types 2, 3, 4, 5, 7, 8, 9 and 12. These
+					// are all types the pointer view accepts.
 					case 2:
+					case 3:
 					case 4:
 					case 6:
 					case 7:

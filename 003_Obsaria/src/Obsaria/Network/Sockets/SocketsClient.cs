@@ -200,65 +200,70 @@ namespace Obsaria.Network.Sockets
             Boolean connected = false;
             Exception exc = null;
 
-            // The lock is not released in a finally block, so any exception raised from code
-            // outside the try blocks, such as an event handler, leaves it held.
+            // The lock is released in a finally block, so an exception from an event handler
+            // leaves it free for later calls and the polling thread.
             Monitor.Enter(_threadLock);
-
-            // A second Connect call on a client that is already connected does nothing and returns
-            // false.
-            if (_socketHandle == null)
+            try
             {
-                try
-                {
-                    _socketHandle = Win32Socket.InitSocket(AddressFamily.InterNetwork,
-                                                            SocketType.Stream, ProtocolType.Tcp);
-                }
-                catch (Exception excTemp)
-                {
-                    exc = excTemp;
-                    // The failure is reported through SocketException instead of being thrown; the
-                    // caller only sees a false return.
-                    OnSocketException(new SocketErrorEventArgs(exc));
-                    _socketHandle = null;
-                }
-
-                if (_socketHandle != null)
+                // A second Connect call on a client that is already connected does nothing and returns
+                // false.
+                if (_socketHandle == null)
                 {
                     try
                     {
-                        connected = Win32Socket.Connect(_socketHandle,
-                                                                 _remoteEndPoint);
+                        _socketHandle = Win32Socket.InitSocket(AddressFamily.InterNetwork,
+                                                                SocketType.Stream, ProtocolType.Tcp);
                     }
                     catch (Exception excTemp)
                     {
                         exc = excTemp;
+                        // The failure is reported through SocketException instead of being thrown; the
+                        // caller only sees a false return.
                         OnSocketException(new SocketErrorEventArgs(exc));
-                        connected = false;
-                    }
-
-
-                    if (connected == true)
-                    {
-                        // The endpoints are read back from the socket once it is connected,
-                        // replacing the copy passed in by the caller.
-                        _remoteEndPoint = Win32Socket.GetRemoteHostAddress(_socketHandle);
-                        _localEndPoint = Win32Socket.GetLocalHostAddress(_socketHandle);
-                        // The polling thread is started before ConnectionEstablished is raised, so
-                        // data may arrive through DataReceived while handlers are still running.
-                        LaunchPollingThread();
-                        OnConnectionEstablished(EventArgs.Empty);
-                    }
-                    else
-                    {
-                        // A failed connect releases the handle, so the next Connect call creates a
-                        // fresh socket.
-                        _socketHandle.Close();
-                        ((IDisposable)_socketHandle).Dispose();
                         _socketHandle = null;
+                    }
+
+                    if (_socketHandle != null)
+                    {
+                        try
+                        {
+                            connected = Win32Socket.Connect(_socketHandle,
+                                                                     _remoteEndPoint);
+                        }
+                        catch (Exception excTemp)
+                        {
+                            exc = excTemp;
+                            OnSocketException(new SocketErrorEventArgs(exc));
+                            connected = false;
+                        }
+
+
+                        if (connected == true)
+                        {
+                            // The endpoints are read back from the socket once it is connected,
+                            // replacing the copy passed in by the caller.
+                            _remoteEndPoint = Win32Socket.GetRemoteHostAddress(_socketHandle);
+                            _localEndPoint = Win32Socket.GetLocalHostAddress(_socketHandle);
+                            // The polling thread is started before ConnectionEstablished is raised, so
+                            // data may arrive through DataReceived while handlers are still running.
+                            LaunchPollingThread();
+                            OnConnectionEstablished(EventArgs.Empty);
+                        }
+                        else
+                        {
+                            // A failed connect releases the handle, so the next Connect call creates a
+                            // fresh socket.
+                            _socketHandle.Close();
+                            ((IDisposable)_socketHandle).Dispose();
+                            _socketHandle = null;
+                        }
                     }
                 }
             }
-            Monitor.Exit(_threadLock);
+            finally
+            {
+                Monitor.Exit(_threadLock);
+            }
 
             return (connected);
         }
@@ -330,8 +335,8 @@ namespace Obsaria.Network.Sockets
         }
 
         /// <summary>
-        /// numberOfBytes is not used; this reads everything that is pending, exactly as
-        /// ReadAllBytes does.
+        /// Reads numberOfBytes of the data that is pending, or all of it when less is pending; the
+        /// rest stays for later reads.
         /// </summary>
         public virtual Byte[] ReadBytes(Int32 numberOfBytes)
         {
@@ -340,7 +345,12 @@ namespace Obsaria.Network.Sockets
             dataBytes = null;
             if ((Connected == true) && (HasData == true))
             {
-                dataBytes = TransformAfterReceive(Win32Socket.Recieve(_socketHandle, SocketRecieveFlags.NoFlags));
+                dataBytes = new Byte[Math.Min(numberOfBytes, Win32Socket.GetPendingReadByteCount(_socketHandle))];
+                for (Int32 i = 0; i < dataBytes.Length; i++)
+                {
+                    dataBytes[i] = Win32Socket.RecieveByte(_socketHandle, SocketRecieveFlags.NoFlags);
+                }
+                dataBytes = TransformAfterReceive(dataBytes);
             }
 
             return (dataBytes);

@@ -271,9 +271,14 @@ namespace Obsaria.Network.Sockets
             byte[] result = null;
 
             result = null;
-            // numberOfBytes is not used; this reads whatever is pending, like ReadAllBytes.
+            // Reads numberOfBytes of what is pending, or all of it when less is pending.
             if (this.Connected && HasData)
-            { result = this.TransformAfterReceive(Win32Socket.Recieve(_socketHandle,SocketRecieveFlags.NoFlags)); }
+            {
+                result = new byte[Math.Min(numberOfBytes, Win32Socket.GetPendingReadByteCount(_socketHandle))];
+                for (int i = 0; i < result.Length; i++)
+                { result[i] = Win32Socket.RecieveByte(_socketHandle, SocketRecieveFlags.NoFlags); }
+                result = this.TransformAfterReceive(result);
+            }
             return result;
         }
         /// <summary>Reads the data available on the socket and returns it as an ASCII string.</summary>
@@ -627,14 +632,14 @@ namespace Obsaria.Network.Sockets
                 // poller.
                 if ((bytesPending > 0) && (!this._suspendThreadReading) && (this.HasData))
                 {
-                    // Enters only when the lock count shows the section is free; the Leave below
-                    // is called either way.
-                    if (_threadLock->LockCount <= 0) { Win32Kernel.EnterCriticalSection(_threadLock);}
+                    // Waits while Close holds the section, so the read never meets a handle
+                    // being released; each Enter has its Leave.
+                    Win32Kernel.EnterCriticalSection(_threadLock);
                     data = this.ReadAllBytes();
                     Win32Kernel.LeaveCriticalSection(_threadLock);
                     if (data != null)
                     {
-                        data = this.TransformAfterReceive(data);
+                        // ReadAllBytes has already applied TransformAfterReceive.
                         this.OnDataReceived(new DataReceivedEventArgs(data));
                     }
                 }

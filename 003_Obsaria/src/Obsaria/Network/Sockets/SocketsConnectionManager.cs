@@ -23,6 +23,11 @@ namespace Obsaria.Network.Sockets
 		#endregion
 		#region Private Data Members
         private SocketsConnectionCollection _connections;
+        /// <summary>
+        /// Held by Add, CloseAll and Dispose, so a CloseAll on AsyncCloseAll's thread and a call on
+        /// another thread never move the list's cursor or change the list together.
+        /// </summary>
+        private object _listLock = new object();
 		#endregion
 		#region Ctor
 		/// <summary>
@@ -65,25 +70,28 @@ namespace Obsaria.Network.Sockets
 		{
             if (newInstance != null)
             {
-                // Marks this region so the runtime knows an abort here could leave the list and
-                // event wiring out of step.
-                System.Threading.Thread.BeginCriticalRegion();
-                _connections.Add(newInstance);
-                // Matches the exact type only; a subclass is added but its events are not
-                // forwarded.
-                if (newInstance.GetType() == typeof(SocketsClient))
+                lock (_listLock)
                 {
-                    ((SocketsClient)newInstance).DataReceived += new DataReceivedEventHandler(HandleDataReception);
-                    ((SocketsClient)newInstance).DataSent += new DataSentEventHandler(HandleDataSend);
-                    ((SocketsClient)newInstance).Disconnected += new EventHandler( HandleDisconnect );
+                    // Marks this region so the runtime knows an abort here could leave the list and
+                    // event wiring out of step.
+                    System.Threading.Thread.BeginCriticalRegion();
+                    _connections.Add(newInstance);
+                    // Matches the exact type only; a subclass is added but its events are not
+                    // forwarded.
+                    if (newInstance.GetType() == typeof(SocketsClient))
+                    {
+                        ((SocketsClient)newInstance).DataReceived += new DataReceivedEventHandler(HandleDataReception);
+                        ((SocketsClient)newInstance).DataSent += new DataSentEventHandler(HandleDataSend);
+                        ((SocketsClient)newInstance).Disconnected += new EventHandler( HandleDisconnect );
+                    }
+                    else if (newInstance.GetType() == typeof(SocketsConnection))
+                    {
+                        ((SocketsConnection)newInstance).DataReceived += new DataReceivedEventHandler(HandleDataReception);
+                        ((SocketsConnection)newInstance).DataSent += new DataSentEventHandler(HandleDataSend);
+                        ((SocketsConnection)newInstance).Disconnected += new EventHandler( HandleDisconnect );
+                    }
+                    System.Threading.Thread.EndCriticalRegion();
                 }
-                else if (newInstance.GetType() == typeof(SocketsConnection))
-                {
-                    ((SocketsConnection)newInstance).DataReceived += new DataReceivedEventHandler(HandleDataReception);
-                    ((SocketsConnection)newInstance).DataSent += new DataSentEventHandler(HandleDataSend);
-                    ((SocketsConnection)newInstance).Disconnected += new EventHandler( HandleDisconnect );
-                }
-                System.Threading.Thread.EndCriticalRegion();
             }
 		}
         /// <summary>
@@ -107,39 +115,42 @@ namespace Obsaria.Network.Sockets
             newClient               = null;
 
             System.Threading.Thread.BeginCriticalRegion();
-            if (_connections != null)
+            lock (_listLock)
             {
-                _connections.MoveFirst();
-                // Closes every connection first, so each raises Disconnected while the manager is
-                // still subscribed.
-                while (!_connections.Eof) { _connections.Value.Close(); _connections.MoveNext(); }
-                _connections.MoveFirst();
-                while (!_connections.Eof)
+                if (_connections != null)
                 {
-                    if (_connections.Value.GetType() == typeof(SocketsClient))
+                    _connections.MoveFirst();
+                    // Closes every connection first, so each raises Disconnected while the manager is
+                    // still subscribed.
+                    while (!_connections.Eof) { _connections.Value.Close(); _connections.MoveNext(); }
+                    _connections.MoveFirst();
+                    while (!_connections.Eof)
                     {
-                        newClient = (SocketsClient)_connections.Value;
-                        // Removing a new delegate works because delegates with the same target and
-                        // method compare equal.
-                        newClient.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
-                        newClient.DataSent -= new DataSentEventHandler(HandleDataSend);
-                        newClient.Disconnected -= new EventHandler(HandleDisconnect);
-                        if (newClient != null) { newClient.Dispose(); }
+                        if (_connections.Value.GetType() == typeof(SocketsClient))
+                        {
+                            newClient = (SocketsClient)_connections.Value;
+                            // Removing a new delegate works because delegates with the same target and
+                            // method compare equal.
+                            newClient.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
+                            newClient.DataSent -= new DataSentEventHandler(HandleDataSend);
+                            newClient.Disconnected -= new EventHandler(HandleDisconnect);
+                            if (newClient != null) { newClient.Dispose(); }
+                        }
+                        else if (_connections.Value.GetType() == typeof(SocketsConnection))
+                        {
+                            connection = (SocketsConnection)_connections.Value;
+                            connection.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
+                            connection.DataSent -= new DataSentEventHandler(HandleDataSend);
+                            connection.Disconnected -= new EventHandler(HandleDisconnect);
+                            if (connection != null) { connection.Dispose(); }
+                        }
+                         // Close is called again after Dispose; it has no effect once the handle is
+                         // null.
+                         _connections.Value.Close(); _connections.MoveNext();
                     }
-                    else if (_connections.Value.GetType() == typeof(SocketsConnection))
-                    {
-                        connection = (SocketsConnection)_connections.Value;
-                        connection.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
-                        connection.DataSent -= new DataSentEventHandler(HandleDataSend);
-                        connection.Disconnected -= new EventHandler(HandleDisconnect);
-                        if (connection != null) { connection.Dispose(); }
-                    }
-                     // Close is called again after Dispose; it has no effect once the handle is
-                     // null.
-                     _connections.Value.Close(); _connections.MoveNext();
+                    // Empties the list so a later CloseAll or Dispose finds nothing to close.
+                    _connections.ClearAndDispose();
                 }
-                // Empties the list so a later CloseAll or Dispose finds nothing to close.
-                _connections.ClearAndDispose();
             }
             System.Threading.Thread.EndCriticalRegion();
         }
@@ -206,20 +217,23 @@ namespace Obsaria.Network.Sockets
             {
                 try
                 {
-                    #region Managed Objects
-                    if (!Disposed)
+                    lock (_listLock)
                     {
-                        // CloseAll already empties and disposes the list; the calls below then
-                        // only dispose the empty collection.
-                        this.CloseAll();
-                        if (_connections != null)
+                        #region Managed Objects
+                        if (!Disposed)
                         {
-                            _connections.ClearAndDispose();
-                            if (_connections != null) { _connections.Dispose(); }
+                            // CloseAll already empties and disposes the list; the calls below then
+                            // only dispose the empty collection.
+                            this.CloseAll();
+                            if (_connections != null)
+                            {
+                                _connections.ClearAndDispose();
+                                if (_connections != null) { _connections.Dispose(); }
+                            }
                         }
+                        #endregion
+                        _connections = null;
                     }
-                    #endregion
-                    _connections = null;
                 }
                 finally
                 {base.Dispose(true);}
