@@ -89,6 +89,15 @@ namespace BradeNor.Tests
                 signaled.WaitForEvent();
                 Assert.Equal(1, occurred);
 
+                // A signal given while the handlers run is kept for the next wait.
+                EventHandler again = (s, e) => signaled.SignalEvent();
+                signaled.EventOccurred += again;
+                signaled.SignalEvent();
+                signaled.WaitForEvent(50);
+                signaled.EventOccurred -= again;
+                signaled.WaitForEvent(50);
+                Assert.Equal(3, occurred);
+
                 var raised = new ManualResetEventSlim();
                 signaled.EventOccurred += (s, e) => raised.Set();
                 signaled.AsyncWait();

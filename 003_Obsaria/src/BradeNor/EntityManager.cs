@@ -676,10 +676,9 @@ namespace BradeNor
             waitResult = NativeMethods.WaitForSingleObject(this._eventHandle, uint.MaxValue);
             if (waitResult == 0)
             {
+                // The wait has already reset the auto-reset event, so a signal given while the
+                // handlers run is kept for the next wait.
                 this.OnEventOccurred(EventArgs.Empty);
-                // Resets after the handlers have run, so a signal that arrives while they run may
-                // be lost.
-                NativeMethods.ResetEvent(this._eventHandle);
             }
         }
 
@@ -690,7 +689,6 @@ namespace BradeNor
             if (waitResult == 0)
             {
                 this.OnEventOccurred(EventArgs.Empty);
-                NativeMethods.ResetEvent(this._eventHandle);
             }
         }
 
@@ -719,7 +717,6 @@ namespace BradeNor
                 if ((num == 0) || this.IsEventReady())
                 {
                     this.OnEventOccurred(EventArgs.Empty);
-                    NativeMethods.ResetEvent(this._eventHandle);
                 }
             }
             while (this._executeThread);

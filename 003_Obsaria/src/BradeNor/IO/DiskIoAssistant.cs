@@ -108,12 +108,14 @@ namespace BradeNor.IO
             BitArray bitmap = null;
             ulong bitmapSize;
             ulong requestedMinClusters;
+            long clusterSize;
             long startAddress = 0;
 
             bitmap = null;
 
-            // Compute the number of clusters required
-            requestedMinClusters = ( ulong ) ( bytesRequired / GetDriveClusterSize( driveLetter ) );
+            // Compute the number of clusters required, a part cluster counting as whole
+            clusterSize = GetDriveClusterSize( driveLetter );
+            requestedMinClusters = ( ulong ) ( ( bytesRequired + clusterSize - 1 ) / clusterSize );
 
             countup = 0;
             numberOfClusters = 0;
@@ -220,12 +222,14 @@ namespace BradeNor.IO
             BitArray bitmap = null;
             ulong bitmapSize;
             ulong requestedMinClusters;
+            long clusterSize;
             long startAddress = 0;
 
             bitmap = null;
 
-            // Compute the number of clusters required
-            requestedMinClusters = ( ulong ) ( bytesRequired / GetDriveClusterSize( driveLetter ) );
+            // Compute the number of clusters required, a part cluster counting as whole
+            clusterSize = GetDriveClusterSize( driveLetter );
+            requestedMinClusters = ( ulong ) ( ( bytesRequired + clusterSize - 1 ) / clusterSize );
 
             countup = 0;
             numberOfClusters = 0;

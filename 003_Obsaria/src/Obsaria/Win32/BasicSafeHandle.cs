@@ -117,7 +117,8 @@ namespace Obsaria.Win32
             value0 = false;
             nativeSlot = null;
 
-            if (!IsInvalid)
+            // Not IsInvalid: the handle is already marked closed when ReleaseHandle runs.
+            if (!(handle == IntPtr.Zero))
             {
 
                 // ToInt32 throws OverflowException on a 64-bit handle value that does not fit in

@@ -708,7 +708,7 @@ namespace Obsaria.Win32
 			IntPtr waitHandle = IntPtr.Zero ; 
 			// opens the process handle 
 			waitHandle = Win32Structures.OpenProcess ( 
-				1,
+				Win32Constants.SYNCHRONIZE | Win32Constants.PROCESS_QUERY_INFORMATION,
 				false,
 				processId); 
 			// check to see if we it is a non-null response.

@@ -44,8 +44,7 @@ namespace Obsaria.Win32.Gdi
 		/// </summary>
 		public override bool IsInvalid
 		{
-			// Both a closed handle and a zero handle count as invalid, so ReleaseHandle never
-			// closes the same value twice or closes zero.
+			// Both a closed handle and a zero handle count as invalid.
 			[return:MarshalAs(UnmanagedType.I1)]
 			get { return ( base.IsClosed || base.handle == IntPtr.Zero ) ; }
 		}
@@ -58,8 +57,9 @@ namespace Obsaria.Win32.Gdi
 		{	
 			// did we release it?
 			bool returnValue = false ; 
-			// check to see if this is already't released
-			if ( this.IsInvalid == false )
+			// check to see if this is already't released (not IsInvalid: the handle is
+			// already marked closed when ReleaseHandle runs)
+			if ( base.handle != IntPtr.Zero )
 			{
 				// release the GDI object
 				Module1.DeleteObject ( (void*)base.handle ) ; 
