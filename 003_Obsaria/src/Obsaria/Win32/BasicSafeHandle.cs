@@ -118,7 +118,7 @@ namespace Obsaria.Win32
             nativeSlot = null;
 
             // Not IsInvalid: the handle is already marked closed when ReleaseHandle runs.
-            if (!(handle == IntPtr.Zero))
+            if (handle != IntPtr.Zero)
             {
 
                 // ToInt32 throws OverflowException on a 64-bit handle value that does not fit in
