@@ -2,7 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -23,15 +22,8 @@ namespace BradeNor.Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(Path.Combine(_dir, "readonly"))) Run("umount", Path.Combine(_dir, "readonly"));
+            if (Directory.Exists(Path.Combine(_dir, "readonly"))) WipeDiskTests.Run("umount", Path.Combine(_dir, "readonly"));
             Directory.Delete(_dir, true);
-        }
-
-        private static void Run(string file, string arguments)
-        {
-            Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
         }
 
         // A folder that cannot be written, even by root: a small tmpfs holding the given file,
@@ -40,9 +32,9 @@ namespace BradeNor.Tests
         {
             string folder = Path.Combine(_dir, "readonly");
             Directory.CreateDirectory(folder);
-            Run("mount", "-t tmpfs -o size=1m tmpfs " + folder);
+            WipeDiskTests.Run("mount", "-t tmpfs -o size=1m tmpfs " + folder);
             File.WriteAllBytes(Path.Combine(folder, fileName), content);
-            Run("mount", "-o remount,ro " + folder);
+            WipeDiskTests.Run("mount", "-o remount,ro " + folder);
             return folder;
         }
 

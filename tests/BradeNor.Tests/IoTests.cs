@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BradeNor.IO;
@@ -190,7 +189,7 @@ namespace BradeNor.Tests
             // A file that cannot be deleted (here a mount point) fails the save through FileIOException.
             string busy = Path.Combine(_folder, "busy.dat");
             File.WriteAllText(busy, "");
-            Process.Start(new ProcessStartInfo("mount", "--bind " + name + " " + busy) { UseShellExecute = false }).WaitForExit();
+            WipeDiskTests.Run("mount", "--bind " + name + " " + busy);
             try
             {
                 bool reported = false;
@@ -201,7 +200,7 @@ namespace BradeNor.Tests
             }
             finally
             {
-                Process.Start(new ProcessStartInfo("umount", busy) { UseShellExecute = false }).WaitForExit();
+                WipeDiskTests.Run("umount", busy);
             }
 
             // A document saved twice is still encrypted under its password the second time.

@@ -12,7 +12,7 @@ namespace BradeNor.Tests
 {
     public class WipeDiskTests
     {
-        private static void Run(string file, string arguments)
+        internal static void Run(string file, string arguments)
         {
             Process p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
             p.WaitForExit();
