@@ -65,7 +65,7 @@ namespace BradeNor.Tests
 
             protected override void CreateParameters()
             {
-                AddParameter("lo", DbType.Int32);
+                AddParameter("lo", DbType.Int32, false);
                 AddParameter("hi", DbType.Int32);
             }
         }

@@ -282,6 +282,8 @@ public abstract class StoredProcedureBase : DisposableObjectBase
       parameter = _provider.CreateParameterInstance();
       parameter.ParameterName = parameterName;
       parameter.DbType = dataType;
+      if (parameter is System.Data.Common.DbParameter)
+        ((System.Data.Common.DbParameter)parameter).IsNullable = allowNull;
       _parameterList.Add(parameter);
 
       eventArgs = new SqlParameterEventArgs(parameter);
