@@ -197,6 +197,15 @@ namespace BradeNor
 					}
 					catch {}
 				}
+				//Meaning that the point is #,0
+				else if (pos < 0)
+				{
+					try
+					{
+						x = Convert.ToSingle(content, CultureInfo.InvariantCulture);
+					}
+					catch {}
+				}
 				else
 				{
 					//Extract the x value

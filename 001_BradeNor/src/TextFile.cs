@@ -273,7 +273,7 @@ namespace BradeNor {
 				progressEvents = new ProgressEventArgs();
 				this.OnIoOperationProgress(progressEvents);
 
-				try {
+				if (fileStream != null) try {
 					reader = new StreamReader(fileStream);
 					streamLength = fileStream.Length;
 				} catch(IOException ioe) {
@@ -455,6 +455,9 @@ namespace BradeNor {
 				fs = new FileStream(this._fileName,FileMode.Open,FileAccess.Read);
 		} catch(IOException ioe) {
 				this.OnLoadException(new ExceptionEventArgs(ioe));
+				fs = null;
+			} catch(UnauthorizedAccessException uae) {
+				this.OnLoadException(new ExceptionEventArgs(uae));
 				fs = null;
 			}
 			return fs;

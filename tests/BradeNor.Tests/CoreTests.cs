@@ -86,6 +86,8 @@ namespace BradeNor.Tests
             pointer.MoveTo(14);
             Assert.Null(pointer.ReadBytes(3));
             Assert.Equal(new byte[] { 0xFF, (byte)'Z' }, pointer.ReadBytes(2));
+            pointer.MoveTo(pointer.Length);
+            Assert.Equal(0, pointer.Peek());
             Assert.Equal(source.Skip(1).Concat(BitConverter.GetBytes(-2L)).Concat(new[] { (byte)'Z' }), pointer.ToStream().ToArray());
 
             var empty = new DataPointer();
@@ -205,7 +207,7 @@ namespace BradeNor.Tests
         }
 
         [Fact]
-        public void TextFileThatCannotBeOpenedForSavingReportsASaveException()
+        public void TextFileThatCannotBeOpenedReportsALoadOrSaveException()
         {
             var events = new List<string>();
             var file = new TextFile();
@@ -220,6 +222,13 @@ namespace BradeNor.Tests
             events.Clear();
             Assert.False(file.Save(Path.Combine(ReadOnlyFolder("a.txt", new byte[0]), "b.txt")));
             Assert.Equal(new[] { "UnauthorizedAccessException", "SaveComplete" }, events);
+
+            string locked = Path.Combine(_dir, "locked.txt");
+            File.WriteAllText(locked, "b");
+            events.Clear();
+            using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.False(file.Load(locked));
+            Assert.Equal(new[] { "LoadException" }, events);
         }
 
         [Fact]
