@@ -88,6 +88,8 @@ namespace BradeNor.Tests
             File.WriteAllText(Path.Combine(_folder, "a", "b", "deep.txt"), "");
             File.WriteAllText(Path.Combine(_folder, "a", "other.log"), "");
             File.WriteAllText(Path.Combine(_folder, "skip", "no.txt"), "");
+            Directory.CreateDirectory(Path.Combine(_folder, "v1.0"));
+            File.WriteAllText(Path.Combine(_folder, "v1.0", "dotted.txt"), "");
 
             var searcher = new PathSearcher(_folder, "a*", new[] { "*.txt" });
             searcher.Search();
@@ -99,7 +101,8 @@ namespace BradeNor.Tests
             searcher.BeginSearch();
             searcher.EndSearch();
             Assert.True(completed);
-            Assert.Equal(new[] { "deep.txt", "no.txt", "top.txt" }, searcher.FileResults.Cast<string>().Select(Path.GetFileName).OrderBy(n => n).ToArray());
+            // The default search takes folders whose names have a dot too.
+            Assert.Equal(new[] { "deep.txt", "dotted.txt", "no.txt", "top.txt" }, searcher.FileResults.Cast<string>().Select(Path.GetFileName).OrderBy(n => n).ToArray());
 
             bool aborted = false;
             searcher = new PathSearcher(_folder, "*.txt");

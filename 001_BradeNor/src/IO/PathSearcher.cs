@@ -38,7 +38,7 @@ namespace BradeNor.IO
 		/// <summary>
 		/// Default pattern passed to Directory.GetDirectories at every level of the recursion.
 		/// </summary>
-		private string _dirSpec = "*.";
+		private string _dirSpec = "*";
 
 		private StringCollection _directoryResults = null;
 
