@@ -82,6 +82,25 @@ namespace BradeNor.Tests
             var block = (byte[])content.Invoke(new SecureFileEraser("unused"), new object[] { 8 });
             Assert.Equal(65536, block.Length);
             Assert.Equal(new byte[] { 0x92, 0x49, 0x24, 0x92 }, block.Skip(65532).ToArray());
+
+            // A pass over a file above 2 GiB reaches its end (the file is sparse until the pass writes it).
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            using (var file = File.Create(path)) file.SetLength((2L << 30) + 1);
+            try
+            {
+                var eraser = new SecureFileEraser(path);
+                Action<string, object[]> call = (name, arguments) => typeof(SecureFileEraser)
+                    .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(eraser, arguments);
+                call("OpenFileForWriting", null);
+                call("OverwriteContent", new object[] { 1 });
+                call("CloseFile", null);
+                using (var file = File.OpenRead(path))
+                {
+                    file.Seek(2L << 30, SeekOrigin.Begin);
+                    Assert.Equal(0xFF, file.ReadByte());
+                }
+            }
+            finally { File.Delete(path); }
         }
 
         [Fact]

@@ -155,6 +155,19 @@ namespace BradeNor.Tests
             Assert.Equal(DeflateCompressionMethods.SuperFast, new ZipBitFlags(0x0006).CompressionMethod);
             Assert.Equal(DeflateCompressionMethods.Normal, new ZipBitFlags(0x0809).CompressionMethod);
             Assert.Equal((short)0x0809, new ZipBitFlags(0x0809).Value);
+
+            // zip -9 -P writes the flags 0x000B (encrypted, maximum, data descriptor); a loaded header reads them.
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            try
+            {
+                Run("zip", "-q -9 -P pw -fz- " + path + " -", Text);
+                var header = new ZipLocalFileHeader();
+                Assert.True(header.Load(new BinaryReader(new MemoryStream(File.ReadAllBytes(path)))));
+                Assert.True(header.BitFlags.Encrypted);
+                Assert.True(header.BitFlags.HasDataDescriptor);
+                Assert.Equal(DeflateCompressionMethods.Maximum, header.BitFlags.CompressionMethod);
+            }
+            finally { File.Delete(path); }
         }
     }
 }
