@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using BradeNor.Network.Cnr;
 using BradeNor.Network.Pop3;
@@ -79,6 +80,10 @@ namespace BradeNor.Tests
             cleared.Clear();
             Assert.Equal(string.Empty, cleared.ToString());
             Assert.Equal(string.Empty, cleared.RenderErrorCodeValue());
+            Exception renderFailure = null;
+            cleared.RenderingException += (s, e) => renderFailure = e.ExceptionInstance;
+            Assert.Equal(string.Empty, cleared.RenderErrorCodeValue(new Pop3Renderer()));
+            Assert.Null(renderFailure);
             Assert.Equal("STAT", new StatProbe().RenderWith(new Pop3Renderer()));
         }
     }

@@ -224,7 +224,7 @@ namespace BradeNor.SysTools
 		}
 
 		/// <summary>
-		/// The primary execution logic for starting the service
+		/// The primary execution logic for starting the service, or continuing it when paused
 		/// </summary>
 		protected virtual void ExecuteStartThread()
 		{
@@ -241,12 +241,15 @@ namespace BradeNor.SysTools
 				{
 					startOk = CheckStartDependencies();
 
-					//Start the service if dependencies are resolved
+					//Start the service if dependencies are resolved; a paused service is continued
 					if (startOk)
 					{
 						try 
 						{
-							_itemToOperateOn.Start();
+							if (_itemToOperateOn.Status == ServiceControllerStatus.Paused)
+								_itemToOperateOn.Continue();
+							else
+								_itemToOperateOn.Start();
 							_itemToOperateOn.WaitForStatus(ServiceControllerStatus.Running, 
 														   this._twentySeconds);
 						} 

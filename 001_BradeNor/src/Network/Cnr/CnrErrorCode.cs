@@ -160,8 +160,9 @@ namespace BradeNor.Network.Cnr {
 		public virtual string RenderErrorCodeValue(CnrDataRendererBase renderer) {
 			string result = string.Empty;
 			try {
-				// The renderer receives only the code's string form, not this object.
-				result = renderer.RenderErrorCodeValue(this._errorCodeValue.ToString());
+				// The renderer receives only the code's string form, not this object; a null code
+				// gives an empty string.
+				result = renderer.RenderErrorCodeValue((this._errorCodeValue == null) ? string.Empty : this._errorCodeValue.ToString());
             } catch(System.Exception e) {
                 this.OnRenderingException(new ExceptionEventArgs(e));
 			}
