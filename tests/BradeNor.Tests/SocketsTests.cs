@@ -183,7 +183,13 @@ namespace BradeNor.Tests
             }
             Win32Socket.CloseSocket(handle);
             Assert.True(handle.IsClosed);
+
+            // A connect that fails through the SocketAddress overload throws its Winsock error.
+            var refused = Win32Socket.InitSocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            var endPoint = listener.LocalEndpoint.Serialize();
             listener.Stop();
+            Assert.Equal(10061, Assert.Throws<SocketException>(() => Win32Socket.Connect(refused, endPoint)).ErrorCode);
+            Win32Socket.CloseSocket(refused);
         }
 
         [Fact]
@@ -252,7 +258,9 @@ namespace BradeNor.Tests
             Assert.IsType<LingerSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.Linger));
             Assert.Null(SocketOptionFactory.CreateOptionByName(SocketOptionName.MaxConnections));
 
-            Assert.Equal(SocketOptionLevel.Socket, Assert.IsType<BooleanSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.ReuseAddress)).Level);
+            // A value that several names share gives the Socket-level option of the name in its case.
+            foreach (var shared in new[] { SocketOptionName.ReuseAddress, SocketOptionName.AcceptConnection, SocketOptionName.Debug })
+                Assert.Equal(SocketOptionLevel.Socket, Assert.IsType<BooleanSocketOption>(SocketOptionFactory.CreateOptionByName(shared)).Level);
 
             // KeepAlive is a Socket-level boolean; set through either overload, it reads back.
             var keepAlive = Assert.IsType<BooleanSocketOption>(SocketOptionFactory.CreateOptionByName(SocketOptionName.KeepAlive));
