@@ -296,6 +296,9 @@ namespace BradeNor
 
 		private void HandleInternalElapsed(Object sender, EventArgs e) 
 		{
+			// A timer that fires once is stopped before its handlers run, so Start runs it again.
+			if (!((InternalTimer)sender).AutoReset)
+				Stop();
 			OnElapsed(e);
 		}
 		#endregion

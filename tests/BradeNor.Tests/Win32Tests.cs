@@ -68,9 +68,13 @@ namespace BradeNor.Tests
                 timer.Elapsed += (s, e) => Interlocked.Increment(ref ticks);
                 timer.Start();
                 Thread.Sleep(200);
+                // Once fired, it is stopped and runs again when started.
+                Assert.False(timer.Enabled);
+                timer.Start();
+                Thread.Sleep(200);
                 timer.Stop();
             }
-            Assert.Equal(1, ticks);
+            Assert.Equal(2, ticks);
         }
 
         [Fact]

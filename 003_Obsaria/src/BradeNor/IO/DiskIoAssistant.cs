@@ -129,7 +129,7 @@ namespace BradeNor.IO
             {
                 // Loop through cluster map looking for an open area
                 //  on the disk based on the required space of bytes requested
-                while( countup + requestedMinClusters < bitmapSize )
+                while( countup + requestedMinClusters <= bitmapSize && countup < bitmapSize )
                 {
                     // A set bit means the cluster is in use, and the scan moves on to the next
                     // one.
