@@ -83,11 +83,15 @@ namespace BradeNor.Tests
             Assert.Equal(65536, block.Length);
             Assert.Equal(new byte[] { 0x92, 0x49, 0x24, 0x92 }, block.Skip(65532).ToArray());
 
-            // A pass over a file above 2 GiB reaches its end (the file is sparse until the pass writes it).
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            using (var file = File.Create(path)) file.SetLength((2L << 30) + 1);
+            // A pass over a file above 2 GiB reaches its end (the file is sparse until the pass writes
+            // it, on a tmpfs of its own so that no disk space is needed).
+            string mount = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(mount);
+            Run("mount", "-t tmpfs -o size=3g tmpfs " + mount);
+            string path = Path.Combine(mount, "large.bin");
             try
             {
+                using (var file = File.Create(path)) file.SetLength((2L << 30) + 1);
                 var eraser = new SecureFileEraser(path);
                 Action<string, object[]> call = (name, arguments) => typeof(SecureFileEraser)
                     .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(eraser, arguments);
@@ -100,7 +104,7 @@ namespace BradeNor.Tests
                     Assert.Equal(0xFF, file.ReadByte());
                 }
             }
-            finally { File.Delete(path); }
+            finally { Run("umount", mount); Directory.Delete(mount); }
         }
 
         [Fact]
