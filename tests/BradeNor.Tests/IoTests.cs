@@ -189,21 +189,28 @@ namespace BradeNor.Tests
             // A block hook that rejects its data fails the load.
             Assert.False(new RejectingFile(name).Load());
 
-            // A file that cannot be deleted (here a mount point) fails the save through FileIOException.
-            string busy = Path.Combine(_folder, "busy.dat");
+            // A file that cannot be deleted (here a mount point), or one in a folder that cannot be
+            // written (a read-only tmpfs), fails the save through FileIOException.
+            string busy = Path.Combine(_folder, "busy.dat"), readOnly = Path.Combine(_folder, "readonly");
             File.WriteAllText(busy, "");
+            Directory.CreateDirectory(readOnly);
             WipeDiskTests.Run("mount", "--bind " + name + " " + busy);
+            WipeDiskTests.Run("mount", "-t tmpfs -o size=1m,ro tmpfs " + readOnly);
             try
             {
-                bool reported = false;
-                var blocked = new AiSecureFile(busy) { Key = key, IV = iv, DataContent = data };
-                blocked.FileIOException += (s, e) => reported = true;
-                Assert.False(blocked.Save());
-                Assert.True(reported);
+                foreach (string target in new[] { busy, Path.Combine(readOnly, "secure.dat") })
+                {
+                    bool reported = false;
+                    var blocked = new AiSecureFile(target) { Key = key, IV = iv, DataContent = data };
+                    blocked.FileIOException += (s, e) => reported = true;
+                    Assert.False(blocked.Save());
+                    Assert.True(reported);
+                }
             }
             finally
             {
                 WipeDiskTests.Run("umount", busy);
+                WipeDiskTests.Run("umount", readOnly);
             }
 
             // A document saved twice is still encrypted under its password the second time.

@@ -364,6 +364,11 @@ namespace BradeNor.IO
 					OnFileIOException(new ExceptionEventArgs(ex));
 					instance = null;
 				}
+				catch (System.UnauthorizedAccessException ex)
+				{
+					OnFileIOException(new ExceptionEventArgs(ex));
+					instance = null;
+				}
 			}
 
 			return instance;
@@ -492,6 +497,11 @@ namespace BradeNor.IO
 					System.IO.FileAccess.Write);
 			}
 			catch (System.IO.IOException ex)
+			{
+				OnFileIOException(new ExceptionEventArgs(ex));
+				instance = null;
+			}
+			catch (System.UnauthorizedAccessException ex)
 			{
 				OnFileIOException(new ExceptionEventArgs(ex));
 				instance = null;
