@@ -94,8 +94,9 @@ namespace BradeNor.SysTools
 						{
 							try
 							{ 
-								// Null values become typed defaults: an empty string, false, the
-								// uint 0 for UInt32, or the int 0 for every other type.
+								// Null values become typed defaults: an empty string, false, a zero
+								// of the property's own type for UInt32, UInt64, UInt16, SInt16 and
+								// UInt8, or the int 0 for every other type.
 								if (propData.Value == null)
 								{
 									// We should ALWAYS handle nulls!
@@ -110,6 +111,22 @@ namespace BradeNor.SysTools
 									else if (propData.Type == CimType.UInt32)
 									{
 										queryCollection[i].Add(new WmiQueryResult(propData.Name, 0u));
+									}
+									else if (propData.Type == CimType.UInt64)
+									{
+										queryCollection[i].Add(new WmiQueryResult(propData.Name, 0ul));
+									}
+									else if (propData.Type == CimType.UInt16)
+									{
+										queryCollection[i].Add(new WmiQueryResult(propData.Name, (ushort)0));
+									}
+									else if (propData.Type == CimType.SInt16)
+									{
+										queryCollection[i].Add(new WmiQueryResult(propData.Name, (short)0));
+									}
+									else if (propData.Type == CimType.UInt8)
+									{
+										queryCollection[i].Add(new WmiQueryResult(propData.Name, (byte)0));
 									}
 									else
 									{
