@@ -57,22 +57,22 @@ namespace BradeNor.Windows.Forms
 
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
-			LinearGradientBrush g;
+			LinearGradientBrush brush;
 
 			// The base background is painted first so the gradient fill is drawn over it.
 			base.OnPaintBackground(e);
 
-			g = new LinearGradientBrush(new Rectangle(0, 0, this.Width, this.Height), 
+			brush = new LinearGradientBrush(new Rectangle(0, 0, this.Width, this.Height), 
 				Color.White, 
 				SystemColors.Control, 
 				LinearGradientMode.ForwardDiagonal);
 
 			// Fills the whole client area, covering what the base call painted. The gradient runs
 			// from white at the top-left corner to the control colour at the bottom-right.
-			e.Graphics.FillRectangle(g, new Rectangle(0, 0, this.Width, this.Height));
+			e.Graphics.FillRectangle(brush, new Rectangle(0, 0, this.Width, this.Height));
 
-			g.Dispose();
-			g = null;
+			brush.Dispose();
+			brush = null;
 
 		}
 

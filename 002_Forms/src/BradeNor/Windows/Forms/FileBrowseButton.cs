@@ -226,8 +226,8 @@ namespace BradeNor.Windows.Forms
 			{
 				// Example: text measuring 60.4 pixels gives a width of 75. Setting Width here can
 				// trigger another paint, and while AutoSize is on every paint resizes the button.
-				System.Drawing.SizeF s = e.Graphics.MeasureString(Text, Font);
-				this.Width = Convert.ToInt32(s.Width) + 15;
+				System.Drawing.SizeF textSize = e.Graphics.MeasureString(Text, Font);
+				this.Width = Convert.ToInt32(textSize.Width) + 15;
 			}
 
 			base.OnPaint (e);

@@ -221,7 +221,7 @@ namespace BradeNor.Windows.Forms
         private void ShowFolderDialog()
 		{
             FolderBrowserDialog dlgFolderBrowse = null;
-            DialogResult blnDialogResult = DialogResult.Cancel;
+            DialogResult dialogResult = DialogResult.Cancel;
 
             // A new dialog is created on every click, so options always come from the current
             // property values and nothing is kept between clicks.
@@ -234,13 +234,13 @@ namespace BradeNor.Windows.Forms
 			dlgFolderBrowse.SelectedPath = _selectedPath;
 			dlgFolderBrowse.ShowNewFolderButton = _showNewFolderButton;
 
-			blnDialogResult = dlgFolderBrowse.ShowDialog();
+			dialogResult = dlgFolderBrowse.ShowDialog();
 			// The result is stored before either event is raised, so handlers can read it through
 			// LastDialogResult.
-			_lastDialogResult = blnDialogResult;
+			_lastDialogResult = dialogResult;
 
 			// Any result other than OK, not only Cancel, is reported through UserCancelled.
-			if (blnDialogResult == DialogResult.OK)
+			if (dialogResult == DialogResult.OK)
 			{
 				// SelectedPath changes only on OK. After a cancel it keeps its earlier value.
 				_selectedPath = dlgFolderBrowse.SelectedPath;
