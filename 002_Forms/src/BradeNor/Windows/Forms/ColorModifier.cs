@@ -9,11 +9,9 @@ namespace BradeNor.Windows.Forms
 		/// </summary>
 		public static Color LightenColor(Color originalColor, int changeAmount)
 		{
-			Color workingColor;
-			workingColor = Color.FromArgb(255, AdjustColorValue(originalColor.R, changeAmount),
+			return Color.FromArgb(255, AdjustColorValue(originalColor.R, changeAmount),
 				AdjustColorValue(originalColor.G, changeAmount),
 				AdjustColorValue(originalColor.B, changeAmount));
-			return workingColor;
 		}
 
 		/// <summary>
@@ -23,11 +21,9 @@ namespace BradeNor.Windows.Forms
 		{
 			changeAmount = changeAmount * -1;
 
-			Color workingColor;
-			workingColor = Color.FromArgb(255, AdjustColorValue(originalColor.R, changeAmount),
+			return Color.FromArgb(255, AdjustColorValue(originalColor.R, changeAmount),
 				AdjustColorValue(originalColor.G, changeAmount),
 				AdjustColorValue(originalColor.B, changeAmount));
-			return workingColor;
 
 		}
 
