@@ -24,8 +24,8 @@ namespace BradeNor
 			Byte[] fileContent = null;
 			Byte[] firstHalf = null;
 			Byte[] secondHalf = null;
-			BitArray theArray = null;
-			BitArray theArray2 = null;
+			BitArray firstHalfBits = null;
+			BitArray secondHalfBits = null;
 			BitArray spliceArray = null;
 			Int32 bitOffset = 0;
 			Int32 halfLength = 0;
@@ -48,8 +48,8 @@ namespace BradeNor
 				Array.Copy(fileContent, halfLength, secondHalf, 0, secondLength);
 
 				//Convert the two arrays to bit arrays
-				theArray = new BitArray(firstHalf);
-				theArray2 = new BitArray(secondHalf);
+				firstHalfBits = new BitArray(firstHalf);
+				secondHalfBits = new BitArray(secondHalf);
 
 				//Now splice the bits together into the new bit array
 				//The bit array we will return to the file
@@ -59,8 +59,8 @@ namespace BradeNor
 				//put the second bit in the new array. Skip bits when doing it
 				for (bitOffset = 0; bitOffset < (halfLength * 8); bitOffset++)
 				{
-					spliceArray[offset] = theArray[bitOffset];
-					spliceArray[offset + 1] = theArray2[bitOffset];
+					spliceArray[offset] = firstHalfBits[bitOffset];
+					spliceArray[offset + 1] = secondHalfBits[bitOffset];
 					offset += 2;
 				}
 
@@ -85,8 +85,8 @@ namespace BradeNor
 				Array.Clear(secondHalf, 0, secondLength);
 				Array.Clear(fileContent, 0, totalLength);
 
-				theArray.Length = 0;
-				theArray2.Length = 0;
+				firstHalfBits.Length = 0;
+				secondHalfBits.Length = 0;
 				spliceArray.Length = 0;
 			}
 
@@ -94,8 +94,8 @@ namespace BradeNor
 			firstHalf = null;
 			secondHalf = null;
 			fileContent = null;
-			theArray = null;
-			theArray2 = null;
+			firstHalfBits = null;
+			secondHalfBits = null;
 			spliceArray = null;
 		}
 
@@ -109,8 +109,8 @@ namespace BradeNor
 			Byte[] fileContent = null;
 			Byte[] firstHalf = null;
 			Byte[] secondHalf = null;
-			BitArray theArray = null;
-			BitArray theArray2 = null;
+			BitArray firstHalfBits = null;
+			BitArray secondHalfBits = null;
 			BitArray spliceArray = null;
 			Int32 bitOffset = 0;
 			Int32 halfLength = 0;
@@ -128,24 +128,24 @@ namespace BradeNor
 				firstHalf = new Byte[halfLength];
 				secondHalf = new Byte[secondLength];
 
-				theArray = new BitArray(halfLength * 8);
-				theArray2 = new BitArray(secondLength * 8);
+				firstHalfBits = new BitArray(halfLength * 8);
+				secondHalfBits = new BitArray(secondLength * 8);
 
 				spliceArray = new BitArray(fileContent);
 
 				for (bitOffset = 0; bitOffset < (halfLength * 8); bitOffset++)
 				{
-					theArray[bitOffset] = spliceArray[offset];
-					theArray2[bitOffset] = spliceArray[offset + 1];
+					firstHalfBits[bitOffset] = spliceArray[offset];
+					secondHalfBits[bitOffset] = spliceArray[offset + 1];
 
 					offset += 2;
 				}
 
 				//Now convert the two bit arrays to byte arrays
-				//theArray will be the first half of the file
-				//theArray2 will be second
-				theArray.CopyTo(firstHalf, 0);
-				theArray2.CopyTo(secondHalf, 0);
+				//firstHalfBits will be the first half of the file
+				//secondHalfBits will be second
+				firstHalfBits.CopyTo(firstHalf, 0);
+				secondHalfBits.CopyTo(secondHalf, 0);
 
 				//Keep the last byte of the file, which was never spliced
 				if (secondLength > halfLength)
@@ -167,8 +167,8 @@ namespace BradeNor
 				Array.Clear(secondHalf, 0, secondLength);
 				Array.Clear(fileContent, 0, totalLength); 
 
-				theArray.Length = 0;
-				theArray2.Length = 0;
+				firstHalfBits.Length = 0;
+				secondHalfBits.Length = 0;
 				spliceArray.Length = 0;
 			}
 
@@ -176,8 +176,8 @@ namespace BradeNor
 			firstHalf = null;
 			secondHalf = null;
 			fileContent = null;
-			theArray = null;
-			theArray2 = null;
+			firstHalfBits = null;
+			secondHalfBits = null;
 			spliceArray = null;
 		}
 

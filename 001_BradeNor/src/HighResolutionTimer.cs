@@ -221,13 +221,13 @@ namespace BradeNor
 				// ISynchronizeInvoke, so Elapsed is marshalled to its thread.
 				if (_synchronizingObject == null && DesignMode)
 				{
-					IDesignerHost host1 = (IDesignerHost) base.GetService(typeof(IDesignerHost));
-					if (host1 != null)
+					IDesignerHost host = (IDesignerHost) base.GetService(typeof(IDesignerHost));
+					if (host != null)
 					{
-						object obj1 = host1.RootComponent;
-						if ((obj1 != null) && (obj1 is ISynchronizeInvoke))
+						object rootComponent = host.RootComponent;
+						if ((rootComponent != null) && (rootComponent is ISynchronizeInvoke))
 						{
-							_synchronizingObject = (ISynchronizeInvoke) obj1;
+							_synchronizingObject = (ISynchronizeInvoke) rootComponent;
 						}
 					}
 				}

@@ -424,11 +424,11 @@ namespace BradeNor {
 				}
 				else if (item is DebuggableAttribute) 
 				{
-					DebuggableAttribute a = (DebuggableAttribute) item;
+					DebuggableAttribute debuggable = (DebuggableAttribute) item;
 
-					this._debugFlags = a.DebuggingFlags;
-					this._optimizerDisabled = a.IsJITOptimizerDisabled;
-					this._jitTracking = a.IsJITTrackingEnabled;
+					this._debugFlags = debuggable.DebuggingFlags;
+					this._optimizerDisabled = debuggable.IsJITOptimizerDisabled;
+					this._jitTracking = debuggable.IsJITTrackingEnabled;
 				}
 			}
 		}			

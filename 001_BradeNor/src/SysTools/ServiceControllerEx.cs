@@ -226,11 +226,11 @@ namespace BradeNor.SysTools {
 		public void GetRegistrySettings() {
 			RegistryKey key = null;
 			// The key is the base key name followed by the service name and a trailing backslash.
-			string k = Resources.RegistryBaseKeyName + ServiceName + @"\";
+			string keyName = Resources.RegistryBaseKeyName + ServiceName + @"\";
 	
 			try {
 				// Access the requested key in the Service area of the service machine's Registry
-				key = RegistryOps.OpenLocalMachineRegistryKey(k, MachineName);
+				key = RegistryOps.OpenLocalMachineRegistryKey(keyName, MachineName);
 				if (key != null) {
 					this._logOn = key.GetValue(Resources.ObjectNameValue, string.Empty).ToString();
 					this._description = key.GetValue(Resources.DescriptionValue, string.Empty).ToString();
@@ -305,11 +305,11 @@ namespace BradeNor.SysTools {
 		////////////////////////////////////////////////////////////////////
 		private bool WriteStartUpType(int startType) {
 			RegistryKey key = null;
-			string k = Resources.RegistryBaseKeyName + ServiceName + @"\";
+			string keyName = Resources.RegistryBaseKeyName + ServiceName + @"\";
 
 			try {
 				// Access the requested key in the Service area of the service machine's Registry
-				key = RegistryOps.OpenLocalMachineRegistryKey(k, MachineName);
+				key = RegistryOps.OpenLocalMachineRegistryKey(keyName, MachineName);
 				if (key != null) {
 					key.SetValue(Resources.StartValue, startType);
 					key.Close();
