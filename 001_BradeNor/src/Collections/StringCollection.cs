@@ -372,15 +372,15 @@ namespace BradeNor.Collections {
 		/// Sorts the content of the string collection using the internal array sorting methods.
 		/// </summary>
 		public void Sort() {
-			string[] locator = null;
+			string[] items = null;
 
-			locator = this.ToArray();
+			items = this.ToArray();
 			// Array.Sort on strings uses the current culture's comparison.
-			System.Array.Sort(locator);
+			System.Array.Sort(items);
 			this.Clear();
 			// The list is rebuilt, but the cursor is left where it was.
-			base.AddRange(locator);
-			locator = null;
+			base.AddRange(items);
+			items = null;
 		}
 
 		

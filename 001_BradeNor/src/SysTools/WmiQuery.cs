@@ -53,7 +53,7 @@ namespace BradeNor.SysTools
 			ObjectQuery oq = null;
 			ConnectionOptions co = null;
 			ManagementScope ms = null;
-			string machineName = string.Empty;
+			string namespacePath = string.Empty;
 			WmiQueryResultCollection[] queryCollection = null;
 			int i = 0;
 			int j = 0;
@@ -64,10 +64,10 @@ namespace BradeNor.SysTools
 			{
 				// A namespace path with no server part, so the query runs against the local
 				// machine.
-				machineName = "\\root\\cimv2";
+				namespacePath = "\\root\\cimv2";
 				
 				co = new ConnectionOptions();
-				ms = new ManagementScope(machineName, co);
+				ms = new ManagementScope(namespacePath, co);
 
 				oq = new ObjectQuery(query);
 				searcher = new ManagementObjectSearcher(ms, oq);
@@ -161,7 +161,7 @@ namespace BradeNor.SysTools
 			ms = null;
 			co = null;
 			queryResult = null;
-			machineName = null;
+			namespacePath = null;
 			
 			return queryCollection;
 		}         
