@@ -168,10 +168,10 @@ namespace BradeNor
 			if (hexadecimalData != null && hexadecimalData.Length % 2 == 0)
 			{
 				upper = hexadecimalData.Length;
-				retValue = new byte[(int)(upper / 2)];
+				retValue = new byte[upper / 2];
 				for (i = 0; i < upper; i += 2)
 				{
-					retValue[(int)(i / 2)] = Convert.ToByte(hexadecimalData.Substring(i, 2), 16);
+					retValue[i / 2] = Convert.ToByte(hexadecimalData.Substring(i, 2), 16);
 				}
 			}
 			return (retValue);

@@ -271,7 +271,7 @@ namespace BradeNor
 			if (_timer != null)
 			{
 				_timer.Stop();
-				((DisposableObjectBase)_timer).Dispose();
+				_timer.Dispose();
 				_timer = null;
 			}
 		}

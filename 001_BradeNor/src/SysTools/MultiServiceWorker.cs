@@ -131,7 +131,7 @@ namespace BradeNor.SysTools
 			//Iterate through the specified service list and initiate the operations requested
 			while (loopCount < serviceCount && !_cancelOp)
 			{
-				e.Status = (String) this._itemList[loopCount].DisplayName;
+				e.Status = this._itemList[loopCount].DisplayName;
 				e.PercentComplete = (Int32) (((Single) loopCount / (Single) serviceCount) * 100);
 				this.OnProgressUpdate(e);
 
