@@ -434,7 +434,6 @@ namespace BradeNor {
 		/// </summary>
 		public static void SaveText(string fileName, string textToWrite) {
 			TextFile text = null;
-			string result = string.Empty;
 
 			text = new TextFile(fileName);
 			// The text goes through AppendText, so blank lines are kept. WriteLine then ends

@@ -399,7 +399,6 @@ public abstract class StoredProcedureBase : DisposableObjectBase
   {
     DataSet dataset = null;
     DataTable returnTable = null;
-    DataTable copyTable = null;
 
     dataset = new DataSet();
     try
@@ -409,8 +408,7 @@ public abstract class StoredProcedureBase : DisposableObjectBase
 
       if (dataset.Tables.Count > 0)
       {
-        copyTable = dataset.Tables[0];
-        returnTable = copyTable.Copy();
+        returnTable = dataset.Tables[0].Copy();
       }
 
       result.Success = true;
