@@ -16,7 +16,7 @@ namespace BradeNor.Network.Pop3
 		/// </summary>
 		/// <param name="client">the sockets client connected to the pop3 server</param>
         public NoopCommand(SocketsClient client) 
-            : base(client, "NOOP", 4)
+            : base(client, "NOOP", (int)Pop3Commands.Noop)
         {
 	    }
 

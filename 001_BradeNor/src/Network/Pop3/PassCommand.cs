@@ -9,7 +9,7 @@ namespace BradeNor.Network.Pop3
     public class PassCommand : CnrSocketsCommandBase
     {
         public PassCommand(SocketsClient client, string password)
-            : base(client, "PASS", 2)
+            : base(client, "PASS", (int)Pop3Commands.Pass)
         {
             Parameters.Add(new CnrCommandParameter<string>("password", password));
         }

@@ -6,7 +6,7 @@ namespace BradeNor.Network.Pop3
     public class QuitCommand : CnrSocketsCommandBase
     {
         public QuitCommand(SocketsClient client)
-            : base(client, "QUIT", 3)
+            : base(client, "QUIT", (int)Pop3Commands.Quit)
         {
         }
 

@@ -12,9 +12,9 @@ namespace BradeNor.Network.Pop3
 	{
 
 		/// <summary>
-		/// Passes 5 to the base class as CommandValue, alongside the command name.
+		/// Passes Pop3Commands.Stat to the base class as CommandValue, alongside the command name.
 		/// </summary>
-		public StatCommand(SocketsClient client) : base(client, "STAT", 5)
+		public StatCommand(SocketsClient client) : base(client, "STAT", (int)Pop3Commands.Stat)
 		{
 		}
 

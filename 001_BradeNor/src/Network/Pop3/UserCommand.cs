@@ -10,13 +10,13 @@ namespace BradeNor.Network.Pop3
         /// id is set.
         /// </summary>
         public UserCommand(SocketsClient client)
-            : base(client, "USER", 1)
+            : base(client, "USER", (int)Pop3Commands.User)
         {
             Parameters.Add(new CnrCommandParameter<string>("userId", ""));
         }
 
         public UserCommand(SocketsClient client, string userIdentity)
-            : base(client, "USER", 1)
+            : base(client, "USER", (int)Pop3Commands.User)
         {
             Parameters.Add(new CnrCommandParameter<string>("userId", userIdentity));
         }
