@@ -20,22 +20,22 @@ namespace BradeNor.Network.Pop3
         /// </summary>
         public override CnrResponseBase Execute()
         {
-            Pop3Response objReturn = null;
-            string strRequest = RenderCommand() + "\r\n";
-            string strResponse = string.Empty;
+            Pop3Response response = null;
+            string request = RenderCommand() + "\r\n";
+            string responseText = string.Empty;
 
-            strResponse = Client.SendAndReceive(strRequest, "\r\n", 30);
+            responseText = Client.SendAndReceive(request, "\r\n", 30);
 
-            if (strResponse != null && strResponse.Length > 0)
+            if (responseText != null && responseText.Length > 0)
             {
-                objReturn = new Pop3Response(strResponse);
+                response = new Pop3Response(responseText);
             }
             else
             {
-                objReturn = new Pop3Response();
+                response = new Pop3Response();
             }
 
-            return objReturn;
+            return response;
         }
 
         /// <summary>

@@ -27,10 +27,10 @@ namespace BradeNor.Network.Pop3
 			Pop3Response response = null;
 			// The request is terminated with CRLF. The reply is read up to the first CRLF, with 30
 			// passed as the last argument.
-			string sRequest = RenderCommand() + "\r\n";
+			string request = RenderCommand() + "\r\n";
 			string data = string.Empty;
 
-			data = Client.SendAndReceive(sRequest, "\r\n", 30);
+			data = Client.SendAndReceive(request, "\r\n", 30);
 	
 			// A null or empty reply still yields a default Pop3Response, so Execute never returns
 			// null.

@@ -23,25 +23,25 @@ namespace BradeNor.Network.Pop3
 
         public override CnrResponseBase Execute()
         {
-            Pop3Response objReturn = null;
+            Pop3Response response = null;
             // POP3 lines end in CRLF. The reply is read up to the first CRLF.
-            string strRequest = RenderCommand() + "\r\n";
-            string strResponse = string.Empty;
+            string request = RenderCommand() + "\r\n";
+            string responseText = string.Empty;
 
-            strResponse = Client.SendAndReceive(strRequest, "\r\n", 30);
+            responseText = Client.SendAndReceive(request, "\r\n", 30);
 
             // A null or empty reply gives an empty Pop3Response, so callers never receive null.
-            if (strResponse != null && strResponse.Length > 0)
+            if (responseText != null && responseText.Length > 0)
             {
-                objReturn = new Pop3Response(strResponse);
+                response = new Pop3Response(responseText);
             }
 
             else
             {
-                objReturn = new Pop3Response();
+                response = new Pop3Response();
             }
 
-            return objReturn;
+            return response;
         }
 
         /// <summary>
@@ -57,25 +57,25 @@ namespace BradeNor.Network.Pop3
         /// </summary>
         protected override string RenderCommand()
         {
-            string strReturn = string.Empty;
-            strReturn = "USER";
+            string commandText = string.Empty;
+            commandText = "USER";
 
             if (Parameters["userId"] != null)
-                strReturn = strReturn + " " + ((CnrCommandParameter<string>)Parameters["userId"]).DataContent;
+                commandText = commandText + " " + ((CnrCommandParameter<string>)Parameters["userId"]).DataContent;
 
-            return strReturn;
+            return commandText;
         }
 
         protected override string RenderCommand(CnrDataRendererBase renderer)
         {
-            string strReturn = string.Empty;
+            string commandText = string.Empty;
 
-            strReturn = ((Pop3Renderer)renderer).RenderPop3Command(Pop3Commands.User);
+            commandText = ((Pop3Renderer)renderer).RenderPop3Command(Pop3Commands.User);
 
             if (Parameters["userId"] != null)
-                strReturn = strReturn + " " + ((CnrCommandParameter<string>)Parameters["userId"]).DataContent;
+                commandText = commandText + " " + ((CnrCommandParameter<string>)Parameters["userId"]).DataContent;
 
-            return strReturn;
+            return commandText;
         }
 
         protected override void ParseCommand(CnrDataParserBase parser, string originalData)
