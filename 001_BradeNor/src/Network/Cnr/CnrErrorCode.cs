@@ -104,21 +104,21 @@ namespace BradeNor.Network.Cnr {
 		/// Returns a pure <c>string</c> representation of this class. Uses the overriden <c>ToString()</c> method of the type <typeparamref name="T">T</typeparamref>. This method will not use any specific <see cref="CnrDataRendererBase"/> class to render the response code.
 		/// </summary>
 		public override string ToString() {
-			System.Text.StringBuilder locator = null;
+			System.Text.StringBuilder builder = null;
 
-			locator = new System.Text.StringBuilder();
+			builder = new System.Text.StringBuilder();
 			// For a reference-type T, Clear sets the code to default(T), which is null and appends
 			// nothing.
-			locator.Append(this._errorCodeValue); // Append the error code value.
+			builder.Append(this._errorCodeValue); // Append the error code value.
 
 			// A code of "+OK" with the description "ready" gives "+OK ready". An empty or null
 			// description adds no trailing space.
 			if(!string.IsNullOrEmpty(this._descriptionText)) {
-				locator.Append(" ");
-				locator.Append(this._descriptionText);
+				builder.Append(" ");
+				builder.Append(this._descriptionText);
 			}
 
-			return locator.ToString();
+			return builder.ToString();
 		}
 
 
