@@ -84,7 +84,7 @@ namespace BradeNor.Parsing
 		public virtual T Parse(RawTokenCollection tokenList)
 		{
 			// Holds the tokens seen so far that may still grow into a rule pattern.
-			RawTokenCollection tmpList = null;
+			RawTokenCollection patternTokens = null;
 			RawToken token = null;
 
 			//The result object that we will
@@ -108,7 +108,7 @@ namespace BradeNor.Parsing
 
 			//Initalize the token collection used to analyze
 			//tokens that are in the beginning of a rule pattern
-			tmpList = new RawTokenCollection();
+			patternTokens = new RawTokenCollection();
 
 			// This guard is needed because the do-while would otherwise read tokenList[0] from an
 			// empty list. An empty list returns the fresh, unfilled result.
@@ -125,7 +125,7 @@ namespace BradeNor.Parsing
 					//If we don't have any tokens in the token pattern
 					//list, then we need to determine if the current
 					//token is in a rule pattern.
-					if(tmpList.Count == 0)
+					if(patternTokens.Count == 0)
 					{
 						//Determine if the token in the starting position
 						//of the rule pattern (the last token can only be
@@ -133,7 +133,7 @@ namespace BradeNor.Parsing
 						if(_rules.IsTokenInRulePatternStart(token) && i + 1 < totalTokens)
 						{
 							//Add the token to the temp list for further analysis
-							tmpList.Add(token);
+							patternTokens.Add(token);
 						}
 						else
 						{
@@ -157,35 +157,35 @@ namespace BradeNor.Parsing
 					else
 					{
 						//Add the token being examined to the list
-						tmpList.Add(token);
+						patternTokens.Add(token);
 
 						//Analyze the complete collection of token in
 						//the temporary token list and determine if
 						//the list of tokens match one of the patterns
-						if(_rules.PatternMatch(tmpList))
+						if(_rules.PatternMatch(patternTokens))
 						{
 							//Yes, process the rule for that pattern
 							i =	ApplyPatternRuleForToken(
 								resultContainer, //new result object,
 								tokenList, //source list
 								i, //index in source list
-								tmpList,  //new list of tokens for pattern
-								_rules.GetPatternRuleForList(tmpList));
+								patternTokens,  //new list of tokens for pattern
+								_rules.GetPatternRuleForList(patternTokens));
 
 							//Reset the temp list
-							tmpList.Clear();
+							patternTokens.Clear();
 						}
 						else
 						{
 							//No pattern found, or none can be finished
 							//since the input ends here
-							if(!_rules.IsInPattern(tmpList) || i + 1 == totalTokens)
+							if(!_rules.IsInPattern(patternTokens) || i + 1 == totalTokens)
 							{
 								//No, then we need to analyze each
-								//of the tokens currently in tmpList
+								//of the tokens currently in patternTokens
 								//as to whether or not there is a rule
 								//for them
-								foreach(RawToken t in tmpList)
+								foreach(RawToken t in patternTokens)
 								{
 									//Determine if there is a rule for the token
 									if(_rules.IsRuleForToken(t))
@@ -194,7 +194,7 @@ namespace BradeNor.Parsing
 										i = ApplyTokenAsData(resultContainer, tokenList, i, t);
 								}
 								//Reset the list of tokens for next analysis
-								tmpList.Clear();
+								patternTokens.Clear();
 							}
 							//Else, leave it alone, continue
 						}

@@ -77,7 +77,7 @@ namespace BradeNor.Tokenizers
         public RawTokenCollection Tokenize(string originalData)
         {
             RawTokenCollection returnValue = null;
-            RawToken tempValue = null;
+            RawToken token = null;
             int currentIndex = -1;
             int newIndex = -1;
             int totalLength = 0;
@@ -99,11 +99,11 @@ namespace BradeNor.Tokenizers
                     {
                         if (currentIndex < originalData.Length)
                         {
-                            tempValue = new RawToken();
-                            tempValue.TokenType = CharacterTokenTypes.Unspecified;
-                            tempValue.RawDataLocation = currentIndex;
-                            tempValue.TokenValue = originalData.Substring(currentIndex, originalData.Length - currentIndex);
-                            returnValue.Add(tempValue);
+                            token = new RawToken();
+                            token.TokenType = CharacterTokenTypes.Unspecified;
+                            token.RawDataLocation = currentIndex;
+                            token.TokenValue = originalData.Substring(currentIndex, originalData.Length - currentIndex);
+                            returnValue.Add(token);
                             // Setting the index to the length, plus the increment below, ends the
                             // loop.
                             currentIndex = originalData.Length; // Force out on next pass
@@ -115,19 +115,19 @@ namespace BradeNor.Tokenizers
                         //#### Add Unspecified?
                         if (newIndex > currentIndex)
                         {
-                            tempValue = new RawToken();
-                            tempValue.TokenType = CharacterTokenTypes.Unspecified;
-                            tempValue.RawDataLocation = currentIndex;
-                            tempValue.TokenValue = originalData.Substring(currentIndex, newIndex - currentIndex);
-                            returnValue.Add(tempValue);
+                            token = new RawToken();
+                            token.TokenType = CharacterTokenTypes.Unspecified;
+                            token.RawDataLocation = currentIndex;
+                            token.TokenValue = originalData.Substring(currentIndex, newIndex - currentIndex);
+                            returnValue.Add(token);
                         }
 
                         // Add characater
-                        tempValue = new RawToken();
-                        tempValue.TokenValue = originalData.Substring(newIndex, 1);
-                        tempValue.TokenType = _tokenTable.GetTypeForCharacter(tempValue.TokenValue[0]);
-                        tempValue.RawDataLocation = newIndex;
-                        returnValue.Add(tempValue);
+                        token = new RawToken();
+                        token.TokenValue = originalData.Substring(newIndex, 1);
+                        token.TokenType = _tokenTable.GetTypeForCharacter(token.TokenValue[0]);
+                        token.RawDataLocation = newIndex;
+                        returnValue.Add(token);
 
                         // The increment below moves the next search past this token, so a token
                         // character is never read twice.

@@ -124,19 +124,19 @@ namespace BradeNor.Tokenizers
 		/// </summary>
 		public override string ToString()
 		{
-			System.Text.StringBuilder buffy = null;
+			System.Text.StringBuilder builder = null;
 
-			buffy = new System.Text.StringBuilder();
+			builder = new System.Text.StringBuilder();
 
 			if (_itemIndex > -1)
-				buffy.Append(_itemIndex.ToString() + ": ");
+				builder.Append(_itemIndex.ToString() + ": ");
 
 			if (_tokenType != CharacterTokenTypes.None)
-				buffy.Append(_tokenType + ": ");
+				builder.Append(_tokenType + ": ");
 
-			buffy.Append(_tokenValue);
+			builder.Append(_tokenValue);
 
-			return buffy.ToString();
+			return builder.ToString();
 		}
 	}
 }
