@@ -22,7 +22,7 @@ namespace BradeNor.Tokenizers
 
 			// The new token is linked both ways to the current last token, so the tokens form a
 			// chain in insertion order.
-			lastToken = this[Count-1] as RawToken;
+			lastToken = this[Count-1];
 
 			if (lastToken != null)
 			{
