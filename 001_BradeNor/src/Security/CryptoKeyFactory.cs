@@ -191,16 +191,16 @@ namespace BradeNor.Security
 		public static byte[] GenerateRsaPublicKey()
 		{
 			RSACryptoServiceProvider rsa = null;
-			RSAParameters privcert;
+			RSAParameters publicParameters;
 			byte[] pubKey = null;
 
 			rsa = new RSACryptoServiceProvider(1024);
 			rsa.PersistKeyInCsp = true;
-			privcert = rsa.ExportParameters(false);
+			publicParameters = rsa.ExportParameters(false);
 
 			// Compose Public Key
-			pubKey = new byte[privcert.Modulus.Length];
-			Array.Copy(privcert.Modulus, 0, pubKey, 0, privcert.Modulus.Length);
+			pubKey = new byte[publicParameters.Modulus.Length];
+			Array.Copy(publicParameters.Modulus, 0, pubKey, 0, publicParameters.Modulus.Length);
 			rsa.Clear();
 			rsa = null;
 

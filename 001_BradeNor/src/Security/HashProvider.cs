@@ -96,7 +96,7 @@ namespace BradeNor.Security
 			SHA256Managed sha256 = null;
 			SHA512Managed sha512 = null;
 			MD5CryptoServiceProvider md5 = null;
-			byte[] sha512_md = null;
+			byte[] chainedHashes = null;
 
 			// Create an instance of the hashing algorithms
 			sha256 = new SHA256Managed();
@@ -112,19 +112,19 @@ namespace BradeNor.Security
 
 			// Chain the results of _firstHash and _secondHash into 
 			// a new single array
-			sha512_md = new byte[96];
-			Array.Copy(_firstHash, 0, sha512_md, 0, 32);
-			Array.Copy(_secondHash, 0, sha512_md, 32, 64);
+			chainedHashes = new byte[96];
+			Array.Copy(_firstHash, 0, chainedHashes, 0, 32);
+			Array.Copy(_secondHash, 0, chainedHashes, 32, 64);
 
 			// Use our last algorithm to compute a hash of the hashes
 			// and return that as the final quick-hash result
-			_finalHash = md5.ComputeHash(sha512_md);
+			_finalHash = md5.ComputeHash(chainedHashes);
 
-			Array.Clear(sha512_md, 0, sha512_md.Length);
+			Array.Clear(chainedHashes, 0, chainedHashes.Length);
 			md5 = null;
 			sha256 = null;
 			sha512 = null;
-			sha512_md = null;
+			chainedHashes = null;
 		}
 
 		/// <summary>
@@ -142,7 +142,7 @@ namespace BradeNor.Security
 			SHA256Managed sha256 = null;
 			SHA512Managed sha512 = null;
 			MD5CryptoServiceProvider md5 = null;
-			byte[] sha512_md = null;
+			byte[] chainedHashes = null;
 			byte[] hashResult256 = null;
 			byte[] hashResult512 = null;
 			byte[] hashResultMD5 = null;
@@ -155,13 +155,13 @@ namespace BradeNor.Security
 			hashResult256 = sha256.ComputeHash(data);
 			hashResult512 = sha512.ComputeHash(data);
 
-			sha512_md = new byte[96];
+			chainedHashes = new byte[96];
 			// The MD5 value is rebuilt from the stored hashes, not the new ones, so this step
 			// checks the stored values against each other; the new data is checked by the two
 			// comparisons below.
-			Array.Copy(_firstHash, 0, sha512_md, 0, 32);
-			Array.Copy(_secondHash, 0, sha512_md, 32, 64);
-			hashResultMD5 = md5.ComputeHash(sha512_md);
+			Array.Copy(_firstHash, 0, chainedHashes, 0, 32);
+			Array.Copy(_secondHash, 0, chainedHashes, 32, 64);
+			hashResultMD5 = md5.ComputeHash(chainedHashes);
 			
 			comparer = new ByteComparer<byte>();
 			// All three comparisons must match for the result to be true.
@@ -177,11 +177,11 @@ namespace BradeNor.Security
 			Array.Clear(hashResult256, 0, hashResult256.Length);
 			Array.Clear(hashResult512, 0, hashResult512.Length);
 			Array.Clear(hashResultMD5, 0, hashResultMD5.Length);
-			Array.Clear(sha512_md, 0, sha512_md.Length);
+			Array.Clear(chainedHashes, 0, chainedHashes.Length);
 			hashResult256 = null;
 			hashResult512 = null;
 			hashResultMD5 = null;
-			sha512_md = null;
+			chainedHashes = null;
 			comparer = null;
 
 			return returnResult;

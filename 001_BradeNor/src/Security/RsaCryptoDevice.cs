@@ -140,8 +140,8 @@ namespace BradeNor.Security
             BinaryWriter bw = null;
             VirtualMemoryStream ms = null;
             bool success = false;
+            byte[] plainData = null;
             byte[] encryptedData = null;
-            byte[] decryptedData = null;
 
             if (operation == null || operation.SourceData == null || operation.SourceData.Length == 0)
             {
@@ -168,38 +168,38 @@ namespace BradeNor.Security
                     {
                         try
                         {
-                            encryptedData = br.ReadBytes(64);
+                            plainData = br.ReadBytes(64);
                         }
                         catch (Exception ex)
                         {
                             operation.Result.Success = false;
                             operation.Result.ResultType = CryptographicResultType.SourceDataException;
                             operation.Result.LastException = ex;
-                            encryptedData = null;
+                            plainData = null;
                             success = false;
                         }
 
                         /// Got data?  Ok, encrypt it
-                        if (encryptedData != null && encryptedData.Length > 0)
+                        if (plainData != null && plainData.Length > 0)
                         {
                             try
                             {
                                 // The encrypted block is reversed before it is written to the stream.
-                                decryptedData = rsa.Encrypt(encryptedData, false);
-                                Array.Reverse(decryptedData);
-                                bw.Write(decryptedData);
-                                Array.Clear(decryptedData, 0, decryptedData.Length);
+                                encryptedData = rsa.Encrypt(plainData, false);
+                                Array.Reverse(encryptedData);
+                                bw.Write(encryptedData);
+                                Array.Clear(encryptedData, 0, encryptedData.Length);
                             }
                             catch (Exception ex)
                             {
                                 operation.Result.LastException = ex;
                                 operation.Result.ResultType = CryptographicResultType.CryptographicException;
                                 operation.Result.Success = false;
-                                encryptedData = null;
+                                plainData = null;
                                 success = false;
                             }
                         }
-                    } while (encryptedData != null && encryptedData.Length > 0);
+                    } while (plainData != null && plainData.Length > 0);
 
                     /// Clean up the crypto object
                     rsa.Clear();

@@ -65,19 +65,19 @@ namespace BradeNor.Security
         public static Byte[] SymmetricEncrypt(CryptographicAlgorithm algorithm, Byte[] key, Byte[] iv, Byte[] dataToEncrypt)
         {
             SymmetricCryptographicDeviceBase device = null;
-            CryptographicDeviceBase temp = null;
+            CryptographicDeviceBase createdDevice = null;
             CryptographicOperation operation = null;
             Byte[] results = null;
 
-            temp = CreateDevice(algorithm);
+            createdDevice = CreateDevice(algorithm);
             // CreateDevice returns null for algorithms it does not list, and an RSA device for
             // Rsa. Both fail this test and raise InvalidAlgorithmException.
-            if ((temp is SymmetricCryptographicDeviceBase) == false)
+            if ((createdDevice is SymmetricCryptographicDeviceBase) == false)
             {
-                if (temp != null) temp.Dispose();
+                if (createdDevice != null) createdDevice.Dispose();
                 throw new InvalidAlgorithmException();
             }
-            device = (SymmetricCryptographicDeviceBase)temp;
+            device = (SymmetricCryptographicDeviceBase)createdDevice;
 
             operation = new CryptographicOperation();
             operation.Algorithm = algorithm;
@@ -101,17 +101,17 @@ namespace BradeNor.Security
         public static Byte[] SymmetricDecrypt(CryptographicAlgorithm algorithm, Byte[] key, Byte[] iv, Byte[] dataToDecrypt)
         {
             SymmetricCryptographicDeviceBase device = null;
-            CryptographicDeviceBase temp = null;
+            CryptographicDeviceBase createdDevice = null;
             CryptographicOperation operation = null;
             Byte[] results = null;
 
-            temp = CreateDevice(algorithm);
-            if ((temp is SymmetricCryptographicDeviceBase) == false)
+            createdDevice = CreateDevice(algorithm);
+            if ((createdDevice is SymmetricCryptographicDeviceBase) == false)
             {
-                if (temp != null) temp.Dispose();
+                if (createdDevice != null) createdDevice.Dispose();
                 throw new InvalidAlgorithmException();
             }
-            device = (SymmetricCryptographicDeviceBase)temp;
+            device = (SymmetricCryptographicDeviceBase)createdDevice;
 
             operation = new CryptographicOperation();
             operation.Algorithm = algorithm;

@@ -252,8 +252,8 @@ namespace BradeNor.Security
 						transform = algorithm.CreateDecryptor();
 
 						// read encrypted length from file
-						int l = reader.ReadInt32();
-						if((l < 0) || (l > (operation.SourceData.Length - operation.SourceData.Position)))
+						int blockLength = reader.ReadInt32();
+						if((blockLength < 0) || (blockLength > (operation.SourceData.Length - operation.SourceData.Position)))
 						{
 							operation.Result.LastException = new CryptographicException();
 							operation.Result.ResultData = null;
@@ -264,7 +264,7 @@ namespace BradeNor.Security
 						}
 						else
 						{
-							retval = DecryptDataBlock(reader.ReadBytes(l),
+							retval = DecryptDataBlock(reader.ReadBytes(blockLength),
 																				operation,
 																				writer,
 																				transform);
