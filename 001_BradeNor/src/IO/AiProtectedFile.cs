@@ -83,13 +83,13 @@ namespace BradeNor.IO {
 			encOperation.SourceData = new MemoryStream(originalData);
 			this._device.PerformOperation(encOperation);
 			if (encOperation.Result.ResultType == CryptographicResultType.Success) {
-				BinaryReader trx = new BinaryReader(encOperation.Result.ResultData);
+				BinaryReader resultReader = new BinaryReader(encOperation.Result.ResultData);
 
 				// The result stream is rewound before reading, because its position may be at the
 				// end after it was written.
 				encOperation.Result.ResultData.Seek(0, SeekOrigin.Begin);
-				retVal = trx.ReadBytes((int) encOperation.Result.ResultData.Length);
-				trx = null;
+				retVal = resultReader.ReadBytes((int) encOperation.Result.ResultData.Length);
+				resultReader = null;
 			}
 			encOperation.Dispose();
 			encOperation = null;
@@ -105,11 +105,11 @@ namespace BradeNor.IO {
 			decOperation.SourceData = new MemoryStream(originalData);
 			this._device.PerformOperation(decOperation);
 			if (decOperation.Result.ResultType == CryptographicResultType.Success) {
-				BinaryReader trx = new BinaryReader(decOperation.Result.ResultData);
+				BinaryReader resultReader = new BinaryReader(decOperation.Result.ResultData);
 
 				decOperation.Result.ResultData.Seek(0, SeekOrigin.Begin);
-				retVal = trx.ReadBytes((int) decOperation.Result.ResultData.Length);
-				trx = null;
+				retVal = resultReader.ReadBytes((int) decOperation.Result.ResultData.Length);
+				resultReader = null;
 			}
 			decOperation.Dispose();
 			decOperation = null;

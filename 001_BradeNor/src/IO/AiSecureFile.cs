@@ -84,7 +84,7 @@ namespace BradeNor.IO
 			// error is not caught in ReadDataContent.
 			CryptographicOperation operation = null;
 			MemoryStream memoryBlock = null;
-			byte[] compressedData = null;
+			byte[] decryptedData = null;
 
 			InitializeKeys();
 
@@ -100,7 +100,7 @@ namespace BradeNor.IO
 				memoryBlock.Dispose();
 
 				//copy the decrypted data to a byte array
-				compressedData = StreamToBytes((VirtualMemoryStream)operation.Result.ResultData);
+				decryptedData = StreamToBytes((VirtualMemoryStream)operation.Result.ResultData);
 			}
 			else
 			{
@@ -111,7 +111,7 @@ namespace BradeNor.IO
 			}
 			operation.Dispose();
 
-			return compressedData;
+			return decryptedData;
 		}
 
 		/// <summary>

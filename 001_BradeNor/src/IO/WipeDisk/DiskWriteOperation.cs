@@ -287,15 +287,15 @@ namespace BradeNor.IO.WipeDisk
 		private void DoUpdate() 
 		{	
 			ProgressEventArgs e = null;
-			int pos = 0;
+			int percent = 0;
 			
 			// Do a check on the file length.
 			if (this._ByteCount > this._MaxSize)
 				this._ByteCount = this._MaxSize;
 			
 			// Percent of MaxSize, e.g. 50 MiB of 200 MiB gives 25.
-			pos = (int)((float)this._ByteCount / (float)this._MaxSize * 100F);
-			e = new ProgressEventArgs("Writing Data...", pos);
+			percent = (int)((float)this._ByteCount / (float)this._MaxSize * 100F);
+			e = new ProgressEventArgs("Writing Data...", percent);
 			OnUpdate(e);
 			e = null;
 		}

@@ -449,11 +449,11 @@ namespace BradeNor.IO.WipeDisk
         }
 
         /// <summary>
-        /// Despite its name, this opens the existing file and overwrites every byte with
+        /// Opens the existing file and overwrites every byte with
         /// pseudo-random values, one byte at a time. Next(255) gives values from 0 to 254. Any
         /// failure is swallowed silently, and on an exception the stream is not closed.
         /// </summary>
-        private void CreateNewFile()
+        private void OverwriteWithRandomBytes()
         {
             Random rndWriter = null;
             long iFileSize = 0;
@@ -488,25 +488,25 @@ namespace BradeNor.IO.WipeDisk
         /// </summary>
         private void RunEraseThread()
         {
-            int x = 0;
+            int iteration = 0;
             this.StartEvent();
-            for (x = 0; x <= 38; x++)
+            for (iteration = 0; iteration <= 38; iteration++)
             {
                 this.OpenFileForWriting();
-                this.OverwriteContent(x);
+                this.OverwriteContent(iteration);
                 this.CloseFile();
                 Application.DoEvents();
                 // The percentage divides by 40, not 39, so the last pass reports 95 rather than
-                // 100. For example, x = 38 gives (38 / 40) * 100 = 95.
-                this.UpdateUi("Erasing Temporary Files (" + (CurrentFile) + " of " + (TotalFiles) + ")", (int)((x / (float)40) * 100));
+                // 100. For example, iteration = 38 gives (38 / 40) * 100 = 95.
+                this.UpdateUi("Erasing Temporary Files (" + (CurrentFile) + " of " + (TotalFiles) + ")", (int)((iteration / (float)40) * 100));
             }
-            CreateNewFile();
-            CreateNewFile();
-            CreateNewFile();
-            for (x = 37; x <= 38; x++)
+            OverwriteWithRandomBytes();
+            OverwriteWithRandomBytes();
+            OverwriteWithRandomBytes();
+            for (iteration = 37; iteration <= 38; iteration++)
             {
                 this.OpenFileForWriting();
-                this.OverwriteContent(x);
+                this.OverwriteContent(iteration);
                 this.CloseFile();
             }
             DeleteFile();

@@ -67,7 +67,7 @@ namespace BradeNor.IO.Zip
         /// <summary>
         /// The length of the filename
         /// </summary>
-        private Int16 _fileNameLEngth = 0;
+        private Int16 _fileNameLength = 0;
 
         /// <summary>
         /// The length of the extra data
@@ -249,8 +249,8 @@ namespace BradeNor.IO.Zip
         /// </summary>
         public Int16 FileNameLength
         {
-            get { return _fileNameLEngth ; }
-            set { _fileNameLEngth = value ; }
+            get { return _fileNameLength ; }
+            set { _fileNameLength = value ; }
         }
 
         /// <summary>
@@ -272,13 +272,13 @@ namespace BradeNor.IO.Zip
             { 
                 if (string.IsNullOrEmpty(value) == true )
                 {
-                    _fileNameLEngth = 0 ; 
+                    _fileNameLength = 0 ; 
                     _fileName = string.Empty; 
                 }
                 else
                 {
                     _fileName = value ; 
-                    _fileNameLEngth = Convert.ToInt16(value.Length); 
+                    _fileNameLength = Convert.ToInt16(value.Length); 
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace BradeNor.IO.Zip
         /// </summary>
         public virtual bool Load(BinaryReader reader)
         {
-            byte[] fileData = null ; 
+            byte[] fileNameBytes = null ; 
             bool success = false ; 
 
             try
@@ -324,13 +324,13 @@ namespace BradeNor.IO.Zip
                 _crc32 = reader.ReadUInt32(); 
                 _compressedSize = reader.ReadInt32(); 
                 _uncompressedSize = reader.ReadInt32(); 
-                _fileNameLEngth = reader.ReadInt16(); 
+                _fileNameLength = reader.ReadInt16(); 
                 _extraDataLength = reader.ReadInt16(); 
 
                 ReadExtraFields(reader); 
 
-                fileData = reader.ReadBytes(_fileNameLEngth);
-                _fileName = System.Text.Encoding.ASCII.GetString(fileData);
+                fileNameBytes = reader.ReadBytes(_fileNameLength);
+                _fileName = System.Text.Encoding.ASCII.GetString(fileNameBytes);
 
                 _extraData = reader.ReadBytes(_extraDataLength);
 
@@ -368,7 +368,7 @@ namespace BradeNor.IO.Zip
                 writer.Write(_crc32); 
                 writer.Write(_compressedSize); 
                 writer.Write(_uncompressedSize); 
-                writer.Write(_fileNameLEngth); 
+                writer.Write(_fileNameLength); 
                 writer.Write(_extraDataLength); 
 
                 WriteExtraFields(writer);
