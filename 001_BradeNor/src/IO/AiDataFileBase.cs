@@ -354,7 +354,7 @@ namespace BradeNor.IO
 			{
 				try
 				{
-					instance = (FileStream)
+					instance =
 						new FileStream(_fileName,
 						System.IO.FileMode.Open,
 						System.IO.FileAccess.Read);
@@ -491,7 +491,7 @@ namespace BradeNor.IO
 					System.IO.File.Delete(_fileName);
 
 				//open the file for writing
-				instance = (FileStream)
+				instance =
 					new FileStream(_fileName,
 					System.IO.FileMode.CreateNew,
 					System.IO.FileAccess.Write);

@@ -415,13 +415,13 @@ namespace BradeNor.IO
             get
             {
                 if (_streamPointer == null) return 0;
-                return (long)_streamPointer.Position;
+                return _streamPointer.Position;
             }
             set
             {
                 // Setting Position after Close is silently ignored.
                 if (_streamPointer != null)
-                    _streamPointer.Position = (long)value;
+                    _streamPointer.Position = value;
             }
         }
 
@@ -680,7 +680,7 @@ namespace BradeNor.IO
                     {
                         // Only IOException is caught; argument errors from the base stream still
                         // throw.
-                        bytesRead = (int)_streamPointer.Read(buffer, offset, count);
+                        bytesRead = _streamPointer.Read(buffer, offset, count);
                     }
                     catch (System.IO.IOException e)
                     {
@@ -706,7 +706,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    value = (int)_streamPointer.ReadByte();
+                    value = _streamPointer.ReadByte();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -732,7 +732,7 @@ namespace BradeNor.IO
                     // The typed reads return a default value when there is no reader or on
                     // IOException; EndOfStreamException derives from IOException, so reading past
                     // the end also gives the default value.
-                    boolValue = (bool)_reader.ReadBoolean();
+                    boolValue = _reader.ReadBoolean();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -755,7 +755,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    byteValue = (byte)_reader.ReadByte();
+                    byteValue = _reader.ReadByte();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -778,7 +778,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    shortValue = (short)_reader.ReadInt16();
+                    shortValue = _reader.ReadInt16();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -801,7 +801,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    intValue = (int)_reader.ReadInt32();
+                    intValue = _reader.ReadInt32();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -824,7 +824,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    longValue = (long)_reader.ReadInt64();
+                    longValue = _reader.ReadInt64();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -847,7 +847,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    floatValue = (float)_reader.ReadSingle();
+                    floatValue = _reader.ReadSingle();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -870,7 +870,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    decimalValue = (decimal)_reader.ReadDecimal();
+                    decimalValue = _reader.ReadDecimal();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -893,7 +893,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    doubleValue = (double)_reader.ReadDouble();
+                    doubleValue = _reader.ReadDouble();
                 }
                 catch (System.IO.IOException e)
                 {
@@ -916,7 +916,7 @@ namespace BradeNor.IO
             {
                 try
                 {
-                    strValue = (string)_reader.ReadString();
+                    strValue = _reader.ReadString();
                 }
                 catch (System.IO.IOException e)
                 {
