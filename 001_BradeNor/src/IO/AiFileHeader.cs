@@ -38,7 +38,7 @@ namespace BradeNor.IO {
 		/// <summary>
 		/// This is the value written first by WriteToStream; it equals AIFORMAT_MARKER.
 		/// </summary>
-		private byte _aiHeaderMarker = 0x2A;
+		private byte _aiHeaderMarker = AIFORMAT_MARKER;
 		private string _applicationName = DEF_APP_NAME;
 		private string _fileTypeName = DEF_FILETYPE_NAME;
 		private string _fileTypeDescription = DEF_FILETYPE_DESC;

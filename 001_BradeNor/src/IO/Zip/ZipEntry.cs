@@ -276,7 +276,7 @@ namespace BradeNor.IO.Zip
 				
 				// The value is the zip data-descriptor signature. A descriptor is read if the
 				// header flag says so, or if one follows anyway.
-				if ((_localHeader.BitFlags.HasDataDescriptor) || (next == 0x08074b50))
+				if ((_localHeader.BitFlags.HasDataDescriptor) || (next == ZipConstants.SIGNATURE_DATA_DESCRIPTOR))
 				{
 					_dataDescriptor = new ZipDataDescriptor();
 					_dataDescriptor.Load(reader);
