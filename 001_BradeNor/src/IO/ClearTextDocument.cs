@@ -61,16 +61,12 @@ namespace BradeNor.IO
 
         public bool Load()
         {
-            bool result = false;
-            result = _textFile.Load();
-            return result;
+            return _textFile.Load();
         }
 
         public bool Save()
         {
-            bool result = false;
-            result = _textFile.Save();
-            return result;
+            return _textFile.Save();
         }
     }
 }

@@ -50,18 +50,12 @@ namespace BradeNor.IO
 
 		public bool Load()
 		{
-			bool result = false;
-
-			result = _textFile.LoadDocument();
-			return result;
+			return _textFile.LoadDocument();
 		}
 
 		public bool Save()
 		{
-			bool result = false;
-
-			result = _textFile.SaveDocument();
-			return result;
+			return _textFile.SaveDocument();
 		}
 	}
 }

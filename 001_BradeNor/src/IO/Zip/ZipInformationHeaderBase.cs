@@ -202,9 +202,7 @@ namespace BradeNor.IO.Zip
                 dt.Date = _lastModifiedDate; 
                 dt.Time = _lastModifiedTime; 
 
-                DateTime dateAndTime = DateTime.FromFileTime(Kernel32.DosDateToFileTime(dt)) ; 
-               
-                return dateAndTime; 
+                return DateTime.FromFileTime(Kernel32.DosDateToFileTime(dt)) ; 
             }
         }
 
