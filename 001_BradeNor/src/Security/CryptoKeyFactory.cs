@@ -248,16 +248,13 @@ namespace BradeNor.Security
         /// <returns></returns>
         public static DerivedKeySetCollection CreateKeySetForPassword(string passwordText, int size)
         {
-            DerivedKeySetCollection keyCollection = null;
             byte[] key = null;
             byte[] iv = null;
 
             key = CryptoKeyFactory.PasswordToAesKey(passwordText);
             iv = CryptoKeyFactory.PasswordToAesIV(passwordText);
 
-            keyCollection = KeyVariantFactory.CreateAesDerivedKeySet(key, iv, size);
-
-            return keyCollection;
+            return KeyVariantFactory.CreateAesDerivedKeySet(key, iv, size);
         }
     }
 }

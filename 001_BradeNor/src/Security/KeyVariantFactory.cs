@@ -115,13 +115,9 @@ namespace BradeNor.Security
 		/// <returns>Returns a new IV byte array.</returns>
 		public static byte[] CreateNewIVDerivative(byte[] originalData)
 		{
-			byte[] IV = null;
-
 			// The IV goes through two derivation rounds, first salted with its last eight bytes
 			// and then with its first eight, and keeps its input length.
-			IV = DeriveKeyPart(DeviateKeyPart(originalData));
-
-			return IV;
+			return DeriveKeyPart(DeviateKeyPart(originalData));
 		}
 		#endregion
 
