@@ -22,8 +22,8 @@ namespace Obsaria.Win32
 			Interval = interval;
 			_autoReset = true;
 			// A CRITICAL_SECTION is at most six pointer-sized fields.
-			_ct = Marshal.AllocHGlobal(6 * IntPtr.Size);
-			InitializeCriticalSection(_ct);
+			_criticalSection = Marshal.AllocHGlobal(6 * IntPtr.Size);
+			InitializeCriticalSection(_criticalSection);
 			// Manual reset: the end of the thread stays signalled for Stop.
 			_threadEndEvent = CreateEvent(IntPtr.Zero, true, false, null);
 			QueryPerformanceFrequency(out _ticksPerSecond);
@@ -73,9 +73,9 @@ namespace Obsaria.Win32
 		private bool IsRunning()
 		{
 			bool running;
-			EnterCriticalSection(_ct);
+			EnterCriticalSection(_criticalSection);
 			running = _execThread;
-			LeaveCriticalSection(_ct);
+			LeaveCriticalSection(_criticalSection);
 			return running;
 		}
 

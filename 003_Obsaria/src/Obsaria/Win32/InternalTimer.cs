@@ -38,12 +38,12 @@ namespace Obsaria.Win32
 		private void FinalizeObject()
 		{
 			// The timer thread is stopped before the critical section is deleted and freed,
-			// because Stop still enters _ct.
+			// because Stop still enters _criticalSection.
 			this.Close();
-			DeleteCriticalSection(_ct);
-			Marshal.FreeHGlobal(_ct);
+			DeleteCriticalSection(_criticalSection);
+			Marshal.FreeHGlobal(_criticalSection);
 			// Zeroing the pointer keeps it from being reused after the memory is freed.
-			_ct = IntPtr.Zero;
+			_criticalSection = IntPtr.Zero;
 			_timeThread = null;
 		}
 
@@ -104,7 +104,7 @@ namespace Obsaria.Win32
 			// second timer thread.
 			if (_timeThread == null)
 			{
-				EnterCriticalSection(_ct);
+				EnterCriticalSection(_criticalSection);
 				_execThread = true;
 				_timeThread = new Thread(new ThreadStart(RunThread));
 				_timeThread.IsBackground = true;
@@ -112,7 +112,7 @@ namespace Obsaria.Win32
 				// busy.
 				_timeThread.Priority = ThreadPriority.AboveNormal;
 				_execThread = true;
-				LeaveCriticalSection(_ct);
+				LeaveCriticalSection(_criticalSection);
 				// The thread is started outside the critical section so RunThread can enter it
 				// without waiting on Start.
 				_timeThread.Start();
@@ -126,11 +126,11 @@ namespace Obsaria.Win32
 		{
 			if (_timeThread != null)
 			{
-				EnterCriticalSection(_ct);
+				EnterCriticalSection(_criticalSection);
 				// The run flag is cleared under the lock so the timer thread sees the change the
 				// next time it checks.
 				_execThread = false;
-				LeaveCriticalSection(_ct);
+				LeaveCriticalSection(_criticalSection);
 				// Without an end event the thread is polled every 10 ms with no limit; with one,
 				// the wait is limited to THREAD_TERMINATION_TIMEOUT and the handle is then closed
 				// and zeroed. Called from the timer thread itself (an Elapsed handler), Stop does
@@ -220,7 +220,7 @@ namespace Obsaria.Win32
 		private bool _autoReset;
 		private bool _execThread;
 		private Thread _timeThread;
-		private IntPtr _ct;
+		private IntPtr _criticalSection;
 		private IntPtr _threadEndEvent;
 
 		#endregion
