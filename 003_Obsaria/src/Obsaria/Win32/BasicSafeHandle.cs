@@ -70,26 +70,25 @@ namespace Obsaria.Win32
         {
             get
             {
-                int value0;
+                int invalid;
 
 
                 // Zero and a closed handle both count as invalid; -1 counts as valid here.
                 if (!IsClosed && !(handle == IntPtr.Zero))
                 {
 
-                    value0 = 0;
+                    invalid = 0;
 
                 }
                 else
                 {
 
-                    value0 = 1;
+                    invalid = 1;
 
                 }
 
 
-                bool function_rtn = value0 != 0;
-                return function_rtn;
+                return invalid != 0;
 
             }
 
@@ -110,11 +109,11 @@ namespace Obsaria.Win32
         /// </remarks>
         protected unsafe override bool ReleaseHandle()
         {
-            bool value0;
+            bool released;
             void* nativeSlot;
 
 
-            value0 = false;
+            released = false;
             nativeSlot = null;
 
             // Not IsInvalid: the handle is already marked closed when ReleaseHandle runs.
@@ -132,13 +131,12 @@ namespace Obsaria.Win32
                 // release does nothing.
                 SetHandle( IntPtr.Zero );
 
-                value0 = true;
+                released = true;
 
             }
 
 
-            bool function_rtn = value0;
-            return function_rtn;
+            return released;
         }
     }
 }

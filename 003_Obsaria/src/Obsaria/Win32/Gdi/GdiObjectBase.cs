@@ -32,7 +32,7 @@ namespace Obsaria.Win32.Gdi
             [return:MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool isValid = _objectHandle != null ? true : false; return (isValid);
+                return _objectHandle != null;
             }
         }
         /// <summary>
@@ -41,10 +41,8 @@ namespace Obsaria.Win32.Gdi
         /// </summary>
         public unsafe void Attach(System.IntPtr gdiObjectHandle, [System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]bool destroy)
         {
-            void* mptr = (void*)(int)(0);
-            mptr = (void*)gdiObjectHandle;
             Delete();
-            _objectHandle = mptr;
+            _objectHandle = (void*)gdiObjectHandle;
             _destroyFlag = (destroy) ? 1 : 0;
         }
         /// <summary>
@@ -58,7 +56,7 @@ namespace Obsaria.Win32.Gdi
             }
             else
             {
-                _objectHandle = (void*)(int)(0);
+                _objectHandle = null;
             }
         }
         /// <summary>
@@ -74,9 +72,8 @@ namespace Obsaria.Win32.Gdi
             {
                 retValue = Module1.DeleteObject(_objectHandle);
             }
-            _objectHandle = (void*)(int)(0);
-            bool success = (retValue > 0) ? true : false;
-            return (success);
+            _objectHandle = null;
+            return retValue > 0;
         }
         /// <summary>
         /// Hands the handle back and clears it so disposal will not delete it; the caller takes
@@ -84,11 +81,9 @@ namespace Obsaria.Win32.Gdi
         /// </summary>
         public unsafe System.IntPtr Detach()
         {
-            System.IntPtr returnValue = System.IntPtr.Zero;
             System.IntPtr handle = new System.IntPtr(_objectHandle);
-            returnValue = handle;
-            _objectHandle = (void*)(int)(0);
-            return (returnValue);
+            _objectHandle = null;
+            return handle;
         }
         protected unsafe GdiObjectBase(void* objectHandle, int destroyWhenDone) : base()
         {
@@ -152,21 +147,20 @@ namespace Obsaria.Win32.Gdi
         /// </summary>
         protected unsafe int GetObject(int sizeofData, System.ValueType[] storageData)
 		{
-			int retValue;
+			int index;
 			byte* rawData = null;
 			void* mptr = null;
-			int result = (int) (0);
-			retValue = 0;
+			int result = 0;
 			rawData = (byte*) Module1.cfs((uint) sizeofData);
 			Module1.memset((void*) rawData, 0, (uint) sizeofData);
 			mptr = (void*) rawData;
 			result = Module1.GetObject( this._objectHandle, sizeofData, mptr );
-			retValue = 0;
+			index = 0;
 			
-			while ((retValue < sizeofData))
+			while ((index < sizeofData))
 			{
-				storageData[(int) (retValue)] = (System.ValueType) (*(rawData + retValue));
-				retValue++;
+				storageData[index] = (System.ValueType) (*(rawData + index));
+				index++;
 			}      
 			
 			Module1.cfz((void*)rawData);
@@ -184,10 +178,7 @@ namespace Obsaria.Win32.Gdi
         protected unsafe IntPtr op_Implicit()
         {
             // Returns the handle without clearing it, so ownership stays with this object.
-            IntPtr localReturn;
-            IntPtr handle = new System.IntPtr((void*)this._objectHandle);
-            localReturn = handle;
-            return localReturn;
+            return new System.IntPtr(this._objectHandle);
         }
 
         protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool __disposing)
