@@ -10,10 +10,8 @@ namespace Obsaria.Win32
 	{
 		public static string AdvCreateWellKnownSid(WellKnownSidType sidType)
 		{
-			string result;
 			// The null second argument selects the overload without a domain identifier.
-			result = AdvCreateWellKnownSid(sidType, (SecurityIdentifier)null);
-			return result;
+			return AdvCreateWellKnownSid(sidType, (SecurityIdentifier)null);
 		}
 
 		private AdvApi32() { }

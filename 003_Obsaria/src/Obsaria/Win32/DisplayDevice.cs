@@ -223,8 +223,7 @@ namespace Obsaria.Win32
 			
 			// Each test ignores every other bit, so one device can be attached, primary and
 			// removable at once.
-			bool attached = (_stateFlags & AttachedToDesktopFlag) != 0 ? true : false;
-			return attached;
+			return (_stateFlags & AttachedToDesktopFlag) != 0;
 			
 			}
 		}
@@ -236,8 +235,7 @@ namespace Obsaria.Win32
 		{
             [return:MarshalAs(UnmanagedType.U1)]
             get {
-			bool mirroringDriver = (_stateFlags & MirroringDriverFlag) != 0 ? true : false;
-			return mirroringDriver;
+			return (_stateFlags & MirroringDriverFlag) != 0;
 			}
 		}
 		/// <summary>
@@ -247,8 +245,7 @@ namespace Obsaria.Win32
 		{
             [return:MarshalAs(UnmanagedType.U1)]
             get {
-			bool modesPruned = (_stateFlags & ModesPrunedFlag) != 0 ? true : false;
-			return modesPruned;
+			return (_stateFlags & ModesPrunedFlag) != 0;
 			}
 		}
 		/// <summary>
@@ -258,8 +255,7 @@ namespace Obsaria.Win32
 		{
             [return:MarshalAs(UnmanagedType.U1)]
             get {
-			bool isPrimary = (_stateFlags & PrimaryDeviceFlag) != 0 ? true : false;
-			return isPrimary;
+			return (_stateFlags & PrimaryDeviceFlag) != 0;
 			}
   		}
 		/// <summary>
@@ -269,8 +265,7 @@ namespace Obsaria.Win32
 		{
             [return:MarshalAs(UnmanagedType.U1)]
             get {
-			bool removable = (_stateFlags & RemovableFlag) != 0 ? true : false;
-			return removable;
+			return (_stateFlags & RemovableFlag) != 0;
 			}
   		}
 		/// <summary>
@@ -280,8 +275,7 @@ namespace Obsaria.Win32
 		{
             [return:MarshalAs(UnmanagedType.U1)]
             get {
-			bool isVga = (_stateFlags & VgaCompatibleFlag) != 0 ? true : false;
-			return isVga;
+			return (_stateFlags & VgaCompatibleFlag) != 0;
 			}
   		}
 		/// <summary>
@@ -290,7 +284,7 @@ namespace Obsaria.Win32
 		public string DeviceName
 		{
 			get {
-				string deviceName = _deviceName; return (deviceName);
+				return _deviceName;
 			}
   		}
 		/// <summary>
@@ -299,7 +293,7 @@ namespace Obsaria.Win32
 		public string DeviceID
 		{
 			get {
-				string deviceId = _deviceId; return (deviceId);
+				return _deviceId;
 			}
 		}
 		/// <summary>
@@ -308,7 +302,7 @@ namespace Obsaria.Win32
 		public string DeviceString
 		{
 			get {
-				string deviceString = _deviceString; return (deviceString);
+				return _deviceString;
 			}
 		}
 		/// <summary>
@@ -317,7 +311,7 @@ namespace Obsaria.Win32
 		public string DeviceKey
 		{
 			get {
-				string deviceKey = _deviceKey; return (deviceKey);
+				return _deviceKey;
 			}
 		}
 		/// <summary>
@@ -326,7 +320,7 @@ namespace Obsaria.Win32
 		public int DriverVersion
 		{
 			get {
-				int driverVersion = _driverVersion ; return (driverVersion);
+				return _driverVersion;
 			}
 		}
 		/// <summary>
@@ -335,7 +329,7 @@ namespace Obsaria.Win32
 		public int Technology
 		{
 			get {
-				int technology = _technology; return (technology);
+				return _technology;
 			}
 		}
 		/// <summary>
@@ -344,7 +338,7 @@ namespace Obsaria.Win32
 		public int HorizontalSize
 		{
 			get {
-				int horizontalSize = _horizontalSize ; return (horizontalSize);
+				return _horizontalSize;
 			}
 		}
 		/// <summary>
@@ -353,7 +347,7 @@ namespace Obsaria.Win32
 		public int VerticalSize
 		{
 			get {
-				int verticalSize = _verticalSize ; return (verticalSize);
+				return _verticalSize;
 			}
 		}
 		/// <summary>
@@ -362,7 +356,7 @@ namespace Obsaria.Win32
 		public int HorizontalResolution
 		{
 			get {
-				int horizontalResolution = _horizontalResolution; return (horizontalResolution);
+				return _horizontalResolution;
 			}
 		}
 		/// <summary>
@@ -371,7 +365,7 @@ namespace Obsaria.Win32
 		public int VerticalResolution
 		{
 			get {
-				int verticalResolution = _verticalResolution; return (verticalResolution);
+				return _verticalResolution;
 			}
 		}
 		/// <summary>
@@ -380,7 +374,7 @@ namespace Obsaria.Win32
 		public int LogicalPixelsX
 		{
 			get {
-				int logicalPixelsX = _logicalPixelsX; return (logicalPixelsX);
+				return _logicalPixelsX;
 			}
 		}
 		/// <summary>
@@ -389,7 +383,7 @@ namespace Obsaria.Win32
 		public int LogicalPixelsY
 		{
 			get {
-				int logicalPixelsY = _logicalPixelsY ; return (logicalPixelsY);
+				return _logicalPixelsY;
 			}
 		}
 		/// <summary>
@@ -398,7 +392,7 @@ namespace Obsaria.Win32
 		public int BitsPerPixel
 		{
 			get {
-				int bitsPerPixel = _bitsPerPixel; return (bitsPerPixel);
+				return _bitsPerPixel;
 			}
 		}
 		/// <summary>
@@ -407,7 +401,7 @@ namespace Obsaria.Win32
 		public int PlaneCount
 		{
 			get {
-				int planeCount = _planeCount ; return (planeCount);
+				return _planeCount;
 			}
 		}
 		/// <summary>
@@ -416,7 +410,7 @@ namespace Obsaria.Win32
 		public int ColorCount
 		{
 			get {
-				int colorCount = _colorCount ; return (colorCount);
+				return _colorCount;
 			}
 		}
 		/// <summary>
@@ -425,7 +419,7 @@ namespace Obsaria.Win32
 		public int FontCount
 		{
 			get {
-				int fontCount = _fontCount; return (fontCount);
+				return _fontCount;
 			}
 		}
 		/// <summary>
@@ -434,7 +428,7 @@ namespace Obsaria.Win32
 		public int PenCount
 		{
 			get {
-				int penCount = _penCount ; return (penCount);
+				return _penCount;
 			}
 		}
 		/// <summary>
@@ -443,7 +437,7 @@ namespace Obsaria.Win32
 		public int BrushCount
 		{
 			get {
-				int brushCount = _brushCount ; return (brushCount);
+				return _brushCount;
 			}
 		}
 		/// <summary>
@@ -453,7 +447,7 @@ namespace Obsaria.Win32
 		public int AspectX
 		{
 			get {
-				int aspectX = _aspectX ; return (aspectX);
+				return _aspectX;
 			}
 		}
 		/// <summary>
@@ -463,7 +457,7 @@ namespace Obsaria.Win32
 		public int AspectY
 		{
 			get {
-				int aspectY = _aspectY ; return (aspectY);
+				return _aspectY;
 			}
 		}
 		/// <summary>
@@ -472,7 +466,7 @@ namespace Obsaria.Win32
 		public int AspectXY
 		{
 			get {
-				int aspectXY = _aspectXY ; return (aspectXY);
+				return _aspectXY;
 			}
 		}
 		/// <summary>
@@ -481,7 +475,7 @@ namespace Obsaria.Win32
 		public int VerticalRefreshRate
 		{
 			get {
-				int verticalRefreshRate = _verticalRefreshRate; return (verticalRefreshRate);
+				return _verticalRefreshRate;
 			}
 		}
 

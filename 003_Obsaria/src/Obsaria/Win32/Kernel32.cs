@@ -531,8 +531,7 @@ namespace Obsaria.Win32
 			else 
 			{
 				// A default ProcessTimes is returned for null so the caller always gets a value.
-				ProcessTimes tmp = new ProcessTimes();
-				returnValue = tmp ; 
+				returnValue = new ProcessTimes() ; 
 			}
 			// returns the value 
 			return returnValue ; 
@@ -592,8 +591,7 @@ namespace Obsaria.Win32
 			{
 				// A default ProcessShutdownParameters is returned for null so the result is always
 				// usable.
-				ProcessShutdownParameters tmp = new ProcessShutdownParameters();
-				returnValue = tmp ; 
+				returnValue = new ProcessShutdownParameters() ; 
 			}
 			// return non null
 			return returnValue ; 
@@ -609,14 +607,14 @@ namespace Obsaria.Win32
 		public static bool SetProcessShutdownInfo ( ShutdownTiming timing, [MarshalAs(UnmanagedType.I1)] bool noRetry )
 		{
 			// the return value
-			int returnvalue = 0 ; 
+			int result = 0 ; 
 			// call the function 
-			returnvalue = Win32Structures.SetProcessShutdownParameters ( 
+			result = Win32Structures.SetProcessShutdownParameters ( 
 				(uint) timing * 256u,
 				(uint)(noRetry? 1 : 0 ) ); 
 			// set the return value correctly.
 
-			bool returnValue = ( returnvalue > 0 ? true : false) ; 
+			bool returnValue = ( result > 0 ? true : false) ; 
 
 			
 			// returns the value 
@@ -648,7 +646,7 @@ namespace Obsaria.Win32
 			// opens the process handle with all access rights.
 			terminationHandle =
 				Win32Structures.OpenProcess ( 
-				(int) Win32Constants.PROCESS_TERMINATE,
+				Win32Constants.PROCESS_TERMINATE,
 				false,
 				processId);
 			// check for a non null handle.
@@ -670,7 +668,7 @@ namespace Obsaria.Win32
 			// the termination thread
 			IntPtr terminationThread = IntPtr.Zero ; 
 			// opens the thread id.
-			terminationThread = Win32Structures.OpenThread ( (int)Win32Constants.THREAD_TERMINATE , false, threadId ) ; 
+			terminationThread = Win32Structures.OpenThread ( Win32Constants.THREAD_TERMINATE , false, threadId ) ; 
 			// check to see if it is a non null reponse.
 			if ( terminationThread != IntPtr.Zero ) 
 			{
@@ -732,9 +730,7 @@ namespace Obsaria.Win32
 			// the return value
 			IntPtr returnValue = IntPtr.Zero ; 
 			// check for the exception handler
-			IntPtr value = InternalOpenProcessHandle ( processId ); 
-			// assigns the value 
-			returnValue = value ; 
+			returnValue = InternalOpenProcessHandle ( processId ); 
 			// return the value
 			return returnValue ; 
 		}
@@ -752,9 +748,7 @@ namespace Obsaria.Win32
 			{
 				// Null returns a zero handle; any other open failure still throws from the
 				// internal helper, and the caller must close a returned handle.
-				IntPtr value = InternalOpenProcessHandle ( process.Id ); 
-				// assigns the value 
-				returnValue = value ; 
+				returnValue = InternalOpenProcessHandle ( process.Id ); 
 			}
 			// return the value
 			return returnValue ; 

@@ -29,50 +29,42 @@ namespace Obsaria.Win32.Network
 
         public static ServerInformation[] EnumerateWorkstations(string domain)
         {
-            ServerInformation[] workstations = UnmanagedEnumerate(WorkstationType, domain);
-            return (workstations);
+            return UnmanagedEnumerate(WorkstationType, domain);
         }
 
         public static ServerInformation[] EnumerateServers(string domain)
         {
-            ServerInformation[] servers = UnmanagedEnumerate(ServerTypeValue, domain);
-            return (servers);
+            return UnmanagedEnumerate(ServerTypeValue, domain);
         }
         public static ServerInformation[] EnumerateSqlServers(string domain)
         {
-            ServerInformation[] sqlServers = UnmanagedEnumerate(SqlServerType, domain);
-            return (sqlServers);
+            return UnmanagedEnumerate(SqlServerType, domain);
         }
 
         public static ServerInformation[] EnumeratePrimaryDcs(string domain)
         {
-            ServerInformation[] primaries = UnmanagedEnumerate(PrimaryDcType, domain);
-            return (primaries);
+            return UnmanagedEnumerate(PrimaryDcType, domain);
         }
 
         public static ServerInformation[] EnumerateBackupDcs(string domain)
         {
-            ServerInformation[] backup = UnmanagedEnumerate(BackupDcType, domain);
-            return (backup);
+            return UnmanagedEnumerate(BackupDcType, domain);
         }
         public static ServerInformation[] EnumerateNtServers(string domain)
         {
-            ServerInformation[] nt = UnmanagedEnumerate(NtServerType, domain);
-            return (nt);
+            return UnmanagedEnumerate(NtServerType, domain);
         }
 
         public static ServerInformation[] EnumerateAll(string domain)
         {
-            ServerInformation[] all = UnmanagedEnumerate(AllTypes, domain);
-            return (all);
+            return UnmanagedEnumerate(AllTypes, domain);
         }
 
         public static ServerInformation[] EnumerateByType(ServerType typeOfServer, string domain)
         {
             // The enum value is passed unchanged as the type mask, so its members must carry the
             // same bit values as the constants above.
-            ServerInformation[] servers = UnmanagedEnumerate((int)(typeOfServer), domain);
-            return (servers);
+            return UnmanagedEnumerate((int)(typeOfServer), domain);
         }
 
 
