@@ -48,13 +48,7 @@ namespace Obsaria.Network.Dns
 		{
 			StringBuilder builder;
 			byte[] addressBytes;
-			string str;
 
-			str = null;
-			builder = null;
-			addressBytes = null;
-			str = null;
-			builder = null;
 			// At least four bytes are needed. A shorter array throws, and an IPv6 address uses
 			// only its first four bytes.
 			addressBytes = original.GetAddressBytes();
@@ -68,9 +62,7 @@ namespace Obsaria.Network.Dns
 			builder.Append(addressBytes[0]);
 			builder.Append(".");
 			builder.Append("IN-ADDR.ARPA");
-			str = builder.ToString();
-			addressBytes = null;
-			return str;
+			return builder.ToString();
 		}
 	}
 }

@@ -28,8 +28,8 @@ namespace Obsaria.Network.Dns
 		/// </summary>
 		internal unsafe DnsSignatureRecord(_DnsRecordW *record)
 		{
-			int num;
-			int num2;
+			int i;
+			int signatureLength;
 			if (record == null)
 			{
 				SignerName = String.Empty;
@@ -54,16 +54,16 @@ namespace Obsaria.Network.Dns
                 KeyTag = (short)((*(ushort*)(44 + (int)record)));
 				// The signature length is taken from strlen, so it stops at the first zero byte. A
 				// signature holding a zero byte comes back shorter.
-				num2 = (int) (strlen((sbyte*)(48 + (int)record)).ToUInt32());
+				signatureLength = (int) (strlen((sbyte*)(48 + (int)record)).ToUInt32());
 
 				// With a length of zero, Signature is an empty array, not null. Null only comes
 				// from a null record.
-				Signature = new byte[num2];
-				num = 0;
-				while (num < num2)
+				Signature = new byte[signatureLength];
+				i = 0;
+				while (i < signatureLength)
 				{
-					Signature[num] = *(byte*)(48 + (int)record + num);
-					num++;
+					Signature[i] = *(byte*)(48 + (int)record + i);
+					i++;
 				}
 			}
 		}

@@ -17,7 +17,7 @@ namespace Obsaria.Network.Dns
 		internal unsafe DnsTextRecord(_DnsRecordW *record)
 		{
 			int i;
-			int uintBuffer;
+			int stringCount;
 
 			i = 0;
 			if (record == null)
@@ -29,8 +29,8 @@ namespace Obsaria.Network.Dns
 				StringData = new StringCollection();
                 // The count at offset 24 is followed by an array of string pointers, each 4 bytes
                 // wide. For example, entry 2 is read at 28 + 2*4 = 36.
-                uintBuffer = *(int*)(24 + (int)record);
-				for (i = 0; i < uintBuffer; i++)
+                stringCount = *(int*)(24 + (int)record);
+				for (i = 0; i < stringCount; i++)
 				{
                     StringData.Add(new string(((sbyte*)(*(int*)(28 + (int)record + i * 4)))));
 				}

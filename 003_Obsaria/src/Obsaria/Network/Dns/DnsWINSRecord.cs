@@ -20,7 +20,7 @@ namespace Obsaria.Network.Dns
 		internal unsafe DnsWINSRecord(_DnsRecordW *record)
 		{
 			// A null record leaves WinsServers null, not an empty array.
-			int num;
+			int i;
 			if (record == null)
 			{
 				MappingFlag = 0;
@@ -36,11 +36,11 @@ namespace Obsaria.Network.Dns
 				CacheTimeout = *(int*)(32 + (int)record);
 				WinsServerCount = 1;
 				WinsServers = new IPAddress[WinsServerCount];
-				for (num = 0; num < WinsServerCount; num++)
+				for (i = 0; i < WinsServerCount; i++)
 				{
 					// Each address is 4 bytes wide. Entry n is read at 40 + n*4, so with a count
 					// of 1 only offset 40 is read.
-					WinsServers[num] = new IPAddress((long) (*(uint*)(40 + (int)record + num * 4)));
+					WinsServers[i] = new IPAddress((long) (*(uint*)(40 + (int)record + i * 4)));
 				}
 			}
 		}

@@ -84,7 +84,7 @@ namespace Obsaria.Network.Dns
 			_srvRecord = DnsRecordFactory.CreateDnsServiceRecord(recordPointer);
 			_tKeyRecord = DnsRecordFactory.CreateDnsTKeyRecord(recordPointer);
 			_tSignatureRecord = DnsRecordFactory.CreateDnsTSignatureRecord(recordPointer);
-            _winSRecord = DnsRecordFactory.CreateDnsWINSRecord((_DnsRecordW*)recordPointer);
+            _winSRecord = DnsRecordFactory.CreateDnsWINSRecord(recordPointer);
 			_winSRRecord = DnsRecordFactory.CreateDnsWINSReverseLookupRecord(recordPointer);
 		}
 
@@ -438,14 +438,14 @@ namespace Obsaria.Network.Dns
 		{
 			get
 			{
-				object obj2;
-				obj2 = null;
+				object view;
+				view = null;
 				// The type code is shifted down by one. For example, type 1 maps to case 0 (the
 				// address view) and type 12 maps to case 11 (the pointer view).
 				switch (((short) _recordType - 1))
 				{
 					case 0:
-						obj2 = _addressRecord;
+						view = _addressRecord;
 						break;
 
 					case 1:
@@ -458,28 +458,28 @@ namespace Obsaria.Network.Dns
 					case 7:
 					case 8:
 					case 11:
-						obj2 = _pointerRecord;
+						view = _pointerRecord;
 						break;
 
 					// Case 5 is type 6, and case 13 is type 14.
 					case 5:
-						obj2 = _soaRecord;
+						view = _soaRecord;
 						break;
 
 					case 13:
-						obj2 = _mailInfoRecord;
+						view = _mailInfoRecord;
 						break;
 
 					default:
-						obj2 = null;
+						view = null;
 						break;
 				}
-				return obj2;
+				return view;
 			}
 		}
 
 		/// <summary>
-		/// Only a managed dispose cleans up. No finalizer is shown, so false does nothing here.
+		/// Only a managed dispose cleans up. The class has no finalizer, so false does nothing here.
 		/// </summary>
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
