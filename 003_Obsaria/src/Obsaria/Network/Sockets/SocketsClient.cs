@@ -112,13 +112,13 @@ namespace Obsaria.Network.Sockets
             get
             {
                 Boolean dataAvailable = false;
-                Int32 _dataBytes = 0;
+                Int32 pendingBytes = 0;
                 if (Connected == true)
                 {
                     // Asks Winsock how many bytes can be read without blocking; being connected
                     // alone does not mean data is waiting.
-                    _dataBytes = Win32Socket.GetPendingReadByteCount(_socketHandle);
-                    dataAvailable = (_dataBytes > 0);
+                    pendingBytes = Win32Socket.GetPendingReadByteCount(_socketHandle);
+                    dataAvailable = (pendingBytes > 0);
                 }
 
                 return dataAvailable;

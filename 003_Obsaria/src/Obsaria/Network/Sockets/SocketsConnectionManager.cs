@@ -109,10 +109,10 @@ namespace Obsaria.Network.Sockets
         public void CloseAll()
         {
             SocketsConnection connection         = null;
-            SocketsClient newClient              = null;
+            SocketsClient client                 = null;
 
             connection              = null;
-            newClient               = null;
+            client                  = null;
 
             System.Threading.Thread.BeginCriticalRegion();
             lock (_listLock)
@@ -128,13 +128,13 @@ namespace Obsaria.Network.Sockets
                     {
                         if (_connections.Value.GetType() == typeof(SocketsClient))
                         {
-                            newClient = (SocketsClient)_connections.Value;
+                            client = (SocketsClient)_connections.Value;
                             // Removing a new delegate works because delegates with the same target and
                             // method compare equal.
-                            newClient.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
-                            newClient.DataSent -= new DataSentEventHandler(HandleDataSend);
-                            newClient.Disconnected -= new EventHandler(HandleDisconnect);
-                            if (newClient != null) { newClient.Dispose(); }
+                            client.DataReceived -= new DataReceivedEventHandler(HandleDataReception);
+                            client.DataSent -= new DataSentEventHandler(HandleDataSend);
+                            client.Disconnected -= new EventHandler(HandleDisconnect);
+                            if (client != null) { client.Dispose(); }
                         }
                         else if (_connections.Value.GetType() == typeof(SocketsConnection))
                         {
