@@ -33,10 +33,7 @@ namespace Obsaria.Network.Sockets
 		{
 			get
 			{
-				SafeSocketHandle connectedSocket;
-
-				connectedSocket = _connectedSocket;
-				return connectedSocket;
+				return _connectedSocket;
 			}
 		}
 

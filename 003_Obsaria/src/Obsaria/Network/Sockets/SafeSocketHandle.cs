@@ -65,10 +65,7 @@ namespace Obsaria.Network.Sockets
 		{
 			get
 			{
-				IntPtr handle;
-
-				handle = base.handle;
-				return handle;
+				return base.handle;
 			}
 		}
 
@@ -77,19 +74,19 @@ namespace Obsaria.Network.Sockets
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
-				bool flag;
+				bool invalid;
 
 				// A handle that is closed or zero is reported as invalid.
 				if (!IsClosed && !(handle == IntPtr.Zero))
 				{
-					flag = false;
+					invalid = false;
 				}
 				else
 				{
-					flag = true;
+					invalid = true;
 				}
 
-				return flag;
+				return invalid;
 			}
 		}
 

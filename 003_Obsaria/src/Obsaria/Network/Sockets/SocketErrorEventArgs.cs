@@ -55,9 +55,7 @@ namespace Obsaria.Network.Sockets
             // Dispose.
             get				
 			{ 
-				Exception retVal = _exception;
-				return				
-					retVal;			
+				return _exception;
 			}
         }
 

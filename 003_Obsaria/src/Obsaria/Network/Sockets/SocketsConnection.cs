@@ -449,15 +449,11 @@ namespace Obsaria.Network.Sockets
         /// <returns>A <see cref="System.String" /> containing all the data received while waiting</returns>
         public virtual string WaitForStringData(string dataToWaitFor, int timeOutValue)
         {
-            StringBuilder _sb = null;
+            StringBuilder builder = null;
             byte[] data = null;
             string result = null;
 
-            result      = null;
-            data        = null;
-            result      = null;
-            _sb         = null;
-            _sb         = new StringBuilder();
+            builder     = new StringBuilder();
             this._suspendThreadReading = true;
             int endTime;
             int currentTimeStamp;
@@ -470,12 +466,12 @@ namespace Obsaria.Network.Sockets
                 if (HasData)
                 {
                     data = this.ReadAllBytes();
-                    _sb.Append(Encoding.ASCII.GetString(data));
+                    builder.Append(Encoding.ASCII.GetString(data));
                 }
                 currentTimeStamp = CRuntime.clock();
-            } while ((currentTimeStamp < endTime) && ((!_sb.ToString().Contains(dataToWaitFor)))); 
+            } while ((currentTimeStamp < endTime) && ((!builder.ToString().Contains(dataToWaitFor)))); 
             _suspendThreadReading = false;
-            result = _sb.ToString();
+            result = builder.ToString();
             return result;
         }
 
@@ -546,28 +542,26 @@ namespace Obsaria.Network.Sockets
         /// <returns>A <see cref="System.Byte[]" /> array to write to the socket stream<seealso cref="System.Byte[]" /></returns>
         protected virtual byte[] TransformBeforeSend(byte[] originalData)
         {
-            byte[] result = originalData;
-            return result;
+            return originalData;
         }
         /// <summary>Allows the class to transform content in a specific way before returning it to the caller. Virtual function designed for overriding.</summary>
         /// <param name="originalData">Data in network order to transform</param>
         /// <returns>Transformed data in native process order</returns>
         protected virtual byte[] TransformAfterReceive(byte[] originalData)
         {
-            byte[] result = originalData;
-            return result;
+            return originalData;
         }
         #endregion
         #region Private Methods
         private IPAddress ResolveHostName(string originalName)
         {
             ManagedDnsRecord[] records = null;
-            int x;
+            int index;
             IPAddress result    = null;
             
             records = null;
             result  = null;
-            x       = 0;
+            index   = 0;
             DnsAddressRecord    tempRecord;
             // OnTheWireOnly queries the DNS server directly rather than a local cache.
             records = DnsQuery_W.PerformDnsQuery(originalName,DnsQueryType.Address,DnsQueryOption.OnTheWireOnly);
@@ -576,24 +570,23 @@ namespace Obsaria.Network.Sockets
                 int length = 0;
 
                 length = records.Length;
-                x           = 0;
-                // Finds the first record that carries an address; if none does, x ends equal to
+                index       = 0;
+                // Finds the first record that carries an address; if none does, index ends equal to
                 // length and the result stays null.
-                while (x < length)
+                while (index < length)
                 {
                     DnsAddressRecord currentAddy;
 
-                    currentAddy = records[x].AddressRecord;
+                    currentAddy = records[index].AddressRecord;
                     
                      if (currentAddy.IP != null) {break;}
-                    x ++;
+                    index ++;
                 }
-                if (x < length)
+                if (index < length)
                 {
-                    tempRecord = records[x].AddressRecord;
+                    tempRecord = records[index].AddressRecord;
                     if (tempRecord.IP != null)
                     {
-                        tempRecord = records[x].AddressRecord;
                         result = new IPAddress(tempRecord.IP.Address);
                     }
                 }

@@ -111,17 +111,13 @@ namespace Obsaria.Network.Sockets
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool BindToAll(SafeSocketHandle listeningSocket, short remotePort)
         {
-            bool successful;
-            successful = Win32Socket.Bind(listeningSocket, IPAddress.Any, remotePort);
-            return successful;
+            return Win32Socket.Bind(listeningSocket, IPAddress.Any, remotePort);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool BindToLoopbackOnly(SafeSocketHandle listeningSocket, short remotePort)
         {
-            bool successful;
-            successful = Win32Socket.Bind(listeningSocket, IPAddress.Loopback, remotePort);
-            return successful;
+            return Win32Socket.Bind(listeningSocket, IPAddress.Loopback, remotePort);
         }
 
         /// <summary>
@@ -151,12 +147,10 @@ namespace Obsaria.Network.Sockets
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool Connect(SafeSocketHandle socket, IPEndPoint remoteAddress)
         {
-            bool successful;
             // IPEndPoint.Port is an int from 0 to 65535. Casting through ushort to short keeps the
             // low 16 bits, and the overload below turns them back into the original port. For
             // example, 50000 becomes -15536 and then 50000 again.
-            successful = Win32Socket.Connect(socket, remoteAddress.Address, (short)((ushort)remoteAddress.Port));
-            return successful;
+            return Win32Socket.Connect(socket, remoteAddress.Address, (short)((ushort)remoteAddress.Port));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -225,18 +219,9 @@ namespace Obsaria.Network.Sockets
             ISocketOption retVal;
             BooleanSocketOption boolOption;
             DwordSocketOption dwordOption;
-            LingerSocketOption lngOption;
+            LingerSocketOption lingerOption;
             ByteArraySocketOption byteArrayOption;
-            retVal = null;
-            boolOption = null;
-            dwordOption = null;
-            lngOption = null;
-            byteArrayOption = null;
             retVal = SocketOptionFactory.CreateOptionByName(name);
-            boolOption = null;
-            dwordOption = null;
-            lngOption = null;
-            byteArrayOption = null;
             if (retVal.GetType() == typeof(BooleanSocketOption))
             {
                 boolOption = (BooleanSocketOption)retVal;
@@ -254,8 +239,8 @@ namespace Obsaria.Network.Sockets
             }
             if (retVal.GetType() == typeof(LingerSocketOption))
             {
-                lngOption = (LingerSocketOption)retVal;
-                lngOption.Value = (Linger)socket.GetSocketOption(lngOption.Level, lngOption.Name);
+                lingerOption = (LingerSocketOption)retVal;
+                lingerOption.Value = (Linger)socket.GetSocketOption(lingerOption.Level, lingerOption.Name);
             }
             // The cast throws InvalidCastException when T does not match the value type of the
             // option the factory created.
@@ -486,7 +471,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(checkRead, null, null, 1);
             checkRead = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkRead = null;
             return successful;
         }
 
@@ -504,7 +488,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(checkRead, null, null, 1);
             checkRead = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkRead = null;
             return successful;
         }
 
@@ -522,7 +505,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(null, checkWrite, null, 1);
             checkWrite = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkWrite = null;
             return successful;
         }
 
@@ -540,7 +522,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(null, checkWrite, null, 1);
             checkWrite = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkWrite = null;
             return successful;
         }
 
@@ -558,7 +539,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(null, null, checkErrors, 1);
             checkErrors = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkErrors = null;
             return successful;
         }
 
@@ -576,7 +556,6 @@ namespace Obsaria.Network.Sockets
             numSocketsAvailable = Win32Socket.Select(null, null, checkErrors, 2);
             checkErrors = null;
             successful = ((numSocketsAvailable != -1) && (numSocketsAvailable > 0) ? true : false);
-            checkErrors = null;
             return successful;
         }
 
