@@ -74,7 +74,7 @@ namespace Obsaria.Win32
 		{
 			bool running;
 			EnterCriticalSection(_criticalSection);
-			running = _execThread;
+			running = _running;
 			LeaveCriticalSection(_criticalSection);
 			return running;
 		}

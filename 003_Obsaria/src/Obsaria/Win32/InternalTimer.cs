@@ -105,13 +105,13 @@ namespace Obsaria.Win32
 			if (_timeThread == null)
 			{
 				EnterCriticalSection(_criticalSection);
-				_execThread = true;
+				_running = true;
 				_timeThread = new Thread(new ThreadStart(RunThread));
 				_timeThread.IsBackground = true;
 				// Above-normal priority keeps ticks closer to the interval when other threads are
 				// busy.
 				_timeThread.Priority = ThreadPriority.AboveNormal;
-				_execThread = true;
+				_running = true;
 				LeaveCriticalSection(_criticalSection);
 				// The thread is started outside the critical section so RunThread can enter it
 				// without waiting on Start.
@@ -129,7 +129,7 @@ namespace Obsaria.Win32
 				EnterCriticalSection(_criticalSection);
 				// The run flag is cleared under the lock so the timer thread sees the change the
 				// next time it checks.
-				_execThread = false;
+				_running = false;
 				LeaveCriticalSection(_criticalSection);
 				// Without an end event the thread is polled every 10 ms with no limit; with one,
 				// the wait is limited to THREAD_TERMINATION_TIMEOUT and the handle is then closed
@@ -218,7 +218,7 @@ namespace Obsaria.Win32
 		private float _interval;
 		private long _ticksPerSecond;
 		private bool _autoReset;
-		private bool _execThread;
+		private bool _running;
 		private Thread _timeThread;
 		private IntPtr _criticalSection;
 		private IntPtr _threadEndEvent;
