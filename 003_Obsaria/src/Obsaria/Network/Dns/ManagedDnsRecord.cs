@@ -126,95 +126,95 @@ namespace Obsaria.Network.Dns
 		/// </summary>
 		private void Cleanup()
 		{
-			IDisposable disposable = _addressRecord as IDisposable;
-			if (disposable != null)
+			IDisposable addressRecord = _addressRecord as IDisposable;
+			if (addressRecord != null)
 			{
-				disposable.Dispose();
+				addressRecord.Dispose();
 			}
-			IDisposable disposable2 = _soaRecord as IDisposable;
-			if (disposable2 != null)
+			IDisposable soaRecord = _soaRecord as IDisposable;
+			if (soaRecord != null)
 			{
-				disposable2.Dispose();
+				soaRecord.Dispose();
 			}
-			IDisposable disposable3 = _pointerRecord as IDisposable;
-			if (disposable3 != null)
+			IDisposable pointerRecord = _pointerRecord as IDisposable;
+			if (pointerRecord != null)
 			{
-				disposable3.Dispose();
+				pointerRecord.Dispose();
 			}
-			IDisposable disposable4 = _mailInfoRecord as IDisposable;
-			if (disposable4 != null)
+			IDisposable mailInfoRecord = _mailInfoRecord as IDisposable;
+			if (mailInfoRecord != null)
 			{
-				disposable4.Dispose();
+				mailInfoRecord.Dispose();
 			}
-			IDisposable disposable5 = _mailExchangeRecord as IDisposable;
-			if (disposable5 != null)
+			IDisposable mailExchangeRecord = _mailExchangeRecord as IDisposable;
+			if (mailExchangeRecord != null)
 			{
-				disposable5.Dispose();
+				mailExchangeRecord.Dispose();
 			}
-			IDisposable disposable6 = _textRecord as IDisposable;
-			if (disposable6 != null)
+			IDisposable textRecord = _textRecord as IDisposable;
+			if (textRecord != null)
 			{
-				disposable6.Dispose();
+				textRecord.Dispose();
 			}
-			IDisposable disposable7 = _nullRecord as IDisposable;
-			if (disposable7 != null)
+			IDisposable nullRecord = _nullRecord as IDisposable;
+			if (nullRecord != null)
 			{
-				disposable7.Dispose();
+				nullRecord.Dispose();
 			}
-			IDisposable disposable8 = _wksRecord as IDisposable;
-			if (disposable8 != null)
+			IDisposable wksRecord = _wksRecord as IDisposable;
+			if (wksRecord != null)
 			{
-				disposable8.Dispose();
+				wksRecord.Dispose();
 			}
-			IDisposable disposable9 = _ip6Record as IDisposable;
-			if (disposable9 != null)
+			IDisposable ip6Record = _ip6Record as IDisposable;
+			if (ip6Record != null)
 			{
-				disposable9.Dispose();
+				ip6Record.Dispose();
 			}
-			IDisposable disposable10 = _keyRecord as IDisposable;
-			if (disposable10 != null)
+			IDisposable keyRecord = _keyRecord as IDisposable;
+			if (keyRecord != null)
 			{
-				disposable10.Dispose();
+				keyRecord.Dispose();
 			}
-			IDisposable disposable11 = _signatureRecord as IDisposable;
-			if (disposable11 != null)
+			IDisposable signatureRecord = _signatureRecord as IDisposable;
+			if (signatureRecord != null)
 			{
-				disposable11.Dispose();
+				signatureRecord.Dispose();
 			}
-			IDisposable disposable12 = _aTMAddressRecord as IDisposable;
-			if (disposable12 != null)
+			IDisposable aTMAddressRecord = _aTMAddressRecord as IDisposable;
+			if (aTMAddressRecord != null)
 			{
-				disposable12.Dispose();
+				aTMAddressRecord.Dispose();
 			}
-			IDisposable disposable13 = _nextRecord as IDisposable;
-			if (disposable13 != null)
+			IDisposable nextRecord = _nextRecord as IDisposable;
+			if (nextRecord != null)
 			{
-				disposable13.Dispose();
+				nextRecord.Dispose();
 			}
-			IDisposable disposable14 = _srvRecord as IDisposable;
-			if (disposable14 != null)
+			IDisposable srvRecord = _srvRecord as IDisposable;
+			if (srvRecord != null)
 			{
-				disposable14.Dispose();
+				srvRecord.Dispose();
 			}
-			IDisposable disposable15 = _tKeyRecord as IDisposable;
-			if (disposable15 != null)
+			IDisposable tKeyRecord = _tKeyRecord as IDisposable;
+			if (tKeyRecord != null)
 			{
-				disposable15.Dispose();
+				tKeyRecord.Dispose();
 			}
-			IDisposable disposable16 = _tSignatureRecord as IDisposable;
-			if (disposable16 != null)
+			IDisposable tSignatureRecord = _tSignatureRecord as IDisposable;
+			if (tSignatureRecord != null)
 			{
-				disposable16.Dispose();
+				tSignatureRecord.Dispose();
 			}
-			IDisposable disposable17 = _winSRecord as IDisposable;
-			if (disposable17 != null)
+			IDisposable winSRecord = _winSRecord as IDisposable;
+			if (winSRecord != null)
 			{
-				disposable17.Dispose();
+				winSRecord.Dispose();
 			}
-			IDisposable disposable18 = _winSRRecord as IDisposable;
-			if (disposable18 != null)
+			IDisposable winSRRecord = _winSRRecord as IDisposable;
+			if (winSRRecord != null)
 			{
-				disposable18.Dispose();
+				winSRRecord.Dispose();
 			}
 			_addressRecord = null;
 			_soaRecord = null;
