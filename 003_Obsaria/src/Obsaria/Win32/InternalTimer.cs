@@ -38,12 +38,12 @@ namespace Obsaria.Win32
 		private void FinalizeObject()
 		{
 			// The timer thread is stopped before the critical section is deleted and freed,
-			// because Stop still enters _ct.
+			// because Stop still enters _criticalSection.
 			this.Close();
-			DeleteCriticalSection(_ct);
-			Marshal.FreeHGlobal(_ct);
+			DeleteCriticalSection(_criticalSection);
+			Marshal.FreeHGlobal(_criticalSection);
 			// Zeroing the pointer keeps it from being reused after the memory is freed.
-			_ct = IntPtr.Zero;
+			_criticalSection = IntPtr.Zero;
 			_timeThread = null;
 		}
 
@@ -104,15 +104,15 @@ namespace Obsaria.Win32
 			// second timer thread.
 			if (_timeThread == null)
 			{
-				EnterCriticalSection(_ct);
-				_execThread = true;
+				EnterCriticalSection(_criticalSection);
+				_running = true;
 				_timeThread = new Thread(new ThreadStart(RunThread));
 				_timeThread.IsBackground = true;
 				// Above-normal priority keeps ticks closer to the interval when other threads are
 				// busy.
 				_timeThread.Priority = ThreadPriority.AboveNormal;
-				_execThread = true;
-				LeaveCriticalSection(_ct);
+				_running = true;
+				LeaveCriticalSection(_criticalSection);
 				// The thread is started outside the critical section so RunThread can enter it
 				// without waiting on Start.
 				_timeThread.Start();
@@ -126,11 +126,11 @@ namespace Obsaria.Win32
 		{
 			if (_timeThread != null)
 			{
-				EnterCriticalSection(_ct);
+				EnterCriticalSection(_criticalSection);
 				// The run flag is cleared under the lock so the timer thread sees the change the
 				// next time it checks.
-				_execThread = false;
-				LeaveCriticalSection(_ct);
+				_running = false;
+				LeaveCriticalSection(_criticalSection);
 				// Without an end event the thread is polled every 10 ms with no limit; with one,
 				// the wait is limited to THREAD_TERMINATION_TIMEOUT and the handle is then closed
 				// and zeroed. Called from the timer thread itself (an Elapsed handler), Stop does
@@ -218,9 +218,9 @@ namespace Obsaria.Win32
 		private float _interval;
 		private long _ticksPerSecond;
 		private bool _autoReset;
-		private bool _execThread;
+		private bool _running;
 		private Thread _timeThread;
-		private IntPtr _ct;
+		private IntPtr _criticalSection;
 		private IntPtr _threadEndEvent;
 
 		#endregion

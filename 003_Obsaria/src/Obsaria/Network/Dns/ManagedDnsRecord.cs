@@ -84,7 +84,7 @@ namespace Obsaria.Network.Dns
 			_srvRecord = DnsRecordFactory.CreateDnsServiceRecord(recordPointer);
 			_tKeyRecord = DnsRecordFactory.CreateDnsTKeyRecord(recordPointer);
 			_tSignatureRecord = DnsRecordFactory.CreateDnsTSignatureRecord(recordPointer);
-            _winSRecord = DnsRecordFactory.CreateDnsWINSRecord((_DnsRecordW*)recordPointer);
+            _winSRecord = DnsRecordFactory.CreateDnsWINSRecord(recordPointer);
 			_winSRRecord = DnsRecordFactory.CreateDnsWINSReverseLookupRecord(recordPointer);
 		}
 
@@ -126,95 +126,95 @@ namespace Obsaria.Network.Dns
 		/// </summary>
 		private void Cleanup()
 		{
-			IDisposable disposable = _addressRecord as IDisposable;
-			if (disposable != null)
+			IDisposable addressRecord = _addressRecord as IDisposable;
+			if (addressRecord != null)
 			{
-				disposable.Dispose();
+				addressRecord.Dispose();
 			}
-			IDisposable disposable2 = _soaRecord as IDisposable;
-			if (disposable2 != null)
+			IDisposable soaRecord = _soaRecord as IDisposable;
+			if (soaRecord != null)
 			{
-				disposable2.Dispose();
+				soaRecord.Dispose();
 			}
-			IDisposable disposable3 = _pointerRecord as IDisposable;
-			if (disposable3 != null)
+			IDisposable pointerRecord = _pointerRecord as IDisposable;
+			if (pointerRecord != null)
 			{
-				disposable3.Dispose();
+				pointerRecord.Dispose();
 			}
-			IDisposable disposable4 = _mailInfoRecord as IDisposable;
-			if (disposable4 != null)
+			IDisposable mailInfoRecord = _mailInfoRecord as IDisposable;
+			if (mailInfoRecord != null)
 			{
-				disposable4.Dispose();
+				mailInfoRecord.Dispose();
 			}
-			IDisposable disposable5 = _mailExchangeRecord as IDisposable;
-			if (disposable5 != null)
+			IDisposable mailExchangeRecord = _mailExchangeRecord as IDisposable;
+			if (mailExchangeRecord != null)
 			{
-				disposable5.Dispose();
+				mailExchangeRecord.Dispose();
 			}
-			IDisposable disposable6 = _textRecord as IDisposable;
-			if (disposable6 != null)
+			IDisposable textRecord = _textRecord as IDisposable;
+			if (textRecord != null)
 			{
-				disposable6.Dispose();
+				textRecord.Dispose();
 			}
-			IDisposable disposable7 = _nullRecord as IDisposable;
-			if (disposable7 != null)
+			IDisposable nullRecord = _nullRecord as IDisposable;
+			if (nullRecord != null)
 			{
-				disposable7.Dispose();
+				nullRecord.Dispose();
 			}
-			IDisposable disposable8 = _wksRecord as IDisposable;
-			if (disposable8 != null)
+			IDisposable wksRecord = _wksRecord as IDisposable;
+			if (wksRecord != null)
 			{
-				disposable8.Dispose();
+				wksRecord.Dispose();
 			}
-			IDisposable disposable9 = _ip6Record as IDisposable;
-			if (disposable9 != null)
+			IDisposable ip6Record = _ip6Record as IDisposable;
+			if (ip6Record != null)
 			{
-				disposable9.Dispose();
+				ip6Record.Dispose();
 			}
-			IDisposable disposable10 = _keyRecord as IDisposable;
-			if (disposable10 != null)
+			IDisposable keyRecord = _keyRecord as IDisposable;
+			if (keyRecord != null)
 			{
-				disposable10.Dispose();
+				keyRecord.Dispose();
 			}
-			IDisposable disposable11 = _signatureRecord as IDisposable;
-			if (disposable11 != null)
+			IDisposable signatureRecord = _signatureRecord as IDisposable;
+			if (signatureRecord != null)
 			{
-				disposable11.Dispose();
+				signatureRecord.Dispose();
 			}
-			IDisposable disposable12 = _aTMAddressRecord as IDisposable;
-			if (disposable12 != null)
+			IDisposable aTMAddressRecord = _aTMAddressRecord as IDisposable;
+			if (aTMAddressRecord != null)
 			{
-				disposable12.Dispose();
+				aTMAddressRecord.Dispose();
 			}
-			IDisposable disposable13 = _nextRecord as IDisposable;
-			if (disposable13 != null)
+			IDisposable nextRecord = _nextRecord as IDisposable;
+			if (nextRecord != null)
 			{
-				disposable13.Dispose();
+				nextRecord.Dispose();
 			}
-			IDisposable disposable14 = _srvRecord as IDisposable;
-			if (disposable14 != null)
+			IDisposable srvRecord = _srvRecord as IDisposable;
+			if (srvRecord != null)
 			{
-				disposable14.Dispose();
+				srvRecord.Dispose();
 			}
-			IDisposable disposable15 = _tKeyRecord as IDisposable;
-			if (disposable15 != null)
+			IDisposable tKeyRecord = _tKeyRecord as IDisposable;
+			if (tKeyRecord != null)
 			{
-				disposable15.Dispose();
+				tKeyRecord.Dispose();
 			}
-			IDisposable disposable16 = _tSignatureRecord as IDisposable;
-			if (disposable16 != null)
+			IDisposable tSignatureRecord = _tSignatureRecord as IDisposable;
+			if (tSignatureRecord != null)
 			{
-				disposable16.Dispose();
+				tSignatureRecord.Dispose();
 			}
-			IDisposable disposable17 = _winSRecord as IDisposable;
-			if (disposable17 != null)
+			IDisposable winSRecord = _winSRecord as IDisposable;
+			if (winSRecord != null)
 			{
-				disposable17.Dispose();
+				winSRecord.Dispose();
 			}
-			IDisposable disposable18 = _winSRRecord as IDisposable;
-			if (disposable18 != null)
+			IDisposable winSRRecord = _winSRRecord as IDisposable;
+			if (winSRRecord != null)
 			{
-				disposable18.Dispose();
+				winSRRecord.Dispose();
 			}
 			_addressRecord = null;
 			_soaRecord = null;
@@ -438,14 +438,14 @@ namespace Obsaria.Network.Dns
 		{
 			get
 			{
-				object obj2;
-				obj2 = null;
+				object view;
+				view = null;
 				// The type code is shifted down by one. For example, type 1 maps to case 0 (the
 				// address view) and type 12 maps to case 11 (the pointer view).
 				switch (((short) _recordType - 1))
 				{
 					case 0:
-						obj2 = _addressRecord;
+						view = _addressRecord;
 						break;
 
 					case 1:
@@ -458,28 +458,28 @@ namespace Obsaria.Network.Dns
 					case 7:
 					case 8:
 					case 11:
-						obj2 = _pointerRecord;
+						view = _pointerRecord;
 						break;
 
 					// Case 5 is type 6, and case 13 is type 14.
 					case 5:
-						obj2 = _soaRecord;
+						view = _soaRecord;
 						break;
 
 					case 13:
-						obj2 = _mailInfoRecord;
+						view = _mailInfoRecord;
 						break;
 
 					default:
-						obj2 = null;
+						view = null;
 						break;
 				}
-				return obj2;
+				return view;
 			}
 		}
 
 		/// <summary>
-		/// Only a managed dispose cleans up. No finalizer is shown, so false does nothing here.
+		/// Only a managed dispose cleans up. The class has no finalizer, so false does nothing here.
 		/// </summary>
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
