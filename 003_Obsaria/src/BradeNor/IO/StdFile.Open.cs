@@ -22,7 +22,7 @@ namespace BradeNor.IO
                 string openMode = GetOpenMode(mode, access, File.Exists(fileName));
                 if (openMode != null)
                 {
-                    _fileHandle = Module1.fopen(fileName, openMode);
+                    _fileHandle = NativeCalls.fopen(fileName, openMode);
                 }
                 if (null != _fileHandle)
                 {
@@ -66,11 +66,11 @@ namespace BradeNor.IO
         /// </summary>
         private unsafe void UnmanagedOpen(int fileHandle)
         {
-            int descriptor = Module1._open_osfhandle(new IntPtr(fileHandle), 0);
+            int descriptor = NativeCalls._open_osfhandle(new IntPtr(fileHandle), 0);
             if (descriptor != -1)
             {
-                _fileHandle = Module1._fdopen(descriptor, "r+b");
-                _fileSize = Module1._filelength(descriptor);
+                _fileHandle = NativeCalls._fdopen(descriptor, "r+b");
+                _fileSize = NativeCalls._filelength(descriptor);
             }
         }
     }

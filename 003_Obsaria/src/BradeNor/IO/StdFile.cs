@@ -161,7 +161,7 @@ namespace BradeNor.IO
             get
             {
                 // Also true when no file is open, so read loops stop on a closed file too.
-                bool isEof = _fileHandle == null || Module1.feof(_fileHandle) != 0 ? true : false;
+                bool isEof = _fileHandle == null || NativeCalls.feof(_fileHandle) != 0 ? true : false;
 
                 return (isEof);
             }
@@ -180,7 +180,7 @@ namespace BradeNor.IO
 
                     if (null != _fileHandle)
                     {
-                        Module1.fsetpos(_fileHandle, value);
+                        NativeCalls.fsetpos(_fileHandle, value);
 
                     }
                 }
@@ -218,7 +218,7 @@ namespace BradeNor.IO
                 {
                     // The pointer is cleared after fclose so a later Close or Dispose does not
                     // close the same stream twice.
-                    Module1.fclose(_fileHandle);
+                    NativeCalls.fclose(_fileHandle);
                     _fileHandle = null;
                     _fileSize = 0;
 
@@ -239,7 +239,7 @@ namespace BradeNor.IO
 
             if (null != _fileHandle)
             {
-                Module1.fflush(_fileHandle);
+                NativeCalls.fflush(_fileHandle);
 
             }
 
@@ -296,7 +296,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
 
-                retValue = Module1.fgetc(_fileHandle);
+                retValue = NativeCalls.fgetc(_fileHandle);
                 rv = (char)(retValue);
 
             }
@@ -320,7 +320,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
 
-                retValue = (ushort)Module1.fgetwc(_fileHandle);
+                retValue = (ushort)NativeCalls.fgetwc(_fileHandle);
                 rv = (char)(retValue);
 
             }
@@ -350,11 +350,11 @@ namespace BradeNor.IO
                 if ((null != _fileHandle))
                 {
 
-                    dest = ((byte*)(void*)Module1.cfs((uint)1));
-                    Module1.fread((void*)dest, (uint)1, (uint)1, _fileHandle);
+                    dest = ((byte*)(void*)NativeCalls.cfs((uint)1));
+                    NativeCalls.fread((void*)dest, (uint)1, (uint)1, _fileHandle);
                     byteBuffer = *dest;
 
-                    Module1.delete((void*)dest);
+                    NativeCalls.delete((void*)dest);
                 }
 
 
@@ -395,11 +395,11 @@ namespace BradeNor.IO
                     // after a newline. A length of 10 yields up to 9 characters, and 1 yields an
                     // empty string. The first byte is cleared so a read that gets nothing returns
                     // an empty string.
-                    fgetsBuffer = ((sbyte*)(void*)Module1.cfs((uint)((uint)(stringLength))));
+                    fgetsBuffer = ((sbyte*)(void*)NativeCalls.cfs((uint)((uint)(stringLength))));
                     *fgetsBuffer = 0;
-                    Module1.fgets((sbyte*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                    NativeCalls.fgets((sbyte*)(void*)fgetsBuffer, stringLength, _fileHandle);
                     rv = new String(fgetsBuffer);
-                    Module1.delete((void*)fgetsBuffer);
+                    NativeCalls.delete((void*)fgetsBuffer);
 
                 }
 
@@ -441,14 +441,14 @@ namespace BradeNor.IO
                         uint lenSelect = (uint)(stringLength);
                         // Two bytes per wide character: a stringLength of 10 needs 20 bytes.
                         uint lenSize = (lenSelect <= Int32.MaxValue) ? (lenSelect * 2u) : UInt32.MaxValue;
-                        fgetsBuffer = ((char*)(void*)Module1.cfs((uint)lenSize));
+                        fgetsBuffer = ((char*)(void*)NativeCalls.cfs((uint)lenSize));
                         *fgetsBuffer = '\0';
                         // As with fgets, at most stringLength - 1 characters are read, ending
                         // after a newline. The cleared first character makes a read that gets
                         // nothing return an empty string.
-                        Module1.fgetws((char*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                        NativeCalls.fgetws((char*)(void*)fgetsBuffer, stringLength, _fileHandle);
                         rv = new String(fgetsBuffer);
-                        Module1.delete((void*)fgetsBuffer);
+                        NativeCalls.delete((void*)fgetsBuffer);
 
                     }
 
@@ -485,7 +485,7 @@ namespace BradeNor.IO
                 uint newSize = (uint)textToWrite.Length + 1;
                 // Length + 1 characters at two bytes each, so "abc" needs 8 bytes, leaving room
                 // for the terminator fputws looks for.
-                ptrBuffer = (char*)(void*)Module1.cfs((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
+                ptrBuffer = (char*)(void*)NativeCalls.cfs((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
                 for (i = 0; (i < textToWrite.Length); i++)
                 {
                     *(ptrBuffer + i) = (char)(textToWrite[(int)(i)]);
@@ -493,8 +493,8 @@ namespace BradeNor.IO
                 ptrBuffer[textToWrite.Length] = '\0';
                 // fputws stops at the first '\0', so text after an embedded null character is not
                 // written.
-                Module1.fputws((char*)(void*)ptrBuffer, _fileHandle);
-                Module1.delete((void*)ptrBuffer);
+                NativeCalls.fputws((char*)(void*)ptrBuffer, _fileHandle);
+                NativeCalls.delete((void*)ptrBuffer);
             }
 
 
@@ -509,7 +509,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                Module1.fputc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputc((int)(characterToWrite), _fileHandle);
             }
 
 
@@ -524,7 +524,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                Module1.fputwc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputwc((int)(characterToWrite), _fileHandle);
             }
         }
 
@@ -552,16 +552,16 @@ namespace BradeNor.IO
                 if ((null != _fileHandle && null != buffer && buffer.Length >= bufferSize))
                 {
 
-                    dest = ((byte*)(void*)Module1.cfs((uint)bufferSize));
+                    dest = ((byte*)(void*)NativeCalls.cfs((uint)bufferSize));
                     // Clearing the end-of-file and error indicators first lets feof and ferror
                     // below describe this read only.
-                    Module1.clearerr(_fileHandle);
+                    NativeCalls.clearerr(_fileHandle);
                     // With an item size of 1, fread returns the number of bytes read, which can be
                     // less than bufferSize near the end of the file.
-                    wordCount = (int)Module1.fread((void*)dest, (uint)1, (uint)bufferSize, _fileHandle);
-                    if ((Module1.feof(_fileHandle) == 0))
+                    wordCount = (int)NativeCalls.fread((void*)dest, (uint)1, (uint)bufferSize, _fileHandle);
+                    if ((NativeCalls.feof(_fileHandle) == 0))
                     {
-                        rv = Module1.ferror(_fileHandle);
+                        rv = NativeCalls.ferror(_fileHandle);
 
                     }
 
@@ -575,7 +575,7 @@ namespace BradeNor.IO
 
 
 
-                    Module1.delete((void*)dest);
+                    NativeCalls.delete((void*)dest);
                 }
 
 
@@ -611,15 +611,15 @@ namespace BradeNor.IO
                 // with a count of 0, which writes nothing.
                 if ((null != _fileHandle && null != buffer))
                 {
-                    src = ((byte*)(void*)Module1.cfs((uint)buffer.Length));
+                    src = ((byte*)(void*)NativeCalls.cfs((uint)buffer.Length));
                     for (i = 0; (i < buffer.Length); i++)
                     {
                         *(src + i) = (byte)(buffer[(int)(i)]);
                     }
 
-                    Module1.fwrite((void*)src, (uint)1, (uint)buffer.Length, _fileHandle);
+                    NativeCalls.fwrite((void*)src, (uint)1, (uint)buffer.Length, _fileHandle);
 
-                    Module1.delete((void*)src);
+                    NativeCalls.delete((void*)src);
                 }
 
 
@@ -657,7 +657,7 @@ namespace BradeNor.IO
                 }
 
                 // offset may be negative when seeking from Current or End.
-                Module1.fseek(_fileHandle, offset, nOrigin);
+                NativeCalls.fseek(_fileHandle, offset, nOrigin);
 
             }
 
@@ -672,7 +672,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
                 // rewind also clears the stream's error indicator, which fseek leaves set.
-                Module1.rewind(_fileHandle);
+                NativeCalls.rewind(_fileHandle);
 
             }
 

@@ -32,28 +32,28 @@ namespace Obsaria.Win32
 		/// </summary>
 		private void LoadInternalInformation()
 		{
-			IntPtr deviceContext = Module1.CreateDC(_deviceName, null, null, IntPtr.Zero);
+			IntPtr deviceContext = NativeCalls.CreateDC(_deviceName, null, null, IntPtr.Zero);
 			if (deviceContext != IntPtr.Zero)
 			{
-				_driverVersion = Module1.GetDeviceCaps(deviceContext, DRIVERVERSION);
-				_technology = Module1.GetDeviceCaps(deviceContext, TECHNOLOGY);
-				_horizontalSize = Module1.GetDeviceCaps(deviceContext, HORZSIZE);
-				_verticalSize = Module1.GetDeviceCaps(deviceContext, VERTSIZE);
-				_horizontalResolution = Module1.GetDeviceCaps(deviceContext, HORZRES);
-				_verticalResolution = Module1.GetDeviceCaps(deviceContext, VERTRES);
-				_logicalPixelsX = Module1.GetDeviceCaps(deviceContext, LOGPIXELSX);
-				_logicalPixelsY = Module1.GetDeviceCaps(deviceContext, LOGPIXELSY);
-				_bitsPerPixel = Module1.GetDeviceCaps(deviceContext, BITSPIXEL);
-				_planeCount = Module1.GetDeviceCaps(deviceContext, PLANES);
-				_colorCount = Module1.GetDeviceCaps(deviceContext, NUMCOLORS);
-				_fontCount = Module1.GetDeviceCaps(deviceContext, NUMFONTS);
-				_penCount = Module1.GetDeviceCaps(deviceContext, NUMPENS);
-				_brushCount = Module1.GetDeviceCaps(deviceContext, NUMBRUSHES);
-				_aspectX = Module1.GetDeviceCaps(deviceContext, ASPECTX);
-				_aspectY = Module1.GetDeviceCaps(deviceContext, ASPECTY);
-				_aspectXY = Module1.GetDeviceCaps(deviceContext, ASPECTXY);
-				_verticalRefreshRate = Module1.GetDeviceCaps(deviceContext, VREFRESH);
-				Module1.DeleteDC(deviceContext);
+				_driverVersion = NativeCalls.GetDeviceCaps(deviceContext, DRIVERVERSION);
+				_technology = NativeCalls.GetDeviceCaps(deviceContext, TECHNOLOGY);
+				_horizontalSize = NativeCalls.GetDeviceCaps(deviceContext, HORZSIZE);
+				_verticalSize = NativeCalls.GetDeviceCaps(deviceContext, VERTSIZE);
+				_horizontalResolution = NativeCalls.GetDeviceCaps(deviceContext, HORZRES);
+				_verticalResolution = NativeCalls.GetDeviceCaps(deviceContext, VERTRES);
+				_logicalPixelsX = NativeCalls.GetDeviceCaps(deviceContext, LOGPIXELSX);
+				_logicalPixelsY = NativeCalls.GetDeviceCaps(deviceContext, LOGPIXELSY);
+				_bitsPerPixel = NativeCalls.GetDeviceCaps(deviceContext, BITSPIXEL);
+				_planeCount = NativeCalls.GetDeviceCaps(deviceContext, PLANES);
+				_colorCount = NativeCalls.GetDeviceCaps(deviceContext, NUMCOLORS);
+				_fontCount = NativeCalls.GetDeviceCaps(deviceContext, NUMFONTS);
+				_penCount = NativeCalls.GetDeviceCaps(deviceContext, NUMPENS);
+				_brushCount = NativeCalls.GetDeviceCaps(deviceContext, NUMBRUSHES);
+				_aspectX = NativeCalls.GetDeviceCaps(deviceContext, ASPECTX);
+				_aspectY = NativeCalls.GetDeviceCaps(deviceContext, ASPECTY);
+				_aspectXY = NativeCalls.GetDeviceCaps(deviceContext, ASPECTXY);
+				_verticalRefreshRate = NativeCalls.GetDeviceCaps(deviceContext, VREFRESH);
+				NativeCalls.DeleteDC(deviceContext);
 			}
 		}
 	}

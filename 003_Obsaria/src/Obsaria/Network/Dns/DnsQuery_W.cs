@@ -28,7 +28,7 @@ namespace Obsaria.Network.Dns
 			List<ManagedDnsRecord> records;
 
 			recordList = IntPtr.Zero;
-			if ((Module1.DnsQuery_A(name, (ushort)queryType, (uint)queryOption, IntPtr.Zero, out recordList, IntPtr.Zero) != 0) || (recordList == IntPtr.Zero))
+			if ((NativeCalls.DnsQuery_A(name, (ushort)queryType, (uint)queryOption, IntPtr.Zero, out recordList, IntPtr.Zero) != 0) || (recordList == IntPtr.Zero))
 			{
 				return null;
 			}
@@ -40,7 +40,7 @@ namespace Obsaria.Network.Dns
 				records.Add(new ManagedDnsRecord(record));
 			}
 			// 1 is DnsFreeRecordList: the records and the names they point to.
-			Module1.DnsRecordListFree(recordList, 1);
+			NativeCalls.DnsRecordListFree(recordList, 1);
 			return records.ToArray();
 		}
 

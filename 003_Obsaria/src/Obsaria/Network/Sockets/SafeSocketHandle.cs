@@ -100,7 +100,7 @@ namespace Obsaria.Network.Sockets
 		[return: MarshalAs(UnmanagedType.U1)]
 		protected override bool ReleaseHandle()
 		{
-			return (Module1.closesocket((UInt32)handle.ToInt32()) == 0);
+			return (NativeCalls.closesocket((UInt32)handle.ToInt32()) == 0);
 		}
 	}
 }

@@ -100,7 +100,7 @@ namespace Obsaria.Network.Sockets
         public unsafe SocketsConnection() : base()
         {
             _threadLock = (_RTL_CRITICAL_SECTION*)Marshal.AllocHGlobal(sizeof(_RTL_CRITICAL_SECTION));
-            Module1.InitializeCriticalSection(_threadLock);
+            NativeCalls.InitializeCriticalSection(_threadLock);
             _socketHandle   = null;
             _dataPollingThread = null;
             _remoteEndPoint = null;

@@ -22,22 +22,22 @@ namespace Obsaria.Network.Sockets
             {
                 if (@lock == null)
                 {
-                    @lock = (_RTL_CRITICAL_SECTION*)((void*)Module1.cfs((UInt32)sizeof(_RTL_CRITICAL_SECTION)));
-                    Module1.InitializeCriticalSection(@lock);
+                    @lock = (_RTL_CRITICAL_SECTION*)((void*)NativeCalls.cfs((UInt32)sizeof(_RTL_CRITICAL_SECTION)));
+                    NativeCalls.InitializeCriticalSection(@lock);
                 }
             }
-            Module1.EnterCriticalSection(@lock);
+            NativeCalls.EnterCriticalSection(@lock);
             if (Win32Socket.wsData == null)
             {
-                Win32Socket.wsData = (WSAData*)((void*)Module1.cfs((UInt32)sizeof(WSAData)));
+                Win32Socket.wsData = (WSAData*)((void*)NativeCalls.cfs((UInt32)sizeof(WSAData)));
                 // A failed start-up leaves wsData null, so the next socket tries again.
-                if (Module1.WSAStartup(0x0202, Win32Socket.wsData) != 0)
+                if (NativeCalls.WSAStartup(0x0202, Win32Socket.wsData) != 0)
                 {
-                    Module1.delete(Win32Socket.wsData);
+                    NativeCalls.delete(Win32Socket.wsData);
                     Win32Socket.wsData = null;
                 }
             }
-            Module1.LeaveCriticalSection(@lock);
+            NativeCalls.LeaveCriticalSection(@lock);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Obsaria.Network.Sockets
         {
             UInt32 pendingBytes;
             pendingBytes = 0U;
-            if (Module1.ioctlsocket(Win32Socket.SocketToUnmanaged(socket), FIONREAD, &pendingBytes) == -1)
+            if (NativeCalls.ioctlsocket(Win32Socket.SocketToUnmanaged(socket), FIONREAD, &pendingBytes) == -1)
             {
                 return -1;
             }
@@ -62,11 +62,11 @@ namespace Obsaria.Network.Sockets
             sockaddr_in address;
             int length;
             length = sizeof(sockaddr_in);
-            if (Module1.getpeername(Win32Socket.SocketToUnmanaged(socket), (sockaddr*)&address, &length) == -1)
+            if (NativeCalls.getpeername(Win32Socket.SocketToUnmanaged(socket), (sockaddr*)&address, &length) == -1)
             {
                 return null;
             }
-            return new IPEndPoint(Win32Socket.IpAddrToManaged(&address), Module1.ntohs(address.sin_port));
+            return new IPEndPoint(Win32Socket.IpAddrToManaged(&address), NativeCalls.ntohs(address.sin_port));
         }
 
         /// <summary>
@@ -77,11 +77,11 @@ namespace Obsaria.Network.Sockets
             sockaddr_in address;
             int length;
             length = sizeof(sockaddr_in);
-            if (Module1.getsockname(Win32Socket.SocketToUnmanaged(socket), (sockaddr*)&address, &length) == -1)
+            if (NativeCalls.getsockname(Win32Socket.SocketToUnmanaged(socket), (sockaddr*)&address, &length) == -1)
             {
                 return null;
             }
-            return new IPEndPoint(Win32Socket.IpAddrToManaged(&address), Module1.ntohs(address.sin_port));
+            return new IPEndPoint(Win32Socket.IpAddrToManaged(&address), NativeCalls.ntohs(address.sin_port));
         }
 
         /// <summary>
@@ -102,10 +102,10 @@ namespace Obsaria.Network.Sockets
             waitTime.tv_sec = timeOut / 1000000;
             waitTime.tv_usec = timeOut % 1000000;
             // The first argument is ignored by Winsock.
-            result = Module1.select(0, readSet, writeSet, errorSet, &waitTime);
-            Module1.delete(readSet);
-            Module1.delete(writeSet);
-            Module1.delete(errorSet);
+            result = NativeCalls.select(0, readSet, writeSet, errorSet, &waitTime);
+            NativeCalls.delete(readSet);
+            NativeCalls.delete(writeSet);
+            NativeCalls.delete(errorSet);
             return result;
         }
 
@@ -118,8 +118,8 @@ namespace Obsaria.Network.Sockets
             sockaddr_in* returnValue;
             byte[] addressBytes;
             int i;
-            returnValue = (sockaddr_in*)((void*)Module1.cfs((UInt32)sizeof(sockaddr_in)));
-            Module1.memset(returnValue, 0, (UInt32)sizeof(sockaddr_in));
+            returnValue = (sockaddr_in*)((void*)NativeCalls.cfs((UInt32)sizeof(sockaddr_in)));
+            NativeCalls.memset(returnValue, 0, (UInt32)sizeof(sockaddr_in));
             returnValue->sin_family = (short)AddressFamily.InterNetwork;
             addressBytes = address.GetAddressBytes();
             for (i = 0; i < 4; i++)
@@ -139,8 +139,8 @@ namespace Obsaria.Network.Sockets
             int size;
             int i;
             size = Math.Max(address.Size, sizeof(sockaddr));
-            returnValue = (byte*)((void*)Module1.cfs((UInt32)size));
-            Module1.memset(returnValue, 0, (UInt32)size);
+            returnValue = (byte*)((void*)NativeCalls.cfs((UInt32)size));
+            NativeCalls.memset(returnValue, 0, (UInt32)size);
             for (i = 0; i < address.Size; i++)
             {
                 *(returnValue + i) = address[i];

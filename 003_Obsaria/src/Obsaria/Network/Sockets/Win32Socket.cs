@@ -35,19 +35,19 @@ namespace Obsaria.Network.Sockets
             {
                 // WSACleanup and freeing wsData happen under the critical section, so only one
                 // caller tears down the Winsock state.
-                Module1.EnterCriticalSection(@lock);
+                NativeCalls.EnterCriticalSection(@lock);
                 // wsData is null until Winsock state has been stored, so cleanup runs only when
                 // there is something to release.
                 if (Win32Socket.wsData != null)
                 {
-                    Module1.WSACleanup();
-                    Module1.delete(Win32Socket.wsData);
+                    NativeCalls.WSACleanup();
+                    NativeCalls.delete(Win32Socket.wsData);
                     Win32Socket.wsData = null;
                 }
                 // The critical section is left before it is deleted. Deleting a critical section
                 // that is still owned is undefined in Win32.
-                Module1.LeaveCriticalSection(@lock);
-                Module1.DeleteCriticalSection(@lock);
+                NativeCalls.LeaveCriticalSection(@lock);
+                NativeCalls.DeleteCriticalSection(@lock);
                 @lock = null;
             }
         }
@@ -64,10 +64,10 @@ namespace Obsaria.Network.Sockets
             successful = false;
             bindResult = 0;
             sockAddrBuffer = Win32Socket.IpAddrToUnManaged(addressToBindTo);
-            *((UInt16*)((byte*)sockAddrBuffer + 2)) = (UInt16)Module1.htons((UInt16)remotePort);
+            *((UInt16*)((byte*)sockAddrBuffer + 2)) = (UInt16)NativeCalls.htons((UInt16)remotePort);
             sockVal = Win32Socket.SocketToUnmanaged(listeningSocket);
             // 0x10 is 16, the size of sockaddr_in.
-            bindResult = Module1.bind(sockVal, (sockaddr*)sockAddrBuffer, 0x10);
+            bindResult = NativeCalls.bind(sockVal, (sockaddr*)sockAddrBuffer, 0x10);
             // -1 is SOCKET_ERROR. Failure is reported by throwing, never by returning false.
             if (bindResult != -1)
             {
@@ -75,9 +75,9 @@ namespace Obsaria.Network.Sockets
             }
             else
             {
-                throw new SocketException(Module1.WSAGetLastError());
+                throw new SocketException(NativeCalls.WSAGetLastError());
             }
-            Module1.delete(sockAddrBuffer);
+            NativeCalls.delete(sockAddrBuffer);
             sockAddrBuffer = null;
             return successful;
         }
@@ -94,16 +94,16 @@ namespace Obsaria.Network.Sockets
             bindResult = 0;
             sockAddrBuffer = Win32Socket.SockAddrToUnManaged(addressToBindTo);
             sockVal = Win32Socket.SocketToUnmanaged(listeningSocket);
-            bindResult = Module1.bind(sockVal, sockAddrBuffer, 0x10);
+            bindResult = NativeCalls.bind(sockVal, sockAddrBuffer, 0x10);
             if (bindResult != -1)
             {
                 successful = true;
             }
             else
             {
-                throw new SocketException(Module1.WSAGetLastError());
+                throw new SocketException(NativeCalls.WSAGetLastError());
             }
-            Module1.delete(sockAddrBuffer);
+            NativeCalls.delete(sockAddrBuffer);
             sockAddrBuffer = null;
             return successful;
         }
@@ -144,7 +144,7 @@ namespace Obsaria.Network.Sockets
             }
             else
             {
-                Module1.closesocket((UInt32)socketHandle.ToInt32());
+                NativeCalls.closesocket((UInt32)socketHandle.ToInt32());
             }
         }
 
@@ -170,16 +170,16 @@ namespace Obsaria.Network.Sockets
             successful = false;
             sockVal = Win32Socket.SocketToUnmanaged(socket);
             sockAddrBuffer = Win32Socket.SockAddrToUnManaged(remoteAddress);
-            connectResult = Module1.connect(sockVal, sockAddrBuffer, 0x10);
+            connectResult = NativeCalls.connect(sockVal, sockAddrBuffer, 0x10);
             if (connectResult == -1)
             {
-                throw new SocketException(Module1.WSAGetLastError());
+                throw new SocketException(NativeCalls.WSAGetLastError());
             }
             else
             {
                 successful = true;
             }
-            Module1.delete(sockAddrBuffer);
+            NativeCalls.delete(sockAddrBuffer);
             sockAddrBuffer = null;
             sockVal = 0U;
             return successful;
@@ -196,20 +196,20 @@ namespace Obsaria.Network.Sockets
             successful = false;
             sockVal = Win32Socket.SocketToUnmanaged(socket);
             sockAddrBuffer = Win32Socket.IpAddrToUnManaged(remoteAddress);
-            *((UInt16*)((byte*)sockAddrBuffer + 2)) = (UInt16)Module1.htons((UInt16)remotePort);
+            *((UInt16*)((byte*)sockAddrBuffer + 2)) = (UInt16)NativeCalls.htons((UInt16)remotePort);
             *((Int16*)sockAddrBuffer) = 2;
             // 0x10 is the 16-byte size of sockaddr_in.
-            connectResult = Module1.connect(sockVal, (sockaddr*)sockAddrBuffer, 0x10);
+            connectResult = NativeCalls.connect(sockVal, (sockaddr*)sockAddrBuffer, 0x10);
             // -1 is SOCKET_ERROR. The Winsock error code is carried in the SocketException.
             if (connectResult == -1)
             {
-                throw new SocketException(Module1.WSAGetLastError());
+                throw new SocketException(NativeCalls.WSAGetLastError());
             }
             else
             {
                 successful = true;
             }
-            Module1.delete(sockAddrBuffer);
+            NativeCalls.delete(sockAddrBuffer);
             sockAddrBuffer = null;
             sockVal = 0U;
             return successful;
@@ -312,9 +312,9 @@ namespace Obsaria.Network.Sockets
             }
             fixed (byte* pOptionValue = optionValue)
             {
-                if (Module1.setsockopt(Win32Socket.SocketToUnmanaged(socket), (int)option.Level, (int)option.Name, (sbyte*)pOptionValue, optionValue.Length) == -1)
+                if (NativeCalls.setsockopt(Win32Socket.SocketToUnmanaged(socket), (int)option.Level, (int)option.Name, (sbyte*)pOptionValue, optionValue.Length) == -1)
                 {
-                    throw new SocketException(Module1.WSAGetLastError());
+                    throw new SocketException(NativeCalls.WSAGetLastError());
                 }
             }
         }
@@ -335,7 +335,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.Handle.ToInt32();
-                listenResult = Module1.listen(sockVal, backLogSize);
+                listenResult = NativeCalls.listen(sockVal, backLogSize);
                 // listen returns 0 on success and SOCKET_ERROR on failure.
                 successful = (listenResult == 0 ? true : false);
             }
@@ -354,7 +354,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                listenResult = Module1.listen(sockVal, backLogSize);
+                listenResult = NativeCalls.listen(sockVal, backLogSize);
                 successful = (listenResult == 0 ? true : false);
             }
             return successful;
@@ -380,9 +380,9 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.Handle.ToInt32();
-                pRecievedData = (byte*)((void*)Module1.cfs(16834U));
+                pRecievedData = (byte*)((void*)NativeCalls.cfs(16834U));
                 bufferLength = 16384;
-                bytesRead = Module1.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
+                bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
                 // recv returns 0 when the peer has closed the connection and -1 on error. Both
                 // cases, and a null socket, give null rather than an empty array.
                 if (bytesRead > 0)
@@ -395,7 +395,7 @@ namespace Obsaria.Network.Sockets
                         returnValue[i] = *(pRecievedData + i);
                     }
                 }
-                Module1.delete(pRecievedData);
+                NativeCalls.delete(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -421,9 +421,9 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                pRecievedData = (byte*)((void*)Module1.cfs(16834U));
+                pRecievedData = (byte*)((void*)NativeCalls.cfs(16834U));
                 bufferLength = 16384;
-                bytesRead = Module1.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
+                bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
                 if (bytesRead > 0)
                 {
                     returnValue = new byte[((uint)bytesRead)];
@@ -432,7 +432,7 @@ namespace Obsaria.Network.Sockets
                         returnValue[i] = *(pRecievedData + i);
                     }
                 }
-                Module1.delete(pRecievedData);
+                NativeCalls.delete(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -456,15 +456,15 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                pRecievedData = (byte*)((void*)Module1.cfs(1U));
+                pRecievedData = (byte*)((void*)NativeCalls.cfs(1U));
                 *((sbyte*)pRecievedData) = (sbyte)0;
                 bufferLength = 1;
-                bytesRead = Module1.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
+                bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
                 if (bytesRead > 0)
                 {
                     returnValue = *((byte*)pRecievedData);
                 }
-                Module1.delete(pRecievedData);
+                NativeCalls.delete(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -598,7 +598,7 @@ namespace Obsaria.Network.Sockets
             {
                 sockVal = (UInt32)socket.Handle.ToInt32();
                 bytesSend = dataToSend.Length;
-                pDataToSend = (byte*)((void*)Module1.cfs((UInt32)bytesSend));
+                pDataToSend = (byte*)((void*)NativeCalls.cfs((UInt32)bytesSend));
                 for (i = 0; i < bytesSend; i++)
                 {
                     *(pDataToSend + i) = dataToSend[i];
@@ -606,8 +606,8 @@ namespace Obsaria.Network.Sockets
                 // The return value is what send reports. It can be fewer bytes than
                 // dataToSend.Length, or -1 on error. A null socket or null data gives 0 and
                 // nothing is sent.
-                bytesWritten = Module1.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
-                Module1.delete(pDataToSend);
+                bytesWritten = NativeCalls.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
+                NativeCalls.delete(pDataToSend);
                 pDataToSend = null;
             }
             return bytesWritten;
@@ -631,13 +631,13 @@ namespace Obsaria.Network.Sockets
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
                 bytesSend = dataToSend.Length;
-                pDataToSend = (byte*)((void*)Module1.cfs((UInt32)bytesSend));
+                pDataToSend = (byte*)((void*)NativeCalls.cfs((UInt32)bytesSend));
                 for (i = 0; i < bytesSend; i++)
                 {
                     *(pDataToSend + i) = dataToSend[i];
                 }
-                bytesWritten = Module1.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
-                Module1.delete(pDataToSend);
+                bytesWritten = NativeCalls.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
+                NativeCalls.delete(pDataToSend);
                 pDataToSend = null;
             }
             return bytesWritten;
@@ -653,7 +653,7 @@ namespace Obsaria.Network.Sockets
                 // SocketShutdown.Receive, Send and Both are 0, 1 and 2, the same values as
                 // Winsock's SD_RECEIVE, SD_SEND and SD_BOTH, so the enum is passed straight
                 // through.
-                Module1.shutdown(sockVal, (Int32)how);
+                NativeCalls.shutdown(sockVal, (Int32)how);
             }
         }
 
@@ -664,7 +664,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                Module1.shutdown(sockVal, (Int32)how);
+                NativeCalls.shutdown(sockVal, (Int32)how);
             }
         }
 
@@ -678,7 +678,7 @@ namespace Obsaria.Network.Sockets
             sockVal = 0U;
             returnVal = null;
             Win32Socket.StartupWinsock();
-            sockVal = Module1.socket((Int32)addressFamily, (Int32)socketType, (Int32)protocolType);
+            sockVal = NativeCalls.socket((Int32)addressFamily, (Int32)socketType, (Int32)protocolType);
             // 0xFFFFFFFF is INVALID_SOCKET. A handle of 0 is also treated as failure, and both
             // give null.
             if (sockVal != 0U && sockVal != 0xFFFFFFFFU)
@@ -694,7 +694,7 @@ namespace Obsaria.Network.Sockets
         public static UInt16 HostToNetworkOrder(UInt16 original)
         {
             UInt16 returnVal;
-            returnVal = Module1.htons(original);
+            returnVal = NativeCalls.htons(original);
             return returnVal;
         }
 
@@ -705,21 +705,21 @@ namespace Obsaria.Network.Sockets
         public static UInt32 HostToNetworkOrder(UInt32 original)
         {
             UInt32 returnVal;
-            returnVal = Module1.htonl(original);
+            returnVal = NativeCalls.htonl(original);
             return returnVal;
         }
 
         public static UInt16 NetworkOrderToHost(UInt16 original)
         {
             UInt16 returnVal;
-            returnVal = Module1.ntohs(original);
+            returnVal = NativeCalls.ntohs(original);
             return returnVal;
         }
 
         public static UInt32 NetworkOrderToHost(UInt32 original)
         {
             UInt32 returnVal;
-            returnVal = Module1.ntohl(original);
+            returnVal = NativeCalls.ntohl(original);
             return returnVal;
         }
 
@@ -743,7 +743,7 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)Module1.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *(pArgumentData + i) = argumentData[i];
@@ -752,9 +752,9 @@ namespace Obsaria.Network.Sockets
                 pArgument = (UInt32*)pArgumentData;
                 // The ioctlsocket result is returned as is: 0 on success, SOCKET_ERROR (-1) on
                 // failure. No exception is thrown.
-                ioctlResult = Module1.ioctlsocket(sockVal, command, pArgument);
+                ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                Module1.delete(pArgumentData);
+                NativeCalls.delete(pArgumentData);
             }
             return ioctlResult;
         }
@@ -777,16 +777,16 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)Module1.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *((sbyte*)pArgumentData + i) = (sbyte)argumentData[i];
                 }
                 sockVal = (UInt32)socket.Handle.ToInt32();
                 pArgument = (UInt32*)pArgumentData;
-                ioctlResult = Module1.ioctlsocket(sockVal, command, pArgument);
+                ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                Module1.delete(pArgumentData);
+                NativeCalls.delete(pArgumentData);
             }
             return ioctlResult;
         }
@@ -809,16 +809,16 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)Module1.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *(pArgumentData + i) = argumentData[i];
                 }
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
                 pArgument = (UInt32*)pArgumentData;
-                ioctlResult = Module1.ioctlsocket(sockVal, command, pArgument);
+                ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                Module1.delete(pArgumentData);
+                NativeCalls.delete(pArgumentData);
             }
             return ioctlResult;
         }
@@ -837,16 +837,16 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)Module1.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *((sbyte*)pArgumentData + i) = (sbyte)argumentData[i];
                 }
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
                 pArgument = (UInt32*)pArgumentData;
-                ioctlResult = Module1.ioctlsocket(sockVal, command, pArgument);
+                ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                Module1.delete(pArgumentData);
+                NativeCalls.delete(pArgumentData);
             }
             return ioctlResult;
         }
@@ -947,8 +947,8 @@ namespace Obsaria.Network.Sockets
             if (arrayList != null && arrayList.Length > 0)
             {
                 numSlots = arrayList.Length;
-                pAllocated = (byte*)((void*)Module1.cfs((UInt32)((numSlots + 1) * 4)));
-                Module1.memset(pAllocated, 0, (UInt32)(numSlots + 1));
+                pAllocated = (byte*)((void*)NativeCalls.cfs((UInt32)((numSlots + 1) * 4)));
+                NativeCalls.memset(pAllocated, 0, (UInt32)(numSlots + 1));
                 pFdSetBase = (fd_set*)((void*)pAllocated);
                 *((Int32*)pFdSetBase) = numSlots;
                 for (i = 0; i < numSlots; i++)

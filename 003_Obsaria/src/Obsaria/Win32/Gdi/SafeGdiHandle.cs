@@ -62,7 +62,7 @@ namespace Obsaria.Win32.Gdi
 			if ( base.handle != IntPtr.Zero )
 			{
 				// release the GDI object
-				Module1.DeleteObject ( (void*)base.handle ) ; 
+				NativeCalls.DeleteObject ( (void*)base.handle ) ; 
 				// postition to zero
 				base.SetHandle ( IntPtr.Zero ) ; 
 				// release it

@@ -72,7 +72,7 @@ namespace Obsaria.Win32.Gdi
             retValue = 0;
             if ((_objectHandle != null))
             {
-                retValue = Module1.DeleteObject(_objectHandle);
+                retValue = NativeCalls.DeleteObject(_objectHandle);
             }
             _objectHandle = (void*)(int)(0);
             bool success = (retValue > 0) ? true : false;
@@ -157,10 +157,10 @@ namespace Obsaria.Win32.Gdi
 			void* mptr = null;
 			int result = (int) (0);
 			retValue = 0;
-			rawData = (byte*) Module1.cfs((uint) sizeofData);
-			Module1.memset((void*) rawData, 0, (uint) sizeofData);
+			rawData = (byte*) NativeCalls.cfs((uint) sizeofData);
+			NativeCalls.memset((void*) rawData, 0, (uint) sizeofData);
 			mptr = (void*) rawData;
-			result = Module1.GetObject( this._objectHandle, sizeofData, mptr );
+			result = NativeCalls.GetObject( this._objectHandle, sizeofData, mptr );
 			retValue = 0;
 			
 			while ((retValue < sizeofData))
@@ -169,7 +169,7 @@ namespace Obsaria.Win32.Gdi
 				retValue++;
 			}      
 			
-			Module1.cfz((void*)rawData);
+			NativeCalls.cfz((void*)rawData);
             rawData = null;
             mptr = null;
             

@@ -7,7 +7,7 @@ using _RTL_CRITICAL_SECTION = Obsaria.Network.Sockets.SocketsConnection._RTL_CRI
 /// The Winsock half of the native calls: ws2_32's sockets, dnsapi's DNS query and the kernel32
 /// critical section that guards the Winsock start-up. Socket handles are 32-bit values.
 /// </summary>
-internal static unsafe partial class Module1
+internal static unsafe partial class NativeCalls
 {
     #region ws2_32
 

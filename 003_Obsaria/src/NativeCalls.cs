@@ -3,9 +3,9 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The global native functions that the library calls: the C runtime (memory and FILE streams)
-/// and gdi32. The Winsock calls are in Module1.Winsock.cs.
+/// and gdi32. The Winsock calls are in NativeCalls.Winsock.cs.
 /// </summary>
-internal static unsafe partial class Module1
+internal static unsafe partial class NativeCalls
 {
 	#region C Runtime Memory
 
