@@ -13,24 +13,18 @@ internal static unsafe partial class NativeCalls
 	private static extern void* calloc(UIntPtr count, UIntPtr size);
 
 	/// <summary>
-	/// Allocates a zeroed block of the given size; free it with delete or cfz.
+	/// Allocates a zeroed block of the given size; free it with Free.
 	/// </summary>
-	internal static void* cfs(uint size)
+	internal static void* AllocZeroed(uint size)
 	{
 		return calloc((UIntPtr)1u, (UIntPtr)size);
 	}
 
 	/// <summary>
-	/// Frees a block that cfs allocated.
+	/// Frees a block that AllocZeroed allocated.
 	/// </summary>
 	[DllImport("msvcrt.dll", EntryPoint = "free")]
-	internal static extern void cfz(void* block);
-
-	/// <summary>
-	/// Frees a block that cfs allocated.
-	/// </summary>
-	[DllImport("msvcrt.dll", EntryPoint = "free")]
-	internal static extern void delete(void* block);
+	internal static extern void Free(void* block);
 
 	[DllImport("msvcrt.dll")]
 	internal static extern void* memset(void* destination, int value, uint count);

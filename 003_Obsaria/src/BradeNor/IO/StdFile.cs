@@ -350,11 +350,11 @@ namespace BradeNor.IO
                 if ((null != _fileHandle))
                 {
 
-                    dest = ((byte*)(void*)NativeCalls.cfs((uint)1));
+                    dest = ((byte*)(void*)NativeCalls.AllocZeroed((uint)1));
                     NativeCalls.fread((void*)dest, (uint)1, (uint)1, _fileHandle);
                     byteBuffer = *dest;
 
-                    NativeCalls.delete((void*)dest);
+                    NativeCalls.Free((void*)dest);
                 }
 
 
@@ -395,11 +395,11 @@ namespace BradeNor.IO
                     // after a newline. A length of 10 yields up to 9 characters, and 1 yields an
                     // empty string. The first byte is cleared so a read that gets nothing returns
                     // an empty string.
-                    fgetsBuffer = ((sbyte*)(void*)NativeCalls.cfs((uint)((uint)(stringLength))));
+                    fgetsBuffer = ((sbyte*)(void*)NativeCalls.AllocZeroed((uint)((uint)(stringLength))));
                     *fgetsBuffer = 0;
                     NativeCalls.fgets((sbyte*)(void*)fgetsBuffer, stringLength, _fileHandle);
                     rv = new String(fgetsBuffer);
-                    NativeCalls.delete((void*)fgetsBuffer);
+                    NativeCalls.Free((void*)fgetsBuffer);
 
                 }
 
@@ -441,14 +441,14 @@ namespace BradeNor.IO
                         uint lenSelect = (uint)(stringLength);
                         // Two bytes per wide character: a stringLength of 10 needs 20 bytes.
                         uint lenSize = (lenSelect <= Int32.MaxValue) ? (lenSelect * 2u) : UInt32.MaxValue;
-                        fgetsBuffer = ((char*)(void*)NativeCalls.cfs((uint)lenSize));
+                        fgetsBuffer = ((char*)(void*)NativeCalls.AllocZeroed((uint)lenSize));
                         *fgetsBuffer = '\0';
                         // As with fgets, at most stringLength - 1 characters are read, ending
                         // after a newline. The cleared first character makes a read that gets
                         // nothing return an empty string.
                         NativeCalls.fgetws((char*)(void*)fgetsBuffer, stringLength, _fileHandle);
                         rv = new String(fgetsBuffer);
-                        NativeCalls.delete((void*)fgetsBuffer);
+                        NativeCalls.Free((void*)fgetsBuffer);
 
                     }
 
@@ -485,7 +485,7 @@ namespace BradeNor.IO
                 uint newSize = (uint)textToWrite.Length + 1;
                 // Length + 1 characters at two bytes each, so "abc" needs 8 bytes, leaving room
                 // for the terminator fputws looks for.
-                ptrBuffer = (char*)(void*)NativeCalls.cfs((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
+                ptrBuffer = (char*)(void*)NativeCalls.AllocZeroed((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
                 for (i = 0; (i < textToWrite.Length); i++)
                 {
                     *(ptrBuffer + i) = (char)(textToWrite[(int)(i)]);
@@ -494,7 +494,7 @@ namespace BradeNor.IO
                 // fputws stops at the first '\0', so text after an embedded null character is not
                 // written.
                 NativeCalls.fputws((char*)(void*)ptrBuffer, _fileHandle);
-                NativeCalls.delete((void*)ptrBuffer);
+                NativeCalls.Free((void*)ptrBuffer);
             }
 
 
@@ -552,7 +552,7 @@ namespace BradeNor.IO
                 if ((null != _fileHandle && null != buffer && buffer.Length >= bufferSize))
                 {
 
-                    dest = ((byte*)(void*)NativeCalls.cfs((uint)bufferSize));
+                    dest = ((byte*)(void*)NativeCalls.AllocZeroed((uint)bufferSize));
                     // Clearing the end-of-file and error indicators first lets feof and ferror
                     // below describe this read only.
                     NativeCalls.clearerr(_fileHandle);
@@ -575,7 +575,7 @@ namespace BradeNor.IO
 
 
 
-                    NativeCalls.delete((void*)dest);
+                    NativeCalls.Free((void*)dest);
                 }
 
 
@@ -611,7 +611,7 @@ namespace BradeNor.IO
                 // with a count of 0, which writes nothing.
                 if ((null != _fileHandle && null != buffer))
                 {
-                    src = ((byte*)(void*)NativeCalls.cfs((uint)buffer.Length));
+                    src = ((byte*)(void*)NativeCalls.AllocZeroed((uint)buffer.Length));
                     for (i = 0; (i < buffer.Length); i++)
                     {
                         *(src + i) = (byte)(buffer[(int)(i)]);
@@ -619,7 +619,7 @@ namespace BradeNor.IO
 
                     NativeCalls.fwrite((void*)src, (uint)1, (uint)buffer.Length, _fileHandle);
 
-                    NativeCalls.delete((void*)src);
+                    NativeCalls.Free((void*)src);
                 }
 
 

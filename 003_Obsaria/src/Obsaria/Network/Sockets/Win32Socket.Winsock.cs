@@ -22,18 +22,18 @@ namespace Obsaria.Network.Sockets
             {
                 if (@lock == null)
                 {
-                    @lock = (_RTL_CRITICAL_SECTION*)((void*)NativeCalls.cfs((UInt32)sizeof(_RTL_CRITICAL_SECTION)));
+                    @lock = (_RTL_CRITICAL_SECTION*)((void*)NativeCalls.AllocZeroed((UInt32)sizeof(_RTL_CRITICAL_SECTION)));
                     NativeCalls.InitializeCriticalSection(@lock);
                 }
             }
             NativeCalls.EnterCriticalSection(@lock);
             if (Win32Socket.wsData == null)
             {
-                Win32Socket.wsData = (WSAData*)((void*)NativeCalls.cfs((UInt32)sizeof(WSAData)));
+                Win32Socket.wsData = (WSAData*)((void*)NativeCalls.AllocZeroed((UInt32)sizeof(WSAData)));
                 // A failed start-up leaves wsData null, so the next socket tries again.
                 if (NativeCalls.WSAStartup(0x0202, Win32Socket.wsData) != 0)
                 {
-                    NativeCalls.delete(Win32Socket.wsData);
+                    NativeCalls.Free(Win32Socket.wsData);
                     Win32Socket.wsData = null;
                 }
             }
@@ -103,9 +103,9 @@ namespace Obsaria.Network.Sockets
             waitTime.tv_usec = timeOut % 1000000;
             // The first argument is ignored by Winsock.
             result = NativeCalls.select(0, readSet, writeSet, errorSet, &waitTime);
-            NativeCalls.delete(readSet);
-            NativeCalls.delete(writeSet);
-            NativeCalls.delete(errorSet);
+            NativeCalls.Free(readSet);
+            NativeCalls.Free(writeSet);
+            NativeCalls.Free(errorSet);
             return result;
         }
 
@@ -118,7 +118,7 @@ namespace Obsaria.Network.Sockets
             sockaddr_in* returnValue;
             byte[] addressBytes;
             int i;
-            returnValue = (sockaddr_in*)((void*)NativeCalls.cfs((UInt32)sizeof(sockaddr_in)));
+            returnValue = (sockaddr_in*)((void*)NativeCalls.AllocZeroed((UInt32)sizeof(sockaddr_in)));
             NativeCalls.memset(returnValue, 0, (UInt32)sizeof(sockaddr_in));
             returnValue->sin_family = (short)AddressFamily.InterNetwork;
             addressBytes = address.GetAddressBytes();
@@ -139,7 +139,7 @@ namespace Obsaria.Network.Sockets
             int size;
             int i;
             size = Math.Max(address.Size, sizeof(sockaddr));
-            returnValue = (byte*)((void*)NativeCalls.cfs((UInt32)size));
+            returnValue = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)size));
             NativeCalls.memset(returnValue, 0, (UInt32)size);
             for (i = 0; i < address.Size; i++)
             {

@@ -41,7 +41,7 @@ namespace Obsaria.Network.Sockets
                 if (Win32Socket.wsData != null)
                 {
                     NativeCalls.WSACleanup();
-                    NativeCalls.delete(Win32Socket.wsData);
+                    NativeCalls.Free(Win32Socket.wsData);
                     Win32Socket.wsData = null;
                 }
                 // The critical section is left before it is deleted. Deleting a critical section
@@ -77,7 +77,7 @@ namespace Obsaria.Network.Sockets
             {
                 throw new SocketException(NativeCalls.WSAGetLastError());
             }
-            NativeCalls.delete(sockAddrBuffer);
+            NativeCalls.Free(sockAddrBuffer);
             sockAddrBuffer = null;
             return successful;
         }
@@ -103,7 +103,7 @@ namespace Obsaria.Network.Sockets
             {
                 throw new SocketException(NativeCalls.WSAGetLastError());
             }
-            NativeCalls.delete(sockAddrBuffer);
+            NativeCalls.Free(sockAddrBuffer);
             sockAddrBuffer = null;
             return successful;
         }
@@ -179,7 +179,7 @@ namespace Obsaria.Network.Sockets
             {
                 successful = true;
             }
-            NativeCalls.delete(sockAddrBuffer);
+            NativeCalls.Free(sockAddrBuffer);
             sockAddrBuffer = null;
             sockVal = 0U;
             return successful;
@@ -209,7 +209,7 @@ namespace Obsaria.Network.Sockets
             {
                 successful = true;
             }
-            NativeCalls.delete(sockAddrBuffer);
+            NativeCalls.Free(sockAddrBuffer);
             sockAddrBuffer = null;
             sockVal = 0U;
             return successful;
@@ -380,7 +380,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.Handle.ToInt32();
-                pRecievedData = (byte*)((void*)NativeCalls.cfs(16834U));
+                pRecievedData = (byte*)((void*)NativeCalls.AllocZeroed(16834U));
                 bufferLength = 16384;
                 bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
                 // recv returns 0 when the peer has closed the connection and -1 on error. Both
@@ -395,7 +395,7 @@ namespace Obsaria.Network.Sockets
                         returnValue[i] = *(pRecievedData + i);
                     }
                 }
-                NativeCalls.delete(pRecievedData);
+                NativeCalls.Free(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -421,7 +421,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                pRecievedData = (byte*)((void*)NativeCalls.cfs(16834U));
+                pRecievedData = (byte*)((void*)NativeCalls.AllocZeroed(16834U));
                 bufferLength = 16384;
                 bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
                 if (bytesRead > 0)
@@ -432,7 +432,7 @@ namespace Obsaria.Network.Sockets
                         returnValue[i] = *(pRecievedData + i);
                     }
                 }
-                NativeCalls.delete(pRecievedData);
+                NativeCalls.Free(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -456,7 +456,7 @@ namespace Obsaria.Network.Sockets
             if (socket != null)
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
-                pRecievedData = (byte*)((void*)NativeCalls.cfs(1U));
+                pRecievedData = (byte*)((void*)NativeCalls.AllocZeroed(1U));
                 *((sbyte*)pRecievedData) = (sbyte)0;
                 bufferLength = 1;
                 bytesRead = NativeCalls.recv(sockVal, (sbyte*)pRecievedData, bufferLength, (Int32)recieveFlags);
@@ -464,7 +464,7 @@ namespace Obsaria.Network.Sockets
                 {
                     returnValue = *((byte*)pRecievedData);
                 }
-                NativeCalls.delete(pRecievedData);
+                NativeCalls.Free(pRecievedData);
                 pRecievedData = null;
             }
             return returnValue;
@@ -598,7 +598,7 @@ namespace Obsaria.Network.Sockets
             {
                 sockVal = (UInt32)socket.Handle.ToInt32();
                 bytesSend = dataToSend.Length;
-                pDataToSend = (byte*)((void*)NativeCalls.cfs((UInt32)bytesSend));
+                pDataToSend = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)bytesSend));
                 for (i = 0; i < bytesSend; i++)
                 {
                     *(pDataToSend + i) = dataToSend[i];
@@ -607,7 +607,7 @@ namespace Obsaria.Network.Sockets
                 // dataToSend.Length, or -1 on error. A null socket or null data gives 0 and
                 // nothing is sent.
                 bytesWritten = NativeCalls.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
-                NativeCalls.delete(pDataToSend);
+                NativeCalls.Free(pDataToSend);
                 pDataToSend = null;
             }
             return bytesWritten;
@@ -631,13 +631,13 @@ namespace Obsaria.Network.Sockets
             {
                 sockVal = (UInt32)socket.DangerousGetHandle().ToInt32();
                 bytesSend = dataToSend.Length;
-                pDataToSend = (byte*)((void*)NativeCalls.cfs((UInt32)bytesSend));
+                pDataToSend = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)bytesSend));
                 for (i = 0; i < bytesSend; i++)
                 {
                     *(pDataToSend + i) = dataToSend[i];
                 }
                 bytesWritten = NativeCalls.send(sockVal, (sbyte*)pDataToSend, bytesSend, (Int32)sendFlags);
-                NativeCalls.delete(pDataToSend);
+                NativeCalls.Free(pDataToSend);
                 pDataToSend = null;
             }
             return bytesWritten;
@@ -743,7 +743,7 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *(pArgumentData + i) = argumentData[i];
@@ -754,7 +754,7 @@ namespace Obsaria.Network.Sockets
                 // failure. No exception is thrown.
                 ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                NativeCalls.delete(pArgumentData);
+                NativeCalls.Free(pArgumentData);
             }
             return ioctlResult;
         }
@@ -777,7 +777,7 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *((sbyte*)pArgumentData + i) = (sbyte)argumentData[i];
@@ -786,7 +786,7 @@ namespace Obsaria.Network.Sockets
                 pArgument = (UInt32*)pArgumentData;
                 ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                NativeCalls.delete(pArgumentData);
+                NativeCalls.Free(pArgumentData);
             }
             return ioctlResult;
         }
@@ -809,7 +809,7 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *(pArgumentData + i) = argumentData[i];
@@ -818,7 +818,7 @@ namespace Obsaria.Network.Sockets
                 pArgument = (UInt32*)pArgumentData;
                 ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                NativeCalls.delete(pArgumentData);
+                NativeCalls.Free(pArgumentData);
             }
             return ioctlResult;
         }
@@ -837,7 +837,7 @@ namespace Obsaria.Network.Sockets
             i = 0;
             if (socket != null)
             {
-                pArgumentData = (byte*)((void*)NativeCalls.cfs((UInt32)argumentData.Length));
+                pArgumentData = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)argumentData.Length));
                 for (i = 0; i < argumentData.Length; i++)
                 {
                     *((sbyte*)pArgumentData + i) = (sbyte)argumentData[i];
@@ -846,7 +846,7 @@ namespace Obsaria.Network.Sockets
                 pArgument = (UInt32*)pArgumentData;
                 ioctlResult = NativeCalls.ioctlsocket(sockVal, command, pArgument);
                 pArgument = null;
-                NativeCalls.delete(pArgumentData);
+                NativeCalls.Free(pArgumentData);
             }
             return ioctlResult;
         }
@@ -947,7 +947,7 @@ namespace Obsaria.Network.Sockets
             if (arrayList != null && arrayList.Length > 0)
             {
                 numSlots = arrayList.Length;
-                pAllocated = (byte*)((void*)NativeCalls.cfs((UInt32)((numSlots + 1) * 4)));
+                pAllocated = (byte*)((void*)NativeCalls.AllocZeroed((UInt32)((numSlots + 1) * 4)));
                 NativeCalls.memset(pAllocated, 0, (UInt32)(numSlots + 1));
                 pFdSetBase = (fd_set*)((void*)pAllocated);
                 *((Int32*)pFdSetBase) = numSlots;

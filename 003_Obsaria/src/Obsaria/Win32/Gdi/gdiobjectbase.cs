@@ -157,7 +157,7 @@ namespace Obsaria.Win32.Gdi
 			void* mptr = null;
 			int result = (int) (0);
 			retValue = 0;
-			rawData = (byte*) NativeCalls.cfs((uint) sizeofData);
+			rawData = (byte*) NativeCalls.AllocZeroed((uint) sizeofData);
 			NativeCalls.memset((void*) rawData, 0, (uint) sizeofData);
 			mptr = (void*) rawData;
 			result = NativeCalls.GetObject( this._objectHandle, sizeofData, mptr );
@@ -169,7 +169,7 @@ namespace Obsaria.Win32.Gdi
 				retValue++;
 			}      
 			
-			NativeCalls.cfz((void*)rawData);
+			NativeCalls.Free((void*)rawData);
             rawData = null;
             mptr = null;
             
