@@ -320,7 +320,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
 
-                retValue = (ushort)NativeCalls.fgetwc(_fileHandle);
+                retValue = NativeCalls.fgetwc(_fileHandle);
                 rv = (char)(retValue);
 
             }
@@ -340,7 +340,7 @@ namespace BradeNor.IO
 
 
             byte* dest;
-            byte byteBuffer = (byte)0;
+            byte byteBuffer = 0;
             dest = null;
 
 
@@ -350,11 +350,11 @@ namespace BradeNor.IO
                 if ((null != _fileHandle))
                 {
 
-                    dest = ((byte*)(void*)NativeCalls.AllocZeroed((uint)1));
-                    NativeCalls.fread((void*)dest, (uint)1, (uint)1, _fileHandle);
+                    dest = ((byte*)NativeCalls.AllocZeroed(1));
+                    NativeCalls.fread(dest, 1, 1, _fileHandle);
                     byteBuffer = *dest;
 
-                    NativeCalls.Free((void*)dest);
+                    NativeCalls.Free(dest);
                 }
 
 
@@ -395,11 +395,11 @@ namespace BradeNor.IO
                     // after a newline. A length of 10 yields up to 9 characters, and 1 yields an
                     // empty string. The first byte is cleared so a read that gets nothing returns
                     // an empty string.
-                    fgetsBuffer = ((sbyte*)(void*)NativeCalls.AllocZeroed((uint)((uint)(stringLength))));
+                    fgetsBuffer = ((sbyte*)NativeCalls.AllocZeroed((uint)stringLength));
                     *fgetsBuffer = 0;
-                    NativeCalls.fgets((sbyte*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                    NativeCalls.fgets(fgetsBuffer, stringLength, _fileHandle);
                     rv = new String(fgetsBuffer);
-                    NativeCalls.Free((void*)fgetsBuffer);
+                    NativeCalls.Free(fgetsBuffer);
 
                 }
 
@@ -441,14 +441,14 @@ namespace BradeNor.IO
                         uint lenSelect = (uint)(stringLength);
                         // Two bytes per wide character: a stringLength of 10 needs 20 bytes.
                         uint lenSize = (lenSelect <= Int32.MaxValue) ? (lenSelect * 2u) : UInt32.MaxValue;
-                        fgetsBuffer = ((char*)(void*)NativeCalls.AllocZeroed((uint)lenSize));
+                        fgetsBuffer = ((char*)NativeCalls.AllocZeroed(lenSize));
                         *fgetsBuffer = '\0';
                         // As with fgets, at most stringLength - 1 characters are read, ending
                         // after a newline. The cleared first character makes a read that gets
                         // nothing return an empty string.
-                        NativeCalls.fgetws((char*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                        NativeCalls.fgetws(fgetsBuffer, stringLength, _fileHandle);
                         rv = new String(fgetsBuffer);
-                        NativeCalls.Free((void*)fgetsBuffer);
+                        NativeCalls.Free(fgetsBuffer);
 
                     }
 
@@ -485,16 +485,16 @@ namespace BradeNor.IO
                 uint newSize = (uint)textToWrite.Length + 1;
                 // Length + 1 characters at two bytes each, so "abc" needs 8 bytes, leaving room
                 // for the terminator fputws looks for.
-                ptrBuffer = (char*)(void*)NativeCalls.AllocZeroed((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
+                ptrBuffer = (char*)NativeCalls.AllocZeroed((newSize <= Int32.MaxValue) ? (newSize * 2u) : UInt32.MaxValue);
                 for (i = 0; (i < textToWrite.Length); i++)
                 {
-                    *(ptrBuffer + i) = (char)(textToWrite[(int)(i)]);
+                    *(ptrBuffer + i) = textToWrite[i];
                 }
                 ptrBuffer[textToWrite.Length] = '\0';
                 // fputws stops at the first '\0', so text after an embedded null character is not
                 // written.
-                NativeCalls.fputws((char*)(void*)ptrBuffer, _fileHandle);
-                NativeCalls.Free((void*)ptrBuffer);
+                NativeCalls.fputws(ptrBuffer, _fileHandle);
+                NativeCalls.Free(ptrBuffer);
             }
 
 
@@ -509,7 +509,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                NativeCalls.fputc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputc(characterToWrite, _fileHandle);
             }
 
 
@@ -524,7 +524,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                NativeCalls.fputwc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputwc(characterToWrite, _fileHandle);
             }
         }
 
@@ -539,7 +539,7 @@ namespace BradeNor.IO
             int i;
 
             byte* dest;
-            int wordCount = (int)(0);
+            int wordCount = 0;
             int rv = 0;
             dest = null;
 
@@ -552,13 +552,13 @@ namespace BradeNor.IO
                 if ((null != _fileHandle && null != buffer && buffer.Length >= bufferSize))
                 {
 
-                    dest = ((byte*)(void*)NativeCalls.AllocZeroed((uint)bufferSize));
+                    dest = ((byte*)NativeCalls.AllocZeroed((uint)bufferSize));
                     // Clearing the end-of-file and error indicators first lets feof and ferror
                     // below describe this read only.
                     NativeCalls.clearerr(_fileHandle);
                     // With an item size of 1, fread returns the number of bytes read, which can be
                     // less than bufferSize near the end of the file.
-                    wordCount = (int)NativeCalls.fread((void*)dest, (uint)1, (uint)bufferSize, _fileHandle);
+                    wordCount = (int)NativeCalls.fread(dest, 1, (uint)bufferSize, _fileHandle);
                     if ((NativeCalls.feof(_fileHandle) == 0))
                     {
                         rv = NativeCalls.ferror(_fileHandle);
@@ -575,7 +575,7 @@ namespace BradeNor.IO
 
 
 
-                    NativeCalls.Free((void*)dest);
+                    NativeCalls.Free(dest);
                 }
 
 
@@ -611,15 +611,15 @@ namespace BradeNor.IO
                 // with a count of 0, which writes nothing.
                 if ((null != _fileHandle && null != buffer))
                 {
-                    src = ((byte*)(void*)NativeCalls.AllocZeroed((uint)buffer.Length));
+                    src = ((byte*)NativeCalls.AllocZeroed((uint)buffer.Length));
                     for (i = 0; (i < buffer.Length); i++)
                     {
-                        *(src + i) = (byte)(buffer[(int)(i)]);
+                        *(src + i) = buffer[i];
                     }
 
-                    NativeCalls.fwrite((void*)src, (uint)1, (uint)buffer.Length, _fileHandle);
+                    NativeCalls.fwrite(src, 1, (uint)buffer.Length, _fileHandle);
 
-                    NativeCalls.Free((void*)src);
+                    NativeCalls.Free(src);
                 }
 
 
