@@ -174,8 +174,7 @@ namespace BradeNor.IO
             bitRef = null;
 
 
-            BitArray function_rtn = returnBitArray;
-            return function_rtn;
+            return returnBitArray;
 
         }
 
@@ -200,9 +199,7 @@ namespace BradeNor.IO
         {
 
             // Bit n set means drive 'A' + n is present; for example 0x4 is drive C.
-            uint returnLong = GlobalMethods._getdrives();
-
-            return returnLong;
+            return GlobalMethods._getdrives();
 
         }
         #endregion

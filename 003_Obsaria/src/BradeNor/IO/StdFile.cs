@@ -148,7 +148,7 @@ namespace BradeNor.IO
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool isOpen = _fileHandle != null ? true : false; return (isOpen);
+                return _fileHandle != null;
             }
         }
 
@@ -161,9 +161,7 @@ namespace BradeNor.IO
             get
             {
                 // Also true when no file is open, so read loops stop on a closed file too.
-                bool isEof = _fileHandle == null || NativeCalls.feof(_fileHandle) != 0 ? true : false;
-
-                return (isEof);
+                return _fileHandle == null || NativeCalls.feof(_fileHandle) != 0;
             }
         }
 
@@ -196,7 +194,7 @@ namespace BradeNor.IO
         {
             get
             {
-                int fileSize = _fileSize; return (fileSize);
+                return _fileSize;
             }
         }
 

@@ -46,7 +46,7 @@ namespace BradeNor.IO
         {
             get
             {
-                int progress = _progress; return (progress);
+                return _progress;
             }
         }
 
