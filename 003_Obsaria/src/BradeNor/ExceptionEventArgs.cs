@@ -73,9 +73,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				String retVal = _source; 				
-				return				
-					retVal;			
+				return _source;
 			}
             set				
 			{ 
@@ -90,9 +88,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				Exception retVal = _exception; 				
-				return				
-					retVal;			
+				return _exception;
 			}
             set				
 			{ 

@@ -228,8 +228,7 @@ namespace BradeNor
                 }
 
 
-                bool function_rtn = value0 != 0;
-                return function_rtn;
+                return value0 != 0;
 
             }
 
@@ -254,11 +253,8 @@ namespace BradeNor
             get
             {
 
-                bool value0 = false;
-
-
                 // Always false; ICollection callers treat the collection as writable.
-                return value0;
+                return false;
 
             }
 
@@ -308,10 +304,7 @@ namespace BradeNor
                 }
 
 
-                bool value0 = value1 != 0;
-
-
-                return value0;
+                return value1 != 0;
 
             }
 
@@ -444,7 +437,6 @@ namespace BradeNor
                     // null; the stored items themselves are not disposed here, and ClearAndDispose
                     // does that.
                     IDisposable disposableSlot = _storage as IDisposable;
-                    disposableSlot = _storage as IDisposable;
 
 
                     if (disposableSlot != null)
@@ -460,7 +452,6 @@ namespace BradeNor
                 if (_keyList != null)
                 {
                     IDisposable disposableSlot = _keyList as IDisposable;
-                    disposableSlot = _keyList as IDisposable;
 
 
                     if (disposableSlot != null)
@@ -602,7 +593,6 @@ namespace BradeNor
                     if( currentObject is IDisposable )
                     {
                         IDisposable disposableSlot = currentObject as IDisposable;
-                        disposableSlot = currentObject as IDisposable;
 
                         if( disposableSlot != null )
                         {
@@ -644,10 +634,7 @@ namespace BradeNor
 
             // Each call creates a new enumerator with its own position, separate from the cursor
             // used by MoveFirst and MoveNext.
-            IEnumerator returnValue = new GenericCollectionBaseEnumerator<T>(this);
-
-
-            return returnValue;
+            return new GenericCollectionBaseEnumerator<T>(this);
 
         }
 
@@ -678,10 +665,7 @@ namespace BradeNor
         public virtual IEnumerator<T> GetEnumerator()
         {
 
-            IEnumerator<T> returnValue = new GenericCollectionBaseEnumerator<T>(this);
-
-
-            return returnValue;
+            return new GenericCollectionBaseEnumerator<T>(this);
 
         }
 
@@ -923,8 +907,7 @@ namespace BradeNor
             }
 
 
-            bool function_rtn = returnValue;
-            return function_rtn;
+            return returnValue;
         }
         #endregion
 

@@ -89,12 +89,8 @@ namespace BradeNor
             get
             {
 
-                object currentValue = null;
-
                 // Read through Current, which indexes either collection base.
-                currentValue = this.Current;
-
-                return currentValue;
+                return this.Current;
 
             }
 

@@ -42,8 +42,7 @@ namespace BradeNor
         {
             get
             {
-                bool retVal = this._disposed;
-                return retVal;
+                return this._disposed;
             }
         }
 
@@ -51,8 +50,7 @@ namespace BradeNor
         {
             get
             {
-                string retVal = this._name;
-                return retVal;
+                return this._name;
             }
             set
             {
@@ -146,8 +144,7 @@ namespace BradeNor
         {
             get
             {
-                int retVal = this._storage.Count;
-                return retVal;
+                return this._storage.Count;
             }
         }
 
@@ -214,8 +211,7 @@ namespace BradeNor
         {
             get
             {
-                bool retVal = false;
-                return retVal;
+                return false;
             }
         }
 
@@ -223,8 +219,7 @@ namespace BradeNor
         {
             get
             {
-                string retVal = this._name;
-                return retVal;
+                return this._name;
             }
             set
             {
@@ -359,8 +354,7 @@ namespace BradeNor
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Contains(T itemToFind)
         {
-            bool retVal = this._storage.Contains(itemToFind);
-            return retVal;
+            return this._storage.Contains(itemToFind);
         }
 
         public virtual void CopyTo(T[] arrayDestination, int startPosition)
@@ -375,20 +369,17 @@ namespace BradeNor
 
         public virtual System.Collections.IEnumerator GetNonGenericEnumerator()
         {
-            System.Collections.IEnumerator returnEnumerator = new GenericCollectionBaseEnumerator<T>(this);
-            return returnEnumerator;
+            return new GenericCollectionBaseEnumerator<T>(this);
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            System.Collections.IEnumerator retValue = this.GetNonGenericEnumerator();
-            return retValue;
+            return this.GetNonGenericEnumerator();
         }
 
         public virtual System.Collections.Generic.IEnumerator<T> GetEnumerator()
         {
-            System.Collections.Generic.IEnumerator<T> returnEnumerator = new GenericCollectionBaseEnumerator<T>(this);
-            return returnEnumerator;
+            return new GenericCollectionBaseEnumerator<T>(this);
         }
 
         /// <summary>
@@ -475,8 +466,7 @@ namespace BradeNor
             {
                 this.Remove(this._storage.IndexOf(itemToBeRemoved));
             }
-            bool retVal = retValue;
-            return retVal;
+            return retValue;
         }
 
         public virtual void OnNameChanged(EventArgs e)
@@ -588,8 +578,7 @@ namespace BradeNor
                 {
                     local0 = 0;
                 }
-                bool retVal = local0 != 0;
-                return retVal;
+                return local0 != 0;
             }
         }
 
@@ -700,8 +689,7 @@ namespace BradeNor
         [return: MarshalAs(UnmanagedType.U1)]
         protected virtual bool IsEventReady()
         {
-            bool retVal = false;
-            return retVal;
+            return false;
         }
 
         private void RunAsyncWaitThread()

@@ -92,9 +92,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				String retVal = _status; 				
-				return				
-					retVal;			
+				return _status;
 			}
             set				
 			{ 
@@ -109,9 +107,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				int retVal = _percentDone; 				
-				return				
-					retVal;			
+				return _percentDone;
 			}
             // Clamps to the range 0 to 100 instead of throwing, so callers may pass raw computed
             // values.

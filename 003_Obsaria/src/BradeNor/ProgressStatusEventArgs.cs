@@ -182,9 +182,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				String retVal = _subStatus; 				
-				return				
-					retVal;			
+				return _subStatus;
 			}
             set				
 			{ 
@@ -199,9 +197,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				int retVal = _subPercentDone; 				
-				return				
-					retVal;			
+				return _subPercentDone;
 			}
             // Clamps like PercentComplete: values below 0 become 0 and values above 100 become
             // 100.

@@ -50,9 +50,7 @@ namespace BradeNor
         { 
             get				
 			{ 
-				T retVal = _data; 				
-				return				
-					retVal;			
+				return _data;
 			}
             // Settable so a handler can put a result back for the event originator to read after
             // the event returns.

@@ -46,9 +46,7 @@ namespace BradeNor.Security
         { 
             get				
 			{ 
-				bool retVal = _cancel; 				
-				return				
-					retVal;			
+				return _cancel;
 			}
             // A handler sets this to tell the event originator to abandon the authentication
             // request.
@@ -66,9 +64,7 @@ namespace BradeNor.Security
         {
             get				
 			{ 
-				String retVal = _password; 				
-				return				
-					retVal;			
+				return _password;
 			}
             // A handler fills this in before returning so the event originator can read it back.
             set				
