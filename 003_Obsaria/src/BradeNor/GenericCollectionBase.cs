@@ -368,7 +368,7 @@ namespace BradeNor
         protected GenericCollectionBase()
         {
 
-            bool heapErrors = false;
+            bool constructed = false;
 
 
             try
@@ -387,14 +387,14 @@ namespace BradeNor
 
 
                 // and you're set
-                heapErrors = true;
+                constructed = true;
 
             }
             finally
             {
                 // If an allocation threw, the half-built object is marked disposed before the
                 // exception leaves the constructor.
-                if (!heapErrors)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -274,19 +274,19 @@ namespace BradeNor
         {
             // If building the containers throws, the finally block disposes the base before the
             // exception leaves the constructor.
-            bool releaseResources;
-            releaseResources = false;
+            bool constructed;
+            constructed = false;
             try
             {
                 this._keyList = new Dictionary<string, int>();
                 this._storage = new List<T>();
                 this._currentIndex = -1;
                 this._name = null;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -586,8 +586,8 @@ namespace BradeNor
 
         public SignaledObjectEvent()
         {
-            bool releaseResources;
-            releaseResources = false;
+            bool constructed;
+            constructed = false;
             try
             {
                 this._eventHandle = (void*)0;
@@ -595,11 +595,11 @@ namespace BradeNor
                 this._asyncWaitThread = null;
                 // Auto-reset event, initially not signalled, with no name.
                 this._eventHandle = NativeMethods.CreateEventW((void*)0, 0, 0, (ushort*)0);
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -37,7 +37,7 @@ namespace BradeNor
             : base(status, percentDone)
         {
             // Store off eventargument properties
-            bool releaseResources = false;
+            bool constructed = false;
             // If SubPercentComplete or the field store throws, the flag stays false and the
             // finally block disposes the base before the exception leaves the constructor.
             try
@@ -46,12 +46,12 @@ namespace BradeNor
                 // Uses the setter so the sub-percentage is clamped to 0..100 in the same way as
                 // the overall percentage.
                 SubPercentComplete = subPercentDone;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
                 // Since we cannot use ‘using’ syntax, release resources here if exception thrown
-                if (!releaseResources)
+                if (!constructed)
                 {
                     // Calls the base implementation directly, so only the base fields are reset
                     // and this class's own Dispose override is bypassed.
@@ -69,19 +69,19 @@ namespace BradeNor
             : base(status, percentDone)
         {
             // Set default event values
-            bool releaseResources = false;
+            bool constructed = false;
             // Same guard pattern as the full constructor: the base is disposed only if the body
             // fails before setting the flag.
             try
             {
                 _subStatus = null;
                 _subPercentDone = 0;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
                 // Since we cannot use ‘using’ syntax, release resources here if exception thrown
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -95,18 +95,18 @@ namespace BradeNor
         public ProgressStatusEventArgs(String status) : base(status)
         {
             // Set default event values
-            bool releaseResources = false;
+            bool constructed = false;
             // Same guard pattern: the base is disposed only when the body does not reach the end.
             try
             {
                 _subStatus = null;
                 _subPercentDone = 0;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
                 // Since we cannot use ‘using’ syntax, release resources here if exception thrown
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -120,18 +120,18 @@ namespace BradeNor
         public ProgressStatusEventArgs(int percentDone) : base(percentDone)
         {
             // Set default event values
-            bool releaseResources = false;
+            bool constructed = false;
             // Same guard pattern: the base is disposed only when the body does not reach the end.
             try
             {
                 _subStatus = null;
                 _subPercentDone = 0;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
                 // Since we cannot use ‘using’ syntax, release resources here if exception thrown
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -144,18 +144,18 @@ namespace BradeNor
         public ProgressStatusEventArgs()
         {
             // Set default event values
-            bool releaseResources = false;
+            bool constructed = false;
             // Same guard pattern; the parameterless base constructor leaves the base status null.
             try
             {
                 _subStatus = null;
                 _subPercentDone = 0;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
                 // Since we cannot use ‘using’ syntax, release resources here if exception thrown
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

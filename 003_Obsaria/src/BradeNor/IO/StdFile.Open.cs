@@ -14,7 +14,7 @@ namespace BradeNor.IO
         /// </summary>
         public unsafe StdFile(string fileName, FileMode mode, FileAccess access, FileShare shareMode)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 _fileHandle = null;
@@ -28,11 +28,11 @@ namespace BradeNor.IO
                 {
                     _fileSize = (int)new FileInfo(fileName).Length;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

@@ -61,7 +61,7 @@ namespace BradeNor.IO
         {
 
 
-            bool flag = false;
+            bool constructed = false;
             try
             {
 
@@ -70,14 +70,14 @@ namespace BradeNor.IO
                 _fileHandle = ((_iobuf*)(void*)fileHandle);
                 _fileSize = 0;
 
-                flag = true;
+                constructed = true;
 
             }
             finally
             {
                 // Runs only when the body above threw, so a partly built object is disposed rather
                 // than left half set up.
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
 
@@ -93,7 +93,7 @@ namespace BradeNor.IO
         {
 
 
-            bool flag = false;
+            bool constructed = false;
             try
             {
 
@@ -102,12 +102,12 @@ namespace BradeNor.IO
                 _fileHandle = ((_iobuf*)(void*)0);
                 _fileSize = 0;
 
-                flag = true;
+                constructed = true;
 
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
 
