@@ -344,7 +344,7 @@ namespace BradeNor
 
             int destByteCount;
             // The source buffer length in bytes
-            int fidx = 0;
+            int toIndex = 0;
 
 
             byteCount = 0;
@@ -370,8 +370,8 @@ namespace BradeNor
             {
                 // Only the low byte of each UTF-16 unit is kept, so any character above 0xFF loses
                 // its high byte, and a surrogate pair becomes two bytes.
-                toArray[fidx] = origArray[byteCount];
-                fidx++;
+                toArray[toIndex] = origArray[byteCount];
+                toIndex++;
 
                 byteCount += 2;
             }

@@ -209,7 +209,7 @@ namespace BradeNor
             get
             {
 
-                int value0;
+                int outOfRange;
 
 
                 // Eof is true both before MoveFirst (-1) and one past the end (Count), and always
@@ -217,18 +217,18 @@ namespace BradeNor
                 if (_currentIndex >= 0 && _currentIndex < Count)
                 {
 
-                    value0 = 0;
+                    outOfRange = 0;
 
                 }
                 else
                 {
 
-                    value0 = 1;
+                    outOfRange = 1;
 
                 }
 
 
-                return value0 != 0;
+                return outOfRange != 0;
 
             }
 
@@ -285,7 +285,7 @@ namespace BradeNor
             get
             {
 
-                int value1;
+                int onLast;
 
 
                 // True when the cursor is on the last item; with an empty collection this also
@@ -293,18 +293,18 @@ namespace BradeNor
                 if (_currentIndex == Count - 1)
                 {
 
-                    value1 = 1;
+                    onLast = 1;
 
                 }
                 else
                 {
 
-                    value1 = 0;
+                    onLast = 0;
 
                 }
 
 
-                return value1 != 0;
+                return onLast != 0;
 
             }
 

@@ -326,8 +326,8 @@ namespace BradeNor
         {
             // Keys are cleared first; items are then disposed and removed one at a time from the
             // front.
-            object val = null;
-            val = null;
+            object currentObject = null;
+            currentObject = null;
             if (this._keyList != null)
             {
                 this._keyList.Clear();
@@ -336,13 +336,13 @@ namespace BradeNor
             {
                 while (this._storage.Count > 0)
                 {
-                    val = this._storage[0];
-                    if (val is IDisposable)
+                    currentObject = this._storage[0];
+                    if (currentObject is IDisposable)
                     {
-                        IDisposable val2 = val as IDisposable;
-                        if (val2 != null)
+                        IDisposable disposableSlot = currentObject as IDisposable;
+                        if (disposableSlot != null)
                         {
-                            val2.Dispose();
+                            disposableSlot.Dispose();
                         }
                     }
                     this._storage.RemoveAt(0);
@@ -569,16 +569,16 @@ namespace BradeNor
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                int local0;
+                int waiting;
                 if ((this._asyncWaitThread != null) && this._asyncWaitThread.IsAlive)
                 {
-                    local0 = 1;
+                    waiting = 1;
                 }
                 else
                 {
-                    local0 = 0;
+                    waiting = 0;
                 }
-                return local0 != 0;
+                return waiting != 0;
             }
         }
 
@@ -649,12 +649,12 @@ namespace BradeNor
 
         public static void Sleep(int milliseconds)
         {
-            void* xPtr = (void*)0;
+            void* sleepEvent = (void*)0;
             // A private manual-reset event that is never signalled, so the wait always lasts until
             // the timeout.
-            xPtr = NativeMethods.CreateEventW((void*)0, 1, 0, (ushort*)0);
-            NativeMethods.WaitForSingleObject(xPtr, (uint)milliseconds);
-            NativeMethods.CloseHandle(xPtr);
+            sleepEvent = NativeMethods.CreateEventW((void*)0, 1, 0, (ushort*)0);
+            NativeMethods.WaitForSingleObject(sleepEvent, (uint)milliseconds);
+            NativeMethods.CloseHandle(sleepEvent);
         }
 
         public void WaitForEvent()
@@ -694,15 +694,15 @@ namespace BradeNor
 
         private void RunAsyncWaitThread()
         {
-            uint num;
-            num = 0;
+            uint waitResult;
+            waitResult = 0;
             this._executeThread = true;
             do
             {
                 // Polls every 20 ms so that IsEventReady overrides are also checked. The loop ends
                 // when _executeThread is cleared.
-                num = NativeMethods.WaitForSingleObject(this._eventHandle, 20);
-                if ((num == 0) || this.IsEventReady())
+                waitResult = NativeMethods.WaitForSingleObject(this._eventHandle, 20);
+                if ((waitResult == 0) || this.IsEventReady())
                 {
                     this.OnEventOccurred(EventArgs.Empty);
                 }

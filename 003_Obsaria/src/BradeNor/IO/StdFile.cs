@@ -537,7 +537,7 @@ namespace BradeNor.IO
             int i;
 
             byte* dest;
-            int wordCount = 0;
+            int bytesRead = 0;
             int rv = 0;
             dest = null;
 
@@ -556,7 +556,7 @@ namespace BradeNor.IO
                     NativeCalls.clearerr(_fileHandle);
                     // With an item size of 1, fread returns the number of bytes read, which can be
                     // less than bufferSize near the end of the file.
-                    wordCount = (int)NativeCalls.fread(dest, 1, (uint)bufferSize, _fileHandle);
+                    bytesRead = (int)NativeCalls.fread(dest, 1, (uint)bufferSize, _fileHandle);
                     if ((NativeCalls.feof(_fileHandle) == 0))
                     {
                         rv = NativeCalls.ferror(_fileHandle);
@@ -566,7 +566,7 @@ namespace BradeNor.IO
 
                     // Only the bytes actually read are copied; the rest of buffer keeps its old
                     // contents.
-                    for (i = 0; (i < wordCount); i++)
+                    for (i = 0; (i < bytesRead); i++)
                     {
                         buffer[i] = *(dest + i);
                     }
@@ -579,7 +579,7 @@ namespace BradeNor.IO
 
 
 
-                return wordCount;
+                return bytesRead;
 
 
             }

@@ -323,7 +323,7 @@ namespace BradeNor.Threading
 		private void ExecuteTaskThread()
 		{
 			bool executionComplete = false;
-			Exception exceptHimem = null;
+			Exception exceptStep = null;
 			Exception exceptMain = null;
 			// The loop runs until the task reports completion, cancellation is set or the
 			// execution flag is cleared; an exception does not end the loop, so a step that always
@@ -340,8 +340,8 @@ namespace BradeNor.Threading
 				}
 				catch (Exception e)
 				{
-					exceptHimem = e;
-					this.OnTaskException(new ExceptionEventArgs(exceptHimem));
+					exceptStep = e;
+					this.OnTaskException(new ExceptionEventArgs(exceptStep));
 				}
 				try
 				{

@@ -43,7 +43,7 @@ namespace BradeNor.Windows.Forms
 			components = null;
 		}
 
-		private void FinalizeNatonativeResources()
+		private void FinalizeNativeResources()
 		{
 		}
 
@@ -128,7 +128,7 @@ namespace BradeNor.Windows.Forms
 				// If disposeManagedResources is false, then we are being called by Garbage Collection.
 				try
 				{
-					this.FinalizeNatonativeResources();
+					this.FinalizeNativeResources();
 				}
 				finally
 				{
