@@ -8,7 +8,7 @@ namespace BradeNor.IO
     public partial class StdFile : DisposableObjectBase
     {
         /// <summary>
-        /// Keep it.
+        /// Raised through raise_FileOpened; StdFile itself does not raise it.
         /// </summary>
         public event EventHandler FileOpened;
         protected void raise_FileOpened(object value0, EventArgs value1)
