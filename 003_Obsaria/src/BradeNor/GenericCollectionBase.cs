@@ -209,7 +209,7 @@ namespace BradeNor
             get
             {
 
-                int value0;
+                int outOfRange;
 
 
                 // Eof is true both before MoveFirst (-1) and one past the end (Count), and always
@@ -217,19 +217,18 @@ namespace BradeNor
                 if (_currentIndex >= 0 && _currentIndex < Count)
                 {
 
-                    value0 = 0;
+                    outOfRange = 0;
 
                 }
                 else
                 {
 
-                    value0 = 1;
+                    outOfRange = 1;
 
                 }
 
 
-                bool function_rtn = value0 != 0;
-                return function_rtn;
+                return outOfRange != 0;
 
             }
 
@@ -254,11 +253,8 @@ namespace BradeNor
             get
             {
 
-                bool value0 = false;
-
-
                 // Always false; ICollection callers treat the collection as writable.
-                return value0;
+                return false;
 
             }
 
@@ -289,7 +285,7 @@ namespace BradeNor
             get
             {
 
-                int value1;
+                int onLast;
 
 
                 // True when the cursor is on the last item; with an empty collection this also
@@ -297,21 +293,18 @@ namespace BradeNor
                 if (_currentIndex == Count - 1)
                 {
 
-                    value1 = 1;
+                    onLast = 1;
 
                 }
                 else
                 {
 
-                    value1 = 0;
+                    onLast = 0;
 
                 }
 
 
-                bool value0 = value1 != 0;
-
-
-                return value0;
+                return onLast != 0;
 
             }
 
@@ -375,7 +368,7 @@ namespace BradeNor
         protected GenericCollectionBase()
         {
 
-            bool heapErrors = false;
+            bool constructed = false;
 
 
             try
@@ -394,14 +387,14 @@ namespace BradeNor
 
 
                 // and you're set
-                heapErrors = true;
+                constructed = true;
 
             }
             finally
             {
                 // If an allocation threw, the half-built object is marked disposed before the
                 // exception leaves the constructor.
-                if (!heapErrors)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -444,7 +437,6 @@ namespace BradeNor
                     // null; the stored items themselves are not disposed here, and ClearAndDispose
                     // does that.
                     IDisposable disposableSlot = _storage as IDisposable;
-                    disposableSlot = _storage as IDisposable;
 
 
                     if (disposableSlot != null)
@@ -460,7 +452,6 @@ namespace BradeNor
                 if (_keyList != null)
                 {
                     IDisposable disposableSlot = _keyList as IDisposable;
-                    disposableSlot = _keyList as IDisposable;
 
 
                     if (disposableSlot != null)
@@ -602,7 +593,6 @@ namespace BradeNor
                     if( currentObject is IDisposable )
                     {
                         IDisposable disposableSlot = currentObject as IDisposable;
-                        disposableSlot = currentObject as IDisposable;
 
                         if( disposableSlot != null )
                         {
@@ -644,10 +634,7 @@ namespace BradeNor
 
             // Each call creates a new enumerator with its own position, separate from the cursor
             // used by MoveFirst and MoveNext.
-            IEnumerator returnValue = new GenericCollectionBaseEnumerator<T>(this);
-
-
-            return returnValue;
+            return new GenericCollectionBaseEnumerator<T>(this);
 
         }
 
@@ -678,10 +665,7 @@ namespace BradeNor
         public virtual IEnumerator<T> GetEnumerator()
         {
 
-            IEnumerator<T> returnValue = new GenericCollectionBaseEnumerator<T>(this);
-
-
-            return returnValue;
+            return new GenericCollectionBaseEnumerator<T>(this);
 
         }
 
@@ -923,8 +907,7 @@ namespace BradeNor
             }
 
 
-            bool function_rtn = returnValue;
-            return function_rtn;
+            return returnValue;
         }
         #endregion
 

@@ -70,7 +70,7 @@ namespace Obsaria.Win32.Gdi
             retValue = 0;
             if ((_objectHandle != null))
             {
-                retValue = Module1.DeleteObject(_objectHandle);
+                retValue = NativeCalls.DeleteObject(_objectHandle);
             }
             _objectHandle = null;
             return retValue > 0;
@@ -151,10 +151,10 @@ namespace Obsaria.Win32.Gdi
 			byte* rawData = null;
 			void* mptr = null;
 			int result = 0;
-			rawData = (byte*) Module1.cfs((uint) sizeofData);
-			Module1.memset((void*) rawData, 0, (uint) sizeofData);
+			rawData = (byte*) NativeCalls.AllocZeroed((uint) sizeofData);
+			NativeCalls.memset((void*) rawData, 0, (uint) sizeofData);
 			mptr = (void*) rawData;
-			result = Module1.GetObject( this._objectHandle, sizeofData, mptr );
+			result = NativeCalls.GetObject( this._objectHandle, sizeofData, mptr );
 			index = 0;
 			
 			while ((index < sizeofData))
@@ -163,7 +163,7 @@ namespace Obsaria.Win32.Gdi
 				index++;
 			}      
 			
-			Module1.cfz((void*)rawData);
+			NativeCalls.Free((void*)rawData);
             rawData = null;
             mptr = null;
             

@@ -8,7 +8,7 @@ namespace BradeNor.IO
     public partial class StdFile : DisposableObjectBase
     {
         /// <summary>
-        /// Keep it.
+        /// Raised through raise_FileOpened; StdFile itself does not raise it.
         /// </summary>
         public event EventHandler FileOpened;
         protected void raise_FileOpened(object value0, EventArgs value1)
@@ -61,7 +61,7 @@ namespace BradeNor.IO
         {
 
 
-            bool flag = false;
+            bool constructed = false;
             try
             {
 
@@ -70,14 +70,14 @@ namespace BradeNor.IO
                 _fileHandle = ((_iobuf*)(void*)fileHandle);
                 _fileSize = 0;
 
-                flag = true;
+                constructed = true;
 
             }
             finally
             {
                 // Runs only when the body above threw, so a partly built object is disposed rather
                 // than left half set up.
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
 
@@ -93,7 +93,7 @@ namespace BradeNor.IO
         {
 
 
-            bool flag = false;
+            bool constructed = false;
             try
             {
 
@@ -102,12 +102,12 @@ namespace BradeNor.IO
                 _fileHandle = ((_iobuf*)(void*)0);
                 _fileSize = 0;
 
-                flag = true;
+                constructed = true;
 
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
 
@@ -148,7 +148,7 @@ namespace BradeNor.IO
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool isOpen = _fileHandle != null ? true : false; return (isOpen);
+                return _fileHandle != null;
             }
         }
 
@@ -161,9 +161,7 @@ namespace BradeNor.IO
             get
             {
                 // Also true when no file is open, so read loops stop on a closed file too.
-                bool isEof = _fileHandle == null || Module1.feof(_fileHandle) != 0 ? true : false;
-
-                return (isEof);
+                return _fileHandle == null || NativeCalls.feof(_fileHandle) != 0;
             }
         }
 
@@ -180,7 +178,7 @@ namespace BradeNor.IO
 
                     if (null != _fileHandle)
                     {
-                        Module1.fsetpos(_fileHandle, value);
+                        NativeCalls.fsetpos(_fileHandle, value);
 
                     }
                 }
@@ -196,7 +194,7 @@ namespace BradeNor.IO
         {
             get
             {
-                int fileSize = _fileSize; return (fileSize);
+                return _fileSize;
             }
         }
 
@@ -218,7 +216,7 @@ namespace BradeNor.IO
                 {
                     // The pointer is cleared after fclose so a later Close or Dispose does not
                     // close the same stream twice.
-                    Module1.fclose(_fileHandle);
+                    NativeCalls.fclose(_fileHandle);
                     _fileHandle = null;
                     _fileSize = 0;
 
@@ -239,7 +237,7 @@ namespace BradeNor.IO
 
             if (null != _fileHandle)
             {
-                Module1.fflush(_fileHandle);
+                NativeCalls.fflush(_fileHandle);
 
             }
 
@@ -296,7 +294,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
 
-                retValue = Module1.fgetc(_fileHandle);
+                retValue = NativeCalls.fgetc(_fileHandle);
                 rv = (char)(retValue);
 
             }
@@ -320,7 +318,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
 
-                retValue = (ushort)Module1.fgetwc(_fileHandle);
+                retValue = NativeCalls.fgetwc(_fileHandle);
                 rv = (char)(retValue);
 
             }
@@ -340,7 +338,7 @@ namespace BradeNor.IO
 
 
             byte* dest;
-            byte byteBuffer = (byte)0;
+            byte byteBuffer = 0;
             dest = null;
 
 
@@ -350,11 +348,11 @@ namespace BradeNor.IO
                 if ((null != _fileHandle))
                 {
 
-                    dest = ((byte*)(void*)Module1.cfs((uint)1));
-                    Module1.fread((void*)dest, (uint)1, (uint)1, _fileHandle);
+                    dest = ((byte*)NativeCalls.AllocZeroed(1));
+                    NativeCalls.fread(dest, 1, 1, _fileHandle);
                     byteBuffer = *dest;
 
-                    Module1.delete((void*)dest);
+                    NativeCalls.Free(dest);
                 }
 
 
@@ -395,11 +393,11 @@ namespace BradeNor.IO
                     // after a newline. A length of 10 yields up to 9 characters, and 1 yields an
                     // empty string. The first byte is cleared so a read that gets nothing returns
                     // an empty string.
-                    fgetsBuffer = ((sbyte*)(void*)Module1.cfs((uint)((uint)(stringLength))));
+                    fgetsBuffer = ((sbyte*)NativeCalls.AllocZeroed((uint)stringLength));
                     *fgetsBuffer = 0;
-                    Module1.fgets((sbyte*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                    NativeCalls.fgets(fgetsBuffer, stringLength, _fileHandle);
                     rv = new String(fgetsBuffer);
-                    Module1.delete((void*)fgetsBuffer);
+                    NativeCalls.Free(fgetsBuffer);
 
                 }
 
@@ -441,14 +439,14 @@ namespace BradeNor.IO
                         uint lenSelect = (uint)(stringLength);
                         // Two bytes per wide character: a stringLength of 10 needs 20 bytes.
                         uint lenSize = (lenSelect <= Int32.MaxValue) ? (lenSelect * 2u) : UInt32.MaxValue;
-                        fgetsBuffer = ((char*)(void*)Module1.cfs((uint)lenSize));
+                        fgetsBuffer = ((char*)NativeCalls.AllocZeroed(lenSize));
                         *fgetsBuffer = '\0';
                         // As with fgets, at most stringLength - 1 characters are read, ending
                         // after a newline. The cleared first character makes a read that gets
                         // nothing return an empty string.
-                        Module1.fgetws((char*)(void*)fgetsBuffer, stringLength, _fileHandle);
+                        NativeCalls.fgetws(fgetsBuffer, stringLength, _fileHandle);
                         rv = new String(fgetsBuffer);
-                        Module1.delete((void*)fgetsBuffer);
+                        NativeCalls.Free(fgetsBuffer);
 
                     }
 
@@ -485,16 +483,16 @@ namespace BradeNor.IO
                 uint newSize = (uint)textToWrite.Length + 1;
                 // Length + 1 characters at two bytes each, so "abc" needs 8 bytes, leaving room
                 // for the terminator fputws looks for.
-                ptrBuffer = (char*)(void*)Module1.cfs((uint)((((uint)(newSize)) <= Int32.MaxValue) ? (((uint)(newSize)) * 2u) : UInt32.MaxValue));
+                ptrBuffer = (char*)NativeCalls.AllocZeroed((newSize <= Int32.MaxValue) ? (newSize * 2u) : UInt32.MaxValue);
                 for (i = 0; (i < textToWrite.Length); i++)
                 {
-                    *(ptrBuffer + i) = (char)(textToWrite[(int)(i)]);
+                    *(ptrBuffer + i) = textToWrite[i];
                 }
                 ptrBuffer[textToWrite.Length] = '\0';
                 // fputws stops at the first '\0', so text after an embedded null character is not
                 // written.
-                Module1.fputws((char*)(void*)ptrBuffer, _fileHandle);
-                Module1.delete((void*)ptrBuffer);
+                NativeCalls.fputws(ptrBuffer, _fileHandle);
+                NativeCalls.Free(ptrBuffer);
             }
 
 
@@ -509,7 +507,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                Module1.fputc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputc(characterToWrite, _fileHandle);
             }
 
 
@@ -524,7 +522,7 @@ namespace BradeNor.IO
 
             if ((null != _fileHandle))
             {
-                Module1.fputwc((int)(characterToWrite), _fileHandle);
+                NativeCalls.fputwc(characterToWrite, _fileHandle);
             }
         }
 
@@ -539,7 +537,7 @@ namespace BradeNor.IO
             int i;
 
             byte* dest;
-            int wordCount = (int)(0);
+            int bytesRead = 0;
             int rv = 0;
             dest = null;
 
@@ -552,36 +550,36 @@ namespace BradeNor.IO
                 if ((null != _fileHandle && null != buffer && buffer.Length >= bufferSize))
                 {
 
-                    dest = ((byte*)(void*)Module1.cfs((uint)bufferSize));
+                    dest = ((byte*)NativeCalls.AllocZeroed((uint)bufferSize));
                     // Clearing the end-of-file and error indicators first lets feof and ferror
                     // below describe this read only.
-                    Module1.clearerr(_fileHandle);
+                    NativeCalls.clearerr(_fileHandle);
                     // With an item size of 1, fread returns the number of bytes read, which can be
                     // less than bufferSize near the end of the file.
-                    wordCount = (int)Module1.fread((void*)dest, (uint)1, (uint)bufferSize, _fileHandle);
-                    if ((Module1.feof(_fileHandle) == 0))
+                    bytesRead = (int)NativeCalls.fread(dest, 1, (uint)bufferSize, _fileHandle);
+                    if ((NativeCalls.feof(_fileHandle) == 0))
                     {
-                        rv = Module1.ferror(_fileHandle);
+                        rv = NativeCalls.ferror(_fileHandle);
 
                     }
 
 
                     // Only the bytes actually read are copied; the rest of buffer keeps its old
                     // contents.
-                    for (i = 0; (i < wordCount); i++)
+                    for (i = 0; (i < bytesRead); i++)
                     {
                         buffer[i] = *(dest + i);
                     }
 
 
 
-                    Module1.delete((void*)dest);
+                    NativeCalls.Free(dest);
                 }
 
 
 
 
-                return wordCount;
+                return bytesRead;
 
 
             }
@@ -611,15 +609,15 @@ namespace BradeNor.IO
                 // with a count of 0, which writes nothing.
                 if ((null != _fileHandle && null != buffer))
                 {
-                    src = ((byte*)(void*)Module1.cfs((uint)buffer.Length));
+                    src = ((byte*)NativeCalls.AllocZeroed((uint)buffer.Length));
                     for (i = 0; (i < buffer.Length); i++)
                     {
-                        *(src + i) = (byte)(buffer[(int)(i)]);
+                        *(src + i) = buffer[i];
                     }
 
-                    Module1.fwrite((void*)src, (uint)1, (uint)buffer.Length, _fileHandle);
+                    NativeCalls.fwrite(src, 1, (uint)buffer.Length, _fileHandle);
 
-                    Module1.delete((void*)src);
+                    NativeCalls.Free(src);
                 }
 
 
@@ -657,7 +655,7 @@ namespace BradeNor.IO
                 }
 
                 // offset may be negative when seeking from Current or End.
-                Module1.fseek(_fileHandle, offset, nOrigin);
+                NativeCalls.fseek(_fileHandle, offset, nOrigin);
 
             }
 
@@ -672,7 +670,7 @@ namespace BradeNor.IO
             if ((null != _fileHandle))
             {
                 // rewind also clears the stream's error indicator, which fseek leaves set.
-                Module1.rewind(_fileHandle);
+                NativeCalls.rewind(_fileHandle);
 
             }
 

@@ -14,7 +14,7 @@ namespace BradeNor.IO
         /// </summary>
         public unsafe StdFile(string fileName, FileMode mode, FileAccess access, FileShare shareMode)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 _fileHandle = null;
@@ -22,17 +22,17 @@ namespace BradeNor.IO
                 string openMode = GetOpenMode(mode, access, File.Exists(fileName));
                 if (openMode != null)
                 {
-                    _fileHandle = Module1.fopen(fileName, openMode);
+                    _fileHandle = NativeCalls.fopen(fileName, openMode);
                 }
                 if (null != _fileHandle)
                 {
                     _fileSize = (int)new FileInfo(fileName).Length;
                 }
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
         }
@@ -66,11 +66,11 @@ namespace BradeNor.IO
         /// </summary>
         private unsafe void UnmanagedOpen(int fileHandle)
         {
-            int descriptor = Module1._open_osfhandle(new IntPtr(fileHandle), 0);
+            int descriptor = NativeCalls._open_osfhandle(new IntPtr(fileHandle), 0);
             if (descriptor != -1)
             {
-                _fileHandle = Module1._fdopen(descriptor, "r+b");
-                _fileSize = Module1._filelength(descriptor);
+                _fileHandle = NativeCalls._fdopen(descriptor, "r+b");
+                _fileSize = NativeCalls._filelength(descriptor);
             }
         }
     }

@@ -42,8 +42,7 @@ namespace BradeNor
         {
             get
             {
-                bool retVal = this._disposed;
-                return retVal;
+                return this._disposed;
             }
         }
 
@@ -51,8 +50,7 @@ namespace BradeNor
         {
             get
             {
-                string retVal = this._name;
-                return retVal;
+                return this._name;
             }
             set
             {
@@ -146,8 +144,7 @@ namespace BradeNor
         {
             get
             {
-                int retVal = this._storage.Count;
-                return retVal;
+                return this._storage.Count;
             }
         }
 
@@ -214,8 +211,7 @@ namespace BradeNor
         {
             get
             {
-                bool retVal = false;
-                return retVal;
+                return false;
             }
         }
 
@@ -223,8 +219,7 @@ namespace BradeNor
         {
             get
             {
-                string retVal = this._name;
-                return retVal;
+                return this._name;
             }
             set
             {
@@ -279,19 +274,19 @@ namespace BradeNor
         {
             // If building the containers throws, the finally block disposes the base before the
             // exception leaves the constructor.
-            bool releaseResources;
-            releaseResources = false;
+            bool constructed;
+            constructed = false;
             try
             {
                 this._keyList = new Dictionary<string, int>();
                 this._storage = new List<T>();
                 this._currentIndex = -1;
                 this._name = null;
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -331,8 +326,8 @@ namespace BradeNor
         {
             // Keys are cleared first; items are then disposed and removed one at a time from the
             // front.
-            object val = null;
-            val = null;
+            object currentObject = null;
+            currentObject = null;
             if (this._keyList != null)
             {
                 this._keyList.Clear();
@@ -341,13 +336,13 @@ namespace BradeNor
             {
                 while (this._storage.Count > 0)
                 {
-                    val = this._storage[0];
-                    if (val is IDisposable)
+                    currentObject = this._storage[0];
+                    if (currentObject is IDisposable)
                     {
-                        IDisposable val2 = val as IDisposable;
-                        if (val2 != null)
+                        IDisposable disposableSlot = currentObject as IDisposable;
+                        if (disposableSlot != null)
                         {
-                            val2.Dispose();
+                            disposableSlot.Dispose();
                         }
                     }
                     this._storage.RemoveAt(0);
@@ -359,8 +354,7 @@ namespace BradeNor
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Contains(T itemToFind)
         {
-            bool retVal = this._storage.Contains(itemToFind);
-            return retVal;
+            return this._storage.Contains(itemToFind);
         }
 
         public virtual void CopyTo(T[] arrayDestination, int startPosition)
@@ -375,20 +369,17 @@ namespace BradeNor
 
         public virtual System.Collections.IEnumerator GetNonGenericEnumerator()
         {
-            System.Collections.IEnumerator returnEnumerator = new GenericCollectionBaseEnumerator<T>(this);
-            return returnEnumerator;
+            return new GenericCollectionBaseEnumerator<T>(this);
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            System.Collections.IEnumerator retValue = this.GetNonGenericEnumerator();
-            return retValue;
+            return this.GetNonGenericEnumerator();
         }
 
         public virtual System.Collections.Generic.IEnumerator<T> GetEnumerator()
         {
-            System.Collections.Generic.IEnumerator<T> returnEnumerator = new GenericCollectionBaseEnumerator<T>(this);
-            return returnEnumerator;
+            return new GenericCollectionBaseEnumerator<T>(this);
         }
 
         /// <summary>
@@ -475,8 +466,7 @@ namespace BradeNor
             {
                 this.Remove(this._storage.IndexOf(itemToBeRemoved));
             }
-            bool retVal = retValue;
-            return retVal;
+            return retValue;
         }
 
         public virtual void OnNameChanged(EventArgs e)
@@ -579,17 +569,16 @@ namespace BradeNor
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                int local0;
+                int waiting;
                 if ((this._asyncWaitThread != null) && this._asyncWaitThread.IsAlive)
                 {
-                    local0 = 1;
+                    waiting = 1;
                 }
                 else
                 {
-                    local0 = 0;
+                    waiting = 0;
                 }
-                bool retVal = local0 != 0;
-                return retVal;
+                return waiting != 0;
             }
         }
 
@@ -597,8 +586,8 @@ namespace BradeNor
 
         public SignaledObjectEvent()
         {
-            bool releaseResources;
-            releaseResources = false;
+            bool constructed;
+            constructed = false;
             try
             {
                 this._eventHandle = (void*)0;
@@ -606,11 +595,11 @@ namespace BradeNor
                 this._asyncWaitThread = null;
                 // Auto-reset event, initially not signalled, with no name.
                 this._eventHandle = NativeMethods.CreateEventW((void*)0, 0, 0, (ushort*)0);
-                releaseResources = true;
+                constructed = true;
             }
             finally
             {
-                if (!releaseResources)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -660,12 +649,12 @@ namespace BradeNor
 
         public static void Sleep(int milliseconds)
         {
-            void* xPtr = (void*)0;
+            void* sleepEvent = (void*)0;
             // A private manual-reset event that is never signalled, so the wait always lasts until
             // the timeout.
-            xPtr = NativeMethods.CreateEventW((void*)0, 1, 0, (ushort*)0);
-            NativeMethods.WaitForSingleObject(xPtr, (uint)milliseconds);
-            NativeMethods.CloseHandle(xPtr);
+            sleepEvent = NativeMethods.CreateEventW((void*)0, 1, 0, (ushort*)0);
+            NativeMethods.WaitForSingleObject(sleepEvent, (uint)milliseconds);
+            NativeMethods.CloseHandle(sleepEvent);
         }
 
         public void WaitForEvent()
@@ -700,21 +689,20 @@ namespace BradeNor
         [return: MarshalAs(UnmanagedType.U1)]
         protected virtual bool IsEventReady()
         {
-            bool retVal = false;
-            return retVal;
+            return false;
         }
 
         private void RunAsyncWaitThread()
         {
-            uint num;
-            num = 0;
+            uint waitResult;
+            waitResult = 0;
             this._executeThread = true;
             do
             {
                 // Polls every 20 ms so that IsEventReady overrides are also checked. The loop ends
                 // when _executeThread is cleared.
-                num = NativeMethods.WaitForSingleObject(this._eventHandle, 20);
-                if ((num == 0) || this.IsEventReady())
+                waitResult = NativeMethods.WaitForSingleObject(this._eventHandle, 20);
+                if ((waitResult == 0) || this.IsEventReady())
                 {
                     this.OnEventOccurred(EventArgs.Empty);
                 }
