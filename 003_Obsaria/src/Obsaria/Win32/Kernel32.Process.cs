@@ -25,7 +25,7 @@ namespace Obsaria.Win32
 			FileAccessAttributeOptions attributes )
 		{
 			uint creationDisposition = ( mode == FileMode.Append ) ? OpenAlways : (uint) mode ;
-			IntPtr fileHandle = Win32Structures.CreateFile ( fileName,
+			IntPtr fileHandle = Kernel32NativeMethods.CreateFile ( fileName,
 				(uint) desiredAccess,
 				(uint) shareMode,
 				IntPtr.Zero,
@@ -42,8 +42,8 @@ namespace Obsaria.Win32
 		{
 			int exitCode = 0 ;
 			IntPtr processHandle = InternalOpenProcessHandle ( processId ) ;
-			Win32Structures.GetExitCodeProcess ( processHandle, out exitCode ) ;
-			Win32Structures.CloseHandle ( (int) processHandle ) ;
+			Kernel32NativeMethods.GetExitCodeProcess ( processHandle, out exitCode ) ;
+			Kernel32NativeMethods.CloseHandle ( (int) processHandle ) ;
 			return exitCode ;
 		}
 
@@ -54,8 +54,8 @@ namespace Obsaria.Win32
 		{
 			IoCounters counters ;
 			IntPtr processHandle = InternalOpenProcessHandle ( processId ) ;
-			Win32Structures.GetProcessIoCounters ( processHandle, out counters ) ;
-			Win32Structures.CloseHandle ( (int) processHandle ) ;
+			Kernel32NativeMethods.GetProcessIoCounters ( processHandle, out counters ) ;
+			Kernel32NativeMethods.CloseHandle ( (int) processHandle ) ;
 			return counters ;
 		}
 
@@ -66,8 +66,8 @@ namespace Obsaria.Win32
 		{
 			long creationTime, exitTime, kernelTime, userTime ;
 			IntPtr processHandle = InternalOpenProcessHandle ( processId ) ;
-			Win32Structures.GetProcessTimes ( processHandle, out creationTime, out exitTime, out kernelTime, out userTime ) ;
-			Win32Structures.CloseHandle ( (int) processHandle ) ;
+			Kernel32NativeMethods.GetProcessTimes ( processHandle, out creationTime, out exitTime, out kernelTime, out userTime ) ;
+			Kernel32NativeMethods.CloseHandle ( (int) processHandle ) ;
 			return new ProcessTimes ( creationTime, exitTime, kernelTime, userTime ) ;
 		}
 
@@ -78,7 +78,7 @@ namespace Obsaria.Win32
 		public static ProcessShutdownParameters GetProcessShutdownInfo ( int processId )
 		{
 			int level, flags ;
-			Win32Structures.GetProcessShutdownParameters ( out level, out flags ) ;
+			Kernel32NativeMethods.GetProcessShutdownParameters ( out level, out flags ) ;
 			return new ProcessShutdownParameters ( level, flags ) ;
 		}
 	}

@@ -25,7 +25,7 @@ namespace Obsaria.Win32
 			IntPtr processHandle = IntPtr.Zero ;  
 
 			// open the process with all access rights desired.
-			processHandle = Win32Structures.OpenProcess( 
+			processHandle = Kernel32NativeMethods.OpenProcess( 
 				Win32Constants.PROCESS_QUERY_INFORMATION, 
 				false,
 				processId ) ; 
@@ -53,7 +53,7 @@ namespace Obsaria.Win32
 			IntPtr processHandle = IntPtr.Zero;
 			
 			// check for the thread handle
-			processHandle = Win32Structures.OpenThread(
+			processHandle = Kernel32NativeMethods.OpenThread(
 				Win32Constants.THREAD_QUERY_INFORMATION,
 				false,
 				threadId );
@@ -93,7 +93,7 @@ namespace Obsaria.Win32
 			{
 				// Zero is skipped so passing an unopened handle is harmless; the handle is
 				// narrowed to int for the native signature.
-				Win32Structures.CloseHandle ( (int)handleToClose )  ; 
+				Kernel32NativeMethods.CloseHandle ( (int)handleToClose )  ; 
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace Obsaria.Win32
 			// the return value
 			IntPtr returnValue = IntPtr.Zero ;  
 			// call the system 
-			returnValue =  new IntPtr(Win32Structures.GetProcessHeap () ) ; 
+			returnValue =  new IntPtr(Kernel32NativeMethods.GetProcessHeap () ) ; 
 			// returns the value of the function
 			return returnValue ; 
 		}
@@ -180,7 +180,7 @@ namespace Obsaria.Win32
 		public static int GetCurrentProcId ()
 		{
 			// return the value
-			int returnValue = Win32Structures.GetCurrentProcessId() ; 
+			int returnValue = Kernel32NativeMethods.GetCurrentProcessId() ; 
 			// returns the value for the current system
 			return returnValue; 
 		}
@@ -200,15 +200,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Win32Structures.calloc ( (uint) 2048 ); 
+				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
 				// zero it
-				Win32Structures.memset ( (void*) buffer, 0, 1024 ) ; 
+				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
-				Win32Structures.GetSystemDirectory (buffer, 1024) ; 
+				Kernel32NativeMethods.GetSystemDirectory (buffer, 1024) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Win32Structures.delete ( (void*) buffer ) ; 
+				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
 			}
 			// returns the system directory
 			return returnValue ; 
@@ -221,7 +221,7 @@ namespace Obsaria.Win32
 		public static int GetThisThreadId () 
 		{
 			// return the current thread ID
-			int returnValue = Win32Structures.GetCurrentThreadId () ; 
+			int returnValue = Kernel32NativeMethods.GetCurrentThreadId () ; 
 			// return the value
 			return returnValue; 
 		}
@@ -241,15 +241,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Win32Structures.calloc ( (uint) 2048 ); 
+				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
 				// zero it
-				Win32Structures.memset ( (void*) buffer, 0, 1024 ) ; 
+				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
-				Win32Structures.GetTempPathW (1024, buffer ) ; 
+				Kernel32NativeMethods.GetTempPathW (1024, buffer ) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Win32Structures.delete ( (void*) buffer ) ; 
+				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
 			}
 			// returns the temp directory
 			return returnValue ; 
@@ -269,15 +269,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Win32Structures.calloc ( (uint) 2048 ); 
+				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
 				// zero it
-				Win32Structures.memset ( (void*) buffer, 0, 1024 ) ; 
+				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
-				Win32Structures.GetWindowsDirectoryW (buffer, 1024 ) ; 
+				Kernel32NativeMethods.GetWindowsDirectoryW (buffer, 1024 ) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Win32Structures.delete ( (void*) buffer ) ; 
+				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
 			}
 			// returns the system directory
 			return returnValue ; 
@@ -290,7 +290,7 @@ namespace Obsaria.Win32
 		public static void Sleep ( int milliseconds ) 
 		{
 			// just sleep
-			Win32Structures.Sleep ( (uint) milliseconds )  ; 
+			Kernel32NativeMethods.Sleep ( (uint) milliseconds )  ; 
 		}
 
 		/// <summary>
@@ -331,9 +331,9 @@ namespace Obsaria.Win32
 			if ( threadHandle != IntPtr.Zero )
 			{
 				// get the exit code for the thread
-				Win32Structures.GetExitCodeThread (  threadHandle, out exitCode ); 
+				Kernel32NativeMethods.GetExitCodeThread (  threadHandle, out exitCode ); 
 				// close the handle
-				Win32Structures.CloseHandle ( (int) threadHandle) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) threadHandle) ; 
 			}
 			// return non-null
 			return exitCode ; 		
@@ -354,7 +354,7 @@ namespace Obsaria.Win32
 				// the passed char array
 				char * chars = null ; 
 				// short upper bound
-				chars = Win32Structures.GetCommandLine () ; 
+				chars = Kernel32NativeMethods.GetCommandLine () ; 
 				// create the commmand line
 				returnValue = new string ( chars ); 
 			}
@@ -397,11 +397,11 @@ namespace Obsaria.Win32
 			if (processHandle != IntPtr.Zero)
 			{
 				// gets the count
-				returnCount = Win32Structures.GetGuiResources ( processHandle, 0 ); 
+				returnCount = Kernel32NativeMethods.GetGuiResources ( processHandle, 0 ); 
 				// modifies it by adding the other count
-				returnCount = returnCount + Win32Structures.GetGuiResources ( processHandle, 1 ) ; 
+				returnCount = returnCount + Kernel32NativeMethods.GetGuiResources ( processHandle, 1 ) ; 
 				// close the process sceding handle
-				Win32Structures.CloseHandle ( (int) processHandle ); 
+				Kernel32NativeMethods.CloseHandle ( (int) processHandle ); 
 			}	
 			 
 			// returns the value
@@ -442,9 +442,9 @@ namespace Obsaria.Win32
 			if ( processHandle != IntPtr.Zero )
 			{
 				// determines the number of GDI handles
-				returnValue = Win32Structures.GetGuiResources ( processHandle, 0 ); 
+				returnValue = Kernel32NativeMethods.GetGuiResources ( processHandle, 0 ); 
 				// Close the handle
-				Win32Structures.CloseHandle ( (int) processHandle ) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) processHandle ) ; 
 			}
 			// return the count
 			return returnValue ; 
@@ -485,9 +485,9 @@ namespace Obsaria.Win32
 			if ( processHandle != IntPtr.Zero )
 			{
 				// determines the number of user handles
-				returnValue = Win32Structures.GetGuiResources ( processHandle, 1 ); 
+				returnValue = Kernel32NativeMethods.GetGuiResources ( processHandle, 1 ); 
 				// Close the handle
-				Win32Structures.CloseHandle ( (int) processHandle ) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) processHandle ) ; 
 			}
 			// return the count
 			return returnValue ; 
@@ -549,7 +549,7 @@ namespace Obsaria.Win32
 			if ( process != null )
 			{
 				// The id is cast to uint for the native call; null gives version 0.
-				returnValue = Win32Structures.GetProcessVersion ( (uint) process.Id ) ; 
+				returnValue = Kernel32NativeMethods.GetProcessVersion ( (uint) process.Id ) ; 
 			}
 			else 
 			{
@@ -567,7 +567,7 @@ namespace Obsaria.Win32
 		public static int GetProcessVersion ( int processId ) 
 		{
 			// the return value
-			int returnValue = Win32Structures.GetProcessVersion ( (uint) processId ) ; 
+			int returnValue = Kernel32NativeMethods.GetProcessVersion ( (uint) processId ) ; 
 			// return the value
 			return returnValue ; 
 		}
@@ -609,7 +609,7 @@ namespace Obsaria.Win32
 			// the return value
 			int result = 0 ; 
 			// call the function 
-			result = Win32Structures.SetProcessShutdownParameters ( 
+			result = Kernel32NativeMethods.SetProcessShutdownParameters ( 
 				(uint) timing * 256u,
 				(uint)(noRetry? 1 : 0 ) ); 
 			// set the return value correctly.
@@ -645,7 +645,7 @@ namespace Obsaria.Win32
 			IntPtr terminationHandle = IntPtr.Zero ; 
 			// opens the process handle with all access rights.
 			terminationHandle =
-				Win32Structures.OpenProcess ( 
+				Kernel32NativeMethods.OpenProcess ( 
 				Win32Constants.PROCESS_TERMINATE,
 				false,
 				processId);
@@ -653,9 +653,9 @@ namespace Obsaria.Win32
 			if ( terminationHandle != IntPtr.Zero )
 			{
 				// terminate the handle
-				Win32Structures.TerminateProcess ( terminationHandle, 0 ) ; 
+				Kernel32NativeMethods.TerminateProcess ( terminationHandle, 0 ) ; 
 				// close the handle
-				Win32Structures.CloseHandle ( (int) terminationHandle ) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) terminationHandle ) ; 
 			}
 		}
 
@@ -668,14 +668,14 @@ namespace Obsaria.Win32
 			// the termination thread
 			IntPtr terminationThread = IntPtr.Zero ; 
 			// opens the thread id.
-			terminationThread = Win32Structures.OpenThread ( Win32Constants.THREAD_TERMINATE , false, threadId ) ; 
+			terminationThread = Kernel32NativeMethods.OpenThread ( Win32Constants.THREAD_TERMINATE , false, threadId ) ; 
 			// check to see if it is a non null reponse.
 			if ( terminationThread != IntPtr.Zero ) 
 			{
 				// terminate the thread
-				Win32Structures.TerminateThread ( terminationThread, 0 ) ; 
+				Kernel32NativeMethods.TerminateThread ( terminationThread, 0 ) ; 
 				// closes the handle
-				Win32Structures.CloseHandle ( (int) terminationThread ) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) terminationThread ) ; 
 			}
 		}
 
@@ -705,7 +705,7 @@ namespace Obsaria.Win32
 			// the wait handle
 			IntPtr waitHandle = IntPtr.Zero ; 
 			// opens the process handle 
-			waitHandle = Win32Structures.OpenProcess ( 
+			waitHandle = Kernel32NativeMethods.OpenProcess ( 
 				Win32Constants.SYNCHRONIZE | Win32Constants.PROCESS_QUERY_INFORMATION,
 				false,
 				processId); 
@@ -713,9 +713,9 @@ namespace Obsaria.Win32
 			if ( waitHandle != IntPtr.Zero )
 			{
 				// waits for the input to become idle 
-				Win32Structures.WaitForInputIdle ( waitHandle, (uint) milliseconds );  
+				Kernel32NativeMethods.WaitForInputIdle ( waitHandle, (uint) milliseconds );  
 				// close the process id
-				Win32Structures.CloseHandle ( (int) waitHandle ) ; 
+				Kernel32NativeMethods.CloseHandle ( (int) waitHandle ) ; 
 			}
 		}
 		
@@ -763,7 +763,7 @@ namespace Obsaria.Win32
 		public static void SystemSleep ( int milliseconds, [MarshalAs(UnmanagedType.I1)]bool alertable ) 
 		{
 			// call the system
-			Win32Structures.SleepEx ( (uint) milliseconds , alertable? 1 : 0 ) ; 
+			Kernel32NativeMethods.SleepEx ( (uint) milliseconds , alertable? 1 : 0 ) ; 
 		}
 		/// <summary>
 		/// Delays the system for the duration indicated by the milliseconds
@@ -772,7 +772,7 @@ namespace Obsaria.Win32
 		public static void SystemSleep ( int milliseconds ) 
 		{
 			// call the system
-			Win32Structures.Sleep ( (uint) milliseconds  ) ; 
+			Kernel32NativeMethods.Sleep ( (uint) milliseconds  ) ; 
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace Obsaria.Win32
 	/// <summary>
 	/// The kernel32, user32 and C runtime calls behind Kernel32.
 	/// </summary>
-	internal static unsafe class Win32Structures
+	internal static unsafe class Kernel32NativeMethods
 	{
 		#region Processes and Threads
 
@@ -97,7 +97,7 @@ namespace Obsaria.Win32
 		private static extern void* calloc(UIntPtr count, UIntPtr size);
 
 		/// <summary>
-		/// Allocates a zeroed block of the given size; free it with delete.
+		/// Allocates a zeroed block of the given size; free it with Free.
 		/// </summary>
 		internal static void* calloc(uint size)
 		{
@@ -108,7 +108,7 @@ namespace Obsaria.Win32
 		internal static extern void* memset(void* destination, int value, uint count);
 
 		[DllImport("msvcrt.dll", EntryPoint = "free")]
-		internal static extern void delete(void* block);
+		internal static extern void Free(void* block);
 
 		#endregion
 	}
