@@ -200,15 +200,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
+				buffer = (char*) NativeCalls.AllocZeroed ( (uint) 2048 ); 
 				// zero it
-				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
+				NativeCalls.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
 				Kernel32NativeMethods.GetSystemDirectory (buffer, 1024) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
+				NativeCalls.Free ( (void*) buffer ) ; 
 			}
 			// returns the system directory
 			return returnValue ; 
@@ -241,15 +241,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
+				buffer = (char*) NativeCalls.AllocZeroed ( (uint) 2048 ); 
 				// zero it
-				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
+				NativeCalls.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
 				Kernel32NativeMethods.GetTempPathW (1024, buffer ) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
+				NativeCalls.Free ( (void*) buffer ) ; 
 			}
 			// returns the temp directory
 			return returnValue ; 
@@ -269,15 +269,15 @@ namespace Obsaria.Win32
 				// create the buffer pointer
 				char * buffer = null ; 
 				// pre allocate the buffer
-				buffer = (char*) Kernel32NativeMethods.calloc ( (uint) 2048 ); 
+				buffer = (char*) NativeCalls.AllocZeroed ( (uint) 2048 ); 
 				// zero it
-				Kernel32NativeMethods.memset ( (void*) buffer, 0, 1024 ) ; 
+				NativeCalls.memset ( (void*) buffer, 0, 1024 ) ; 
 				// get the string value for the system directory
 				Kernel32NativeMethods.GetWindowsDirectoryW (buffer, 1024 ) ; 
 				// copy the values out of the buffer
 				returnValue = new string (buffer) ; 
 				// free the buffer
-				Kernel32NativeMethods.Free ( (void*) buffer ) ; 
+				NativeCalls.Free ( (void*) buffer ) ; 
 			}
 			// returns the system directory
 			return returnValue ; 

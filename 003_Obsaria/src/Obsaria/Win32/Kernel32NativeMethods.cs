@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Obsaria.Win32
 {
 	/// <summary>
-	/// The kernel32, user32 and C runtime calls behind Kernel32.
+	/// The kernel32 and user32 calls behind Kernel32; its C runtime memory calls are in NativeCalls.
 	/// </summary>
 	internal static unsafe class Kernel32NativeMethods
 	{
@@ -88,27 +88,6 @@ namespace Obsaria.Win32
 
 		[DllImport("kernel32.dll")]
 		internal static extern uint GetWindowsDirectoryW(char* buffer, uint size);
-
-		#endregion
-
-		#region C Runtime Memory
-
-		[DllImport("msvcrt.dll", EntryPoint = "calloc")]
-		private static extern void* calloc(UIntPtr count, UIntPtr size);
-
-		/// <summary>
-		/// Allocates a zeroed block of the given size; free it with Free.
-		/// </summary>
-		internal static void* calloc(uint size)
-		{
-			return calloc((UIntPtr)1u, (UIntPtr)size);
-		}
-
-		[DllImport("msvcrt.dll")]
-		internal static extern void* memset(void* destination, int value, uint count);
-
-		[DllImport("msvcrt.dll", EntryPoint = "free")]
-		internal static extern void Free(void* block);
 
 		#endregion
 	}
